@@ -1,0 +1,7 @@
+namespace TransportEntities
+{
+    public class userOption
+    {
+        public bool SoundOn = true;
+    }
+}

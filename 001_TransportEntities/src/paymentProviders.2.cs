@@ -1,0 +1,35 @@
+namespace TransportEntities
+{
+    /// <summary>
+    /// Member names match ISO currency codes, so ToString yields the code directly; order sets the
+    /// stored integer.
+    /// </summary>
+    public enum paymentProviderCurrencies
+    {
+        GBP,
+        USD,
+        EUR,
+        AUD,
+        CAD,
+        CZK,
+        DKK,
+        HKD,
+        HUF,
+        ILS,
+        JPY,
+        MXN,
+        NOK,
+        NZD,
+        PLN,
+        SGD,
+        SEK,
+        CHF
+    }
+
+    public enum paymentProviderTypes
+    {
+        Paypal_IPN,
+        Paypal_IPN_Sandbox,
+        World_Pay,
+    }
+} // end of namespace

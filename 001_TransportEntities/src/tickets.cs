@@ -1,0 +1,9 @@
+namespace TransportEntities
+{
+    /// <summary>
+    /// Holds no state or members.
+    /// </summary>
+    public class tickets
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace fenberel
+{
+    public partial class Bookings
+    {
+        protected global::DevExpress.Web.ASPxGridView.ASPxGridView ASPxGridView1;
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace fenberel.Controls
+{
+    public partial class ucAddress : System.Web.UI.UserControl
+    {
+        private string _validationGroup;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// A null address is ignored. Only street and postcode are copied over the stored address,
+        /// and its other fields are kept.
+        /// </summary>
+        private void selectAddress_CopyAddress(TransportEntities.address a)
+        {
+            if (a != null)
+            {
+                TransportEntities.address address = GetAddress();
+                address.Street = a.Street;
+                address.Postcode = a.Postcode;
+
+                SetAddress(address);
+            }
+        }
+
+
+        public void SetAddress(TransportEntities.address adress)
+        {
+            ViewState["address"] = adress;
+        }
+
+        public String ValidationGroup
+        {
+            get { return _validationGroup; }
+            set { _validationGroup = value;
+            }
+        }
+        
+        /// <summary>
+        /// When nothing is stored, a new empty address is returned instead of null.
+        /// </summary>
+        public TransportEntities.address GetAddress()
+        {
+            TransportEntities.address address;
+            if (ViewState["address"] != null)
+            {
+                address = ViewState["address"] as TransportEntities.address;
+            }
+            else
+            {
+                address = new TransportEntities.address();
+            }
+            return address;
+        }
+
+        protected void Button2_Click(object sender, EventArgs e)
+        {
+            // A null result from the lookup clears the stored address, so GetAddress then falls
+            // back to an empty one.
+            TransportEntities.address a = fenberel.Classes.CurrentUser.Login.User.Addresses.GetAddressType(TransportEntities.AddressType.Main.ToString());
+            ViewState["address"] = a;
+        }
+
+    }
+}
