@@ -15,6 +15,10 @@ namespace TransportEntities
         Repair = 8,
         Remove = 16,
         MoveLocation = 32,
-        DriverStock=64
+        DriverStock=64,
+        Retrieve = 128,
+        CollectAtSite = 256,
+        CollectAtAirport = 512,
+        Created = 1024
     }
 }

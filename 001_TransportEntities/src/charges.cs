@@ -8,7 +8,6 @@ using System.Xml;
 
 namespace TransportEntities
 {
-    public enum PersonType { Driver, Client };
 
 
     [Serializable]
@@ -481,11 +480,11 @@ namespace TransportEntities
             decimal total = 0;
             foreach (charge c in NotDeleted)
             {
-                if (c.BillID == billID && c.Type.Type == (mode == BillingMode.Driver ? lookupTypes.DriverChargeTypes : lookupTypes.ClientChargeTypes))
+                if (c.BillID == billID && c.Type.Type == (mode == BillingMode.Driver ? lookupTypes.Driver_Costs : lookupTypes.Client_Charges))
                 {
                     total += c.Cost;
                 }
-                else if (c.BillID == billID && c.Type.Type == (mode == BillingMode.Driver ? lookupTypes.DriverDeduction : lookupTypes.ClientDiscount))
+                else if (c.BillID == billID && c.Type.Type == (mode == BillingMode.Driver ? lookupTypes.Driver_Deductions : lookupTypes.Client_Payments_and_Credit))
                 {
                     total -= c.Cost;
                 }
@@ -501,7 +500,7 @@ namespace TransportEntities
             charges retVal = new charges();
             foreach (charge c in NotDeleted)
             {
-                if (c.BillID == billID && c.Type.Type == (pt == PersonType.Driver ? lookupTypes.DriverChargeTypes : lookupTypes.ClientChargeTypes))
+                if (c.BillID == billID && c.Type.Type == (pt == PersonType.Driver ? lookupTypes.Driver_Costs : lookupTypes.Client_Charges))
                 {
                     retVal.Add(c);
                 }
@@ -518,7 +517,7 @@ namespace TransportEntities
             charges retVal = new charges();
             foreach (charge c in NotDeleted)
             {
-                if (c.BillID == billID && c.Type.Type == (pt == PersonType.Driver ? lookupTypes.DriverDeduction : lookupTypes.ClientDiscount))
+                if (c.BillID == billID && c.Type.Type == (pt == PersonType.Driver ? lookupTypes.Driver_Deductions : lookupTypes.Client_Payments_and_Credit))
                 {
                     retVal.Add(c);
                 }
@@ -536,11 +535,11 @@ namespace TransportEntities
             decimal cpAmount = 0;
             foreach (charge c in NotDeleted)
             {
-                if (c.BillID == billID && c.Type.Type == (mode == BillingMode.Driver ? lookupTypes.DriverChargeTypes : lookupTypes.ClientChargeTypes))
+                if (c.BillID == billID && c.Type.Type == (mode == BillingMode.Driver ? lookupTypes.Driver_Costs : lookupTypes.Client_Charges))
                 {
                     total += c.Cost;
                 }
-                else if (c.BillID == billID && c.Type.Type == (mode == BillingMode.Driver ? lookupTypes.DriverDeduction : lookupTypes.ClientDiscount))
+                else if (c.BillID == billID && c.Type.Type == (mode == BillingMode.Driver ? lookupTypes.Driver_Deductions : lookupTypes.Client_Payments_and_Credit))
                 {
                     if (c.Type.Code == "CCP")
                         cpAmount += c.Cost;

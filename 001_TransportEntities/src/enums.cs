@@ -37,7 +37,10 @@ namespace TransportEntities
 		Unpaid,
 		Cancelled,
 		WebBooking,
-    COA
+    COA,
+    DELETED,
+    Draft,
+    OnHold
 	}
 
 	public enum PODType
@@ -45,6 +48,7 @@ namespace TransportEntities
 		Unknown		= 0,
 		PDA			= 1,
 		Paper		= 2,
+		Signature	= 3
 	}
 
 	public enum NoteType
@@ -52,7 +56,10 @@ namespace TransportEntities
 		Client,
 		System,
 		Query,
-		Call
+		Call,
+		Standard,
+		Driver,
+		Manual
 	}
 
 	public	enum PODOwnerType
@@ -68,8 +75,8 @@ namespace TransportEntities
   {
     Business,
     Home,
-    Other
-
+    Other,
+    Main
   }
 
 
@@ -91,7 +98,8 @@ namespace TransportEntities
     Hours = 64,
     Days = 128,
     Size = 256,
-		MinMileage = 512
+		MinMileage = 512,
+    Saturday = 1024
   }
 
   public   enum DecimalType
@@ -144,7 +152,8 @@ namespace TransportEntities
   {
     New,
     Dirty,
-    Clean
+    Clean,
+    None
   }
 
   public enum JobLegType
@@ -152,6 +161,7 @@ namespace TransportEntities
     Booking,
     Warehouse,
     External,
-    Site
+    Site,
+    Other
   }
 }

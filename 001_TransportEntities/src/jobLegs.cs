@@ -243,7 +243,7 @@ namespace TransportEntities
                 }
                 else if ((en.Current as jobLeg).Order > djl.Order)
                 {
-                    ((en.Current as jobLeg).Order = ((en.Current as jobLeg).Order - 1));
+                    (en.Current as jobLeg).Order = (en.Current as jobLeg).Order - 1;
                 }
 
             }

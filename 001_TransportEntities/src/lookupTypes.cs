@@ -68,6 +68,10 @@ namespace TransportEntities
         /// <summary>
         /// Service delivery types for job categories
         /// </summary>
-        Delivery_Service = 0x800
+        Delivery_Service = 0x800,
+
+        Depature = 0x1000,
+
+        DimensonUnit = 0x2000
     }
 }

@@ -15,7 +15,9 @@ namespace TransportEntities
 		Application_Owner	= 16,
 		Contact				= 32,
 		Engineer			= 64,
-    WareHouseMan = 128
+    WareHouseMan = 128,
+    Staff = 256,
+    AgencyClient = 512
 	}
 
   public enum ClientState
@@ -23,7 +25,8 @@ namespace TransportEntities
     Basic,
     Web_Client,
     Closed,
-    Suspended
+    Suspended,
+    New
 
   }
 }

@@ -7,8 +7,6 @@ using System.Collections.Generic;
 
 namespace TransportEntities
 {
-    public enum StockActionType { Collection, Delivery, Install, MoveLocation, Remove, Repair };
-    public enum ActionsMode { AddNew, Remove, DoNothing };
     public enum StockListAction { Add, Update, Delete };
     
 

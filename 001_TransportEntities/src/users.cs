@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
-using TransportDatabase;
 using System.Data;
 
 namespace TransportEntities

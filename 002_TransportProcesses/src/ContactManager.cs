@@ -3,7 +3,7 @@ using System.Data.SqlClient;
 using System.Data;
 using TransportProcesses;
 using TransportEntities;
-using TransportEntities.cache;
+using static TransportEntities.cache;
 
 namespace TransportProcesses
 {
@@ -14,7 +14,7 @@ namespace TransportProcesses
     public class ContactManager : PersonManager
     {
         #region Variables
-        public TransportEntities.contact Contact = new contact(PersonType.contact);
+        public TransportEntities.contact Contact = new contact(PersonType.Contact);
         private Guid contactOwner = Guid.Empty;
         private string connectionString = null;
         #endregion
@@ -40,7 +40,7 @@ namespace TransportProcesses
 
         public bool NewContact()
         {
-            Contact = new contact(PersonType.contact);
+            Contact = new contact(PersonType.Contact);
             return true;
         }
 
@@ -132,7 +132,7 @@ namespace TransportProcesses
             
             DataSet contactsDS = new DataSet();
 
-            sqlDataAdapter.SelectCommand.Parameters.Add("@TYPE", SqlDbType.Int).Value = PersonType.contact;
+            sqlDataAdapter.SelectCommand.Parameters.Add("@TYPE", SqlDbType.Int).Value = PersonType.Contact;
             sqlDataAdapter.SelectCommand.Parameters.Add("@OWNER_ID", SqlDbType.UniqueIdentifier).Value = ownerID ;
             sqlDataAdapter.Fill(contactsDS);
 

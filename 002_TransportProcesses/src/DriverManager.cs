@@ -381,11 +381,11 @@ namespace TransportProcesses
                     int current_logins = 0;
                     if (all != null)
                     {
-                        current_logins = all.LoginTypeCount(PersonType.driver);
+                        current_logins = all.LoginTypeCount(PersonType.Driver);
                     }
 
                     licences licences = GetLicences();
-                    int num_licences = licences.UserCount(PersonType.driver);
+                    int num_licences = licences.UserCount(PersonType.Driver);
 
                     if (current_logins < num_licences)
                     {
@@ -394,7 +394,7 @@ namespace TransportProcesses
                         savelogin.Machinename = Environment.MachineName;
                         savelogin.Key = Guid.NewGuid().ToString();
 
-                        if (savelogin.User.PersonType != PersonType.driver)
+                        if (savelogin.User.PersonType != PersonType.Driver)
                             throw new Exception("Only drivers can login.");
 
                         logins loginarray = new logins();
@@ -457,17 +457,17 @@ namespace TransportProcesses
                 int current_logins = 0;
                 if (all != null)
                 {
-                    current_logins = all.LoginTypeCount(PersonType.driver);
+                    current_logins = all.LoginTypeCount(PersonType.Driver);
                 }
 
                 licences licences = GetLicences();
-                int num_licences = licences.UserCount(PersonType.driver);
+                int num_licences = licences.UserCount(PersonType.Driver);
 
                 if (current_logins < num_licences)
                 {
                     savelogin.User = new user(data.Tables[0].Rows[0]);
 
-                    if (savelogin.User.PersonType != PersonType.driver)
+                    if (savelogin.User.PersonType != PersonType.Driver)
                         throw new Exception("Only drivers can login.");
 
                     logins loginarray = new logins();

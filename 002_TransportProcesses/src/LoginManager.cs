@@ -51,7 +51,7 @@ namespace TransportProcesses
                     newLogin.MachineUsername = Environment.UserName;
                     newLogin.Machinename = Environment.MachineName;
                     newLogin.Key = TransportEntities.cache.currentLogin.ToString();
-                    newLogin.SavedState = TransportEntities.EntitySavedState.Added;
+                    newLogin.SavedState = TransportEntities.EntitySavedState.New;
 
                     TransportEntities.logins logs = new T.logins();
                     logs.Add(newLogin);
@@ -90,7 +90,7 @@ namespace TransportProcesses
                     newLogin.Key = Guid.NewGuid().ToString();
 
                     if (newLogin.User.PersonType != TransportEntities.PersonType.Client
-                        && newLogin.User.PersonType != TransportEntities.PersonType.Owner
+                        && newLogin.User.PersonType != TransportEntities.PersonType.Application_Owner
                         && newLogin.User.PersonType != TransportEntities.PersonType.Staff)
                         throw new Exception("Only clients can login.");
 
@@ -325,7 +325,7 @@ namespace TransportProcesses
                         newdb.Databasename = node.Current.GetAttribute("database", string.Empty).ToString();
                         newdb.Servername = node.Current.GetAttribute("servername", string.Empty).ToString();
                         newdb.IsActive = node.Current.GetAttribute("is_active", string.Empty).ToString() == "1" ? true : false;
-                        newdb.Authentication = node.Current.GetAttribute("autnentication", string.Empty).ToString() == "1" ? TransportEntities.dbConnectionTypes.SQL_Server_Authentication : TransportEntities.dbConnectionTypes.Windows_NT_Authentication;
+                        newdb.Authentication = node.Current.GetAttribute("autnentication", string.Empty).ToString() == "1" ? TransportEntities.dbConnectionTypes.SQL : TransportEntities.dbConnectionTypes.Intergrated;
                         newdb.IsWebDB = node.Current.GetAttribute("is_webdb", string.Empty).ToString() == "1" ? true : false;
                         newdb.Username = node.Current.GetAttribute("username", string.Empty).ToString();
                         try

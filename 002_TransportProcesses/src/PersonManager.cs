@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using TransportEntities;
-using TransportEntities.cache;
+using static TransportEntities.cache;
 
 namespace TransportProcesses
 {
@@ -13,7 +13,7 @@ namespace TransportProcesses
     public class PersonManager
     {
         #region Variables
-        public TransportEntities.person currentPerson = new TransportEntities.person(PersonType.notset);
+        public TransportEntities.person currentPerson = new TransportEntities.person(PersonType.Unknown);
         private string connectionString = null;
         #endregion
 
@@ -241,7 +241,7 @@ namespace TransportProcesses
             sqlParameterCollection.Add("@PERSON_DELETED", SqlDbType.Bit).Value = Person.Deleted;
             // @CONTACT_OWNER is sent only for contacts. For other types it is left out and the
             // procedure default applies.
-            if (Person.PersonType == TransportEntities.PersonType.contact)
+            if (Person.PersonType == TransportEntities.PersonType.Contact)
                 sqlParameterCollection.Add("@CONTACT_OWNER", SqlDbType.UniqueIdentifier).Value = Person.ContactOwner;
             sqlParameterCollection.Add("@WEB_ADDRESS", SqlDbType.VarChar, 100).Value = Person.WebAddress;
             sqlParameterCollection.Add("@TYPE", SqlDbType.Int).Value = Person.PersonType;

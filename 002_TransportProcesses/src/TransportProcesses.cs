@@ -4,7 +4,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Linq;
 using TransportEntities;
-using TransportEntities.cache;
+using static TransportEntities.cache;
 using TransportProcesses;
 
 namespace TransportProcesses
@@ -37,7 +37,7 @@ namespace TransportProcesses
                 sqlParameterCollection.Add("@CONTACT_ID", SqlDbType.UniqueIdentifier).Value = Job.Contact.Id;
             if (Job.Client.Id != Guid.Empty)
                 sqlParameterCollection.Add("@CLIENT_ID", SqlDbType.UniqueIdentifier).Value =
-                    Job.Client.PersonType == PersonType.CONTACT ? Job.Client.Id : Job.Client.ContactOwner;
+                    Job.Client.PersonType == PersonType.Contact ? Job.Client.Id : Job.Client.ContactOwner;
             if (Job.Driver.Id != Guid.Empty)
                 sqlParameterCollection.Add("@DRIVER_ID", SqlDbType.UniqueIdentifier).Value = Job.Driver.Id;
             if (Job.Vehicle.Id != Guid.Empty)
@@ -47,8 +47,8 @@ namespace TransportProcesses
 
             // Driver and client costs are totals across every charge of that lookup type on the
             // legs, not values held on the job itself.
-            sqlParameterCollection.Add("@DRIVER_COST", SqlDbType.Decimal).Value = Job.JobLegs.Charges.GetTotal(lookupTypes.DRIVER_COST);
-            sqlParameterCollection.Add("@CLIENT_COST", SqlDbType.Decimal).Value = Job.JobLegs.Charges.GetTotal(lookupTypes.CLIENT_COST);
+            sqlParameterCollection.Add("@DRIVER_COST", SqlDbType.Decimal).Value = Job.JobLegs.Charges.GetTotal(lookupTypes.Driver_Costs);
+            sqlParameterCollection.Add("@CLIENT_COST", SqlDbType.Decimal).Value = Job.JobLegs.Charges.GetTotal(lookupTypes.Client_Charges);
             sqlParameterCollection.Add("@DISTANCE", SqlDbType.Decimal).Value = Job.JobLegs.Distance;
             sqlParameterCollection.Add("@JOB_DELETED", SqlDbType.Bit).Value = Job.Deleted;
             sqlParameterCollection.Add("@JOB_STATE", SqlDbType.Int).Value = (Int32)Job.JobState;

@@ -420,13 +420,13 @@ namespace fenberel
 
             j.VehicleType = cache.VehicleTypes.ById(new Guid(rblVehicles.SelectedValue));
             j.JobName = txtName.Text;
-            j.JobState = JobState.Booking;
+            j.JobState = JobState.WebBooking;
 
             if (txtSpecial.Text.Length > 1)
             {
                 note n = new note(j, j);
                 n.NoteText = String.Format("***SPECIAL INSTRUCTION*** {0}", txtSpecial.Text);
-                n.NoteType = NoteType.CLT;
+                n.NoteType = NoteType.Client;
                 j.Notes.Add(n);
             }
 

@@ -62,7 +62,7 @@ namespace fenberel
 
         private void bindJob()
         {
-            ASPxRadioButtonListService.DataSource = cache.Lookups.GetLookupTypeValues(lookupTypes.Service);
+            ASPxRadioButtonListService.DataSource = cache.Lookups.GetLookupTypeValues(lookupTypes.Delivery_Service);
 
             this.btnAdmin.Visible = (CurrentUser.Login != null && CurrentUser.Login.User.Administrator);
 

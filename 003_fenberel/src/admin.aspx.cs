@@ -294,7 +294,7 @@ namespace fenberel
                 ddlTime.SelectedValue = cache.AppInfo.GetByValueName(applicaionInfos.APP_TIMEZONE, "GMT Standard Time").AppValue;
 
                 // who can be a cash user?
-                people agents = new PersonManager(WebConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).GetPeople(TransportEntities.FindType.Client_Cash);
+                people agents = new PersonManager(WebConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).GetPeople(TransportEntities.FindType.Client);
                 ddlWebCash.DataSource = agents;
                 ddlWebCash.DataValueField = "Id";
                 ddlWebCash.DataTextField = "Company";

@@ -113,7 +113,7 @@ namespace fenberel.Classes
                 case JobProgressState.Waiting:
                     return "images/waiting.gif";
 
-                case JobProgressState.booking:
+                case JobProgressState.WebBooking:
                     return "images/booking.gif";
 
 

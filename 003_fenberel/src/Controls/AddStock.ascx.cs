@@ -10,7 +10,7 @@ namespace fenberel.Controls
 	using System.Web.UI.HtmlControls;
 	using System.Collections.Generic;
 	using fenberel.Classes;
-	using TransportEntities.cache;
+	using static TransportEntities.cache;
 	using TransportEntities;
 
 	partial class AddStock : System.Web.UI.UserControl
@@ -51,14 +51,14 @@ namespace fenberel.Controls
 			// Needs at least one leg; the first leg is preselected.
 			cboPick.SelectedIndex = cboPick.Items[0].Index;
 
-			rblAction.Items.Add("Collection", StockActionType.SINGLECOLLECTION);
-			rblAction.Items.Add("Delivery", StockActionType.SINGLEDELIVERY);
+			rblAction.Items.Add("Collection", StockActionType.Collection);
+			rblAction.Items.Add("Delivery", StockActionType.Delivery);
 			// Item 0 is "Collection + Delivery" when it was added above, otherwise "Collection".
 			rblAction.SelectedIndex = rblAction.Items[0].Index;
 
 			stockAction sa = new stockAction();
 			sa.Job = CurrentUser.BookedJob;
-			sa.Action = StockActionType.SINGLECOLLECTION;
+			sa.Action = StockActionType.Collection;
 
 			List<stockAction> sas = new List<stockAction>();
 			stockAction newsa;
@@ -76,8 +76,8 @@ namespace fenberel.Controls
 			cboConsignment.SelectedIndex = cboConsignment.Items[0].Index;
 
 			// Type
-			ArrayList StockTypes = TransportEntities.cache.Lookups.GetLookupTypeValues(lookupTypes.COLLECTED_DELIVERED);
-			lookup l = new lookup(lookupTypes.COLLECTED_DELIVERED);
+			ArrayList StockTypes = TransportEntities.cache.Lookups.GetLookupTypeValues(lookupTypes.Stock_Types);
+			lookup l = new lookup(lookupTypes.Stock_Types);
 			l.Id = Guid.Empty;
 			l.Name = "Not Set";
 			l.Description = "Not Set";
@@ -91,8 +91,8 @@ namespace fenberel.Controls
 			cboStockType.SelectedIndex = cboStockType.Items[0].Index;
 
 			// Category
-			ArrayList StockCategories = TransportEntities.cache.Lookups.GetLookupTypeValues(lookupTypes.CATEGORY);
-			l = new lookup(lookupTypes.CATEGORY);
+			ArrayList StockCategories = TransportEntities.cache.Lookups.GetLookupTypeValues(lookupTypes.Delivery_Category);
+			l = new lookup(lookupTypes.Delivery_Category);
 			l.Id = Guid.Empty;
 			l.Name = "Not Set";
 			l.Description = "Not Set";

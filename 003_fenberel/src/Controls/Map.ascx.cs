@@ -8,7 +8,7 @@ namespace fenberel.Controls
 	using System.Web.UI.WebControls.WebParts;
 	using System.Web.UI.HtmlControls;
 	using System.Text;
-	using TransportEntities.cache;
+	using static TransportEntities.cache;
 	using TransportEntities;
 
 	partial class Map : System.Web.UI.UserControl

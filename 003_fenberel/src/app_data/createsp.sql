@@ -1,0 +1,1 @@
+-- transport_db for PostgreSQL: createsp. Parts are separated by a line GO (CRLF), as admin.aspx splits them.

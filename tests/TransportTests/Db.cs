@@ -1,0 +1,27 @@
+using System;
+using TransportEntities;
+using TransportProcesses;
+
+namespace TransportTests
+{
+    /// <summary>
+    /// The database the tests use: transport_db through the SQL Server stand-in, or TRANSPORT_CS.
+    /// The cache is filled once from it, as the web site does at its start.
+    /// </summary>
+    public static class Db
+    {
+        public static readonly string ConnectionString = Environment.GetEnvironmentVariable("TRANSPORT_CS")
+            ?? "Data Source=127.0.0.1,1433;Initial Catalog=transport_db;User ID=sa;Password=x";
+
+        private static bool loaded;
+
+        public static string Cached()
+        {
+            lock (typeof(Db))
+            {
+                if (!loaded) loaded = cache.Refresh(new ClientManager(ConnectionString).GetCache());
+            }
+            return ConnectionString;
+        }
+    }
+}
