@@ -1,0 +1,1 @@
+<%@ Application Inherits="fenberel.Global" Language="C#" %>
