@@ -36,6 +36,7 @@ namespace fenberel
                 if (CurrentUser.BookedJob == null || Request.QueryString["New"] == "1")
                 {
                     CurrentUser.BookedJob = new job();
+                    CurrentUser.BookedJob.JobState = JobState.Draft;
 
                     CurrentUser.BookedJob.JobLegs.AddNewLeg(CurrentUser.BookedJob);
                     CurrentUser.BookedJob.JobLegs.AddNewLeg(CurrentUser.BookedJob);

@@ -1,0 +1,28 @@
+<%@ Page Language="C#" MasterPageFile="~/home.master" AutoEventWireup="true" CodeBehind="NewAccount.aspx.cs" Inherits="fenberel.NewAccount" %>
+<asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <h2>Open an account</h2>
+    <table>
+        <tr><td>Title</td><td><asp:DropDownList ID="DropDownList1" runat="server" /></td></tr>
+        <tr><td>Forename</td><td><asp:TextBox ID="TextBoxForename" runat="server" />
+            <asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="TextBoxForename" ErrorMessage="Please enter your forename." Text="*" /></td></tr>
+        <tr><td>Surname</td><td><asp:TextBox ID="TextBoxSurname" runat="server" />
+            <asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="TextBoxSurname" ErrorMessage="Please enter your surname." Text="*" /></td></tr>
+        <tr><td>Company</td><td><asp:TextBox ID="TextBoxCompany" runat="server" /></td></tr>
+        <tr><td>Email</td><td><asp:TextBox ID="TextBoxEmail" runat="server" />
+            <asp:RequiredFieldValidator ID="RequiredFieldValidator3" runat="server" ControlToValidate="TextBoxEmail" ErrorMessage="Please enter your email address." Text="*" /></td></tr>
+        <tr><td>Phone</td><td><asp:TextBox ID="TextBoxPhone" runat="server" />
+            <asp:RequiredFieldValidator ID="RequiredFieldValidator4" runat="server" ControlToValidate="TextBoxPhone" ErrorMessage="Please enter your phone number." Text="*" /></td></tr>
+        <tr><td>Mobile</td><td><asp:TextBox ID="TextBoxMobile" runat="server" /></td></tr>
+        <tr><td>Street</td><td><asp:TextBox ID="TextBoxStreet" runat="server" TextMode="MultiLine" /></td></tr>
+        <tr><td>Town / City</td><td><asp:TextBox ID="TextBoxCity" runat="server" /></td></tr>
+        <tr><td>County</td><td><asp:TextBox ID="TextBoxCounty" runat="server" /></td></tr>
+        <tr><td>Postcode</td><td><asp:TextBox ID="TextBoxPostcode" runat="server" /></td></tr>
+        <tr><td>User name</td><td><asp:TextBox ID="TextBox1" runat="server" />
+            <asp:RequiredFieldValidator ID="RequiredFieldValidator5" runat="server" ControlToValidate="TextBox1" ErrorMessage="Please choose a user name." Text="*" /></td></tr>
+        <tr><td>Password</td><td><asp:TextBox ID="TextBox2" runat="server" TextMode="Password" />
+            <asp:RequiredFieldValidator ID="RequiredFieldValidator6" runat="server" ControlToValidate="TextBox2" ErrorMessage="Please choose a password." Text="*" /></td></tr>
+    </table>
+    <asp:Button ID="Button1" runat="server" Text="Register" OnClick="Button1_Click" />
+    <asp:Button ID="Button2" runat="server" Text="Create login" OnClick="Button2_Click" />
+    <asp:Label ID="Label1" runat="server" />
+</asp:Content>
