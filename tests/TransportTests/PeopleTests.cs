@@ -92,6 +92,14 @@ namespace TransportTests
             p.Area = "07700";
             p.Number = number;
             c.Phones.Add(p);
+            contact k = new contact(PersonType.Contact);
+            k.Surname = "Contact";
+            k.Phones.Add(new phone(PhoneType.Business, k.Id) { Number = "555" });
+            c.Contacts.Add(k);
+            chargeType price = new chargeType();
+            price.Cost = 30m;
+            price.Description = "van per hour";
+            c.ChargeTypes.Add(price);
 
             client saved = new client(new ClientManager(cs).SaveClient(c).Tables);
             Assert.Equal(c.Company, saved.Company);
@@ -107,6 +115,10 @@ namespace TransportTests
             phone backPhone = Assert.Single(back.Phones.Cast<phone>());
             Assert.Equal(PhoneType.Mobile, backPhone.PhoneType);
             Assert.Equal(number, backPhone.Number);
+            person backContact = (person)Assert.Single(back.Contacts);
+            Assert.Equal(k.Id, backContact.Id);
+            Assert.Equal("555", Assert.Single(backContact.Phones.Cast<phone>()).Number);
+            Assert.Equal(30m, ((chargeType)Assert.Single(back.ChargeTypes)).Cost);
 
             PersonManager pm = new PersonManager(cs);
             Assert.Contains(pm.GetPeople(FindType.Client).Cast<person>(), x => x.Id == c.Id);
