@@ -37,7 +37,7 @@ namespace TransportProcesses
                 sqlParameterCollection.Add("@CONTACT_ID", SqlDbType.UniqueIdentifier).Value = Job.Contact.Id;
             if (Job.Client.Id != Guid.Empty)
                 sqlParameterCollection.Add("@CLIENT_ID", SqlDbType.UniqueIdentifier).Value =
-                    Job.Client.PersonType == PersonType.Contact ? Job.Client.Id : Job.Client.ContactOwner;
+                    Job.Client.PersonType == PersonType.Contact ? Job.Client.ContactOwner : Job.Client.Id;
             if (Job.Driver.Id != Guid.Empty)
                 sqlParameterCollection.Add("@DRIVER_ID", SqlDbType.UniqueIdentifier).Value = Job.Driver.Id;
             if (Job.Vehicle.Id != Guid.Empty)
