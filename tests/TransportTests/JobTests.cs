@@ -83,6 +83,7 @@ namespace TransportTests
                 leg.Address.Postcode = "LS" + tag + i;
                 leg.Address.PersonID = client.Id;
                 leg.Address.Addressbook = i == 0;
+                leg.PhoneNumber = "0113 " + tag;
                 leg.Charges.Add(new charge(ClientCharge) { Cost = 25.50m + i, Description = "Fare", JobLegID = leg.Id, JobID = j.Id });
                 leg.Charges.Add(new charge(DriverCost) { Cost = 12.00m, Description = "Pay", JobLegID = leg.Id, JobID = j.Id });
             }
@@ -134,7 +135,7 @@ namespace TransportTests
         }
 
         [Fact]
-        public void SavingAgainKeepsTheReferenceAndUpdatesTheJob()
+        public void SavingAgainKeepsTheReferenceAndReturnsTheUpdatedJob()
         {
             person client;
             job j = SavedJob(out client);
@@ -143,10 +144,9 @@ namespace TransportTests
             loaded.JobName = "Renamed " + tag;
             ((jobLeg)loaded.JobLegs[1]).Address.Postcode = "YO" + tag;
 
-            jm.Save(loaded);
+            job again = new job(jm.Save(loaded).Tables);  // as Save() rebuilds it
 
             Assert.Equal(before, Counter());
-            job again = jm.Load(j.Id);
             Assert.Equal(loaded.Ref, again.Ref);
             Assert.Equal("Renamed " + tag, again.JobName);
             Assert.Equal("YO" + tag, ((jobLeg)again.JobLegs[1]).Address.Postcode);
@@ -165,7 +165,7 @@ namespace TransportTests
         }
 
         [Fact]
-        public void JobIsFoundByDatesReferencePostcodeAndClient()
+        public void JobIsFoundByDatesReferencePostcodeNamePhoneAndClient()
         {
             person client;
             job j = SavedJob(out client);
@@ -177,6 +177,9 @@ namespace TransportTests
             Assert.NotNull(jm.Get(DateTime.MinValue, DateTime.MinValue, j.Ref, none, none, none, null, null).ByID(j.Id));
             Assert.NotNull(jm.Get(DateTime.MinValue, DateTime.MinValue, none, none, none, "LS" + tag + "1", null, null).ByID(j.Id));
             Assert.Null(jm.Get(DateTime.MinValue, DateTime.MinValue, none, none, none, "LS" + tag + "9", null, null).ByID(j.Id));
+            Assert.NotNull(jm.Get(DateTime.MinValue, DateTime.MinValue, none, none, "Acme " + tag, none, null, null).ByID(j.Id));
+            Assert.NotNull(jm.Get((int)j.JobState, false, "0113 " + tag).ByID(j.Id));
+            Assert.Null(jm.Get(null, true, "0113 " + tag).ByID(j.Id));
             Assert.Equal(new[] { j.Id }, jm.GetClientJobs(client.Id, Guid.Empty).Cast<jobSummary>().Select(s => s.Id).ToArray());
             Assert.Empty(jm.Get(day.AddDays(1), day.AddDays(2)).Cast<jobSummary>());
         }
@@ -231,6 +234,20 @@ namespace TransportTests
             transfer loaded = jm.GetTransfers().Single(x => x.AddressId == a.Id);
             Assert.Equal("Airport " + tag, loaded.Name);
             Assert.Equal(30m, loaded.ChargeTypes.Cast<chargeType>().Single().Cost);
+            Assert.Equal("Airport run", jm.GetChargeTypes(a.Id).Cast<chargeType>().Single().Description);
+        }
+
+        [Fact]
+        public void DriverLocationIsReadBackAndNullWhenUnknown()
+        {
+            Guid driver = Guid.NewGuid();
+            Assert.Null(jm.GetDriverLocation(driver));
+
+            new DriverManager(Cs).SaveDriverLocation(-1.55, 53.8, driver);
+
+            location l = jm.GetDriverLocation(driver);
+            Assert.Equal(53.8, l.Latitude);
+            Assert.Equal(-1.55, l.Longitude);
         }
 
         [Fact]
