@@ -22,7 +22,7 @@ pg_ctlcluster 15 main start 2>/dev/null || true
 wait_for 5432
 su postgres -c "psql -qX -c \"ALTER USER postgres PASSWORD 'postgres'\"" >/dev/null
 APP_DATA=003_fenberel/src/app_data
-if [ "${FRESH_DB:-}" = 1 ]; then dropdb --if-exists transport_db; fi
+if [ "${FRESH_DB:-}" = 1 ]; then dropdb --force --if-exists transport_db; fi
 if [ -z "$(psql -XtA -d postgres -c "select 1 from pg_database where datname = 'transport_db'")" ]; then
     createdb transport_db
     python3 scripts/loadsql.py transport_db $APP_DATA/createdb.sql $APP_DATA/createsp.sql

@@ -192,7 +192,7 @@ class ResultSet
                 break;
             case 'm':
                 var m = (decimal)v;
-                if (m.Scale < scale) m *= new decimal(1, 0, 0, false, (byte)(scale - m.Scale)); // 1.00.. raises the scale
+                if (m.Scale < scale) m += new decimal(0, 0, 0, false, (byte)scale); // adding 0.00.. raises the scale
                 var bits = decimal.GetBits(m);
                 w.Byte(17); w.Byte(m < 0 ? 0 : 1); w.Int(bits[0]); w.Int(bits[1]); w.Int(bits[2]); w.Int(0);
                 break;
