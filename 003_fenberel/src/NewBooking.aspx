@@ -38,7 +38,7 @@
                 <Columns>
                     <dx:GridViewDataColumn Name="Search" Caption="Address">
                         <DataItemTemplate>
-                            <div class="jobleg">
+                            <div class="jobleg" data-leg='<%# Eval("Id") %>'>
                                 <dx:ASPxTextBox ID="tbFindZip" runat="server" Columns="10" />
                                 <dx:ASPxButton ID="btnFindAddress" runat="server" Text="Find" UseSubmitBehavior="false" OnClientClick="return false;" />
                                 <dx:ASPxButton ID="btnMyAddress" runat="server" Text="My address" CommandArgument='<%# Eval("Id") %>' OnClick="btnMyAddress_Click" />

@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
+using TransportEntities;
+using TransportProcesses;
+using Xunit;
+
+namespace TransportTests
+{
+    /// <summary>
+    /// The client's pages, driven as a browser does: NewAccount.aspx, bookings.aspx, NewBooking.aspx.
+    /// The booking tests change site settings (reloaded through admin.aspx's reload button) and put them back.
+    /// </summary>
+    [Collection("Site settings")]
+    public class ClientPageTests
+    {
+        const string P = "ctl00$ContentPlaceHolder1$";
+        static readonly Random Rnd = new Random();
+        static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        /// <summary>Every field a browser posts: inputs with values, ticked boxes and radios, selected options, text areas.</summary>
+        static Dictionary<string, string> Form(string html)
+        {
+            var f = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(html, "<input[^>]*>"))
+            {
+                string name = Attr(m.Value, "name"), type = (Attr(m.Value, "type") ?? "text").ToLower();
+                if (name == null || type == "submit" || type == "image" || type == "button") continue;
+                if ((type == "checkbox" || type == "radio") && !m.Value.Contains("checked")) continue;
+                f[name] = Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : "");
+            }
+            foreach (Match m in Regex.Matches(html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+            {
+                Match o = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>");
+                if (!o.Success) o = Regex.Match(m.Groups[2].Value, "<option[^>]*>");
+                if (o.Success) f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = Attr(o.Value, "value") ?? "";
+            }
+            foreach (Match m in Regex.Matches(html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline))
+                f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = HttpUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
+            return f;
+        }
+
+        static string Attr(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+            return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+
+        /// <summary>Posts the whole form with the given fields changed (a button's name, or __EVENTTARGET for an auto-postback list).</summary>
+        static string Submit(Site s, Dictionary<string, string> changes)
+        {
+            var f = Form(s.Html);
+            foreach (var c in changes) f[c.Key] = c.Value;
+            return s.Post(f);
+        }
+
+        static string Field(string html, string name)
+        {
+            Match m = Regex.Match(html, "<input[^>]*name=\"" + name + "\"[^>]*value=\"([^\"]*)\"");
+            return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+
+        static Site LogIn(string name, string password, string returnUrl)
+        {
+            Site s = new Site();
+            s.Get("login.aspx?ReturnUrl=" + HttpUtility.UrlEncode("/" + returnUrl));
+            s.Post(new Dictionary<string, string> { { s.Name("txtUsername"), name }, { s.Name("txtPassword"), password }, { s.Name("btnLogin"), "Log in" } });
+            return s;
+        }
+
+        static applicationInfo Setting(string name, string def)
+        {
+            return new ConfigManager(Db.Cached()).GetAppData(null, name).GetByValueName(name, def);
+        }
+
+        /// <summary>An administrator presses admin.aspx's reload button, so the site reads settings, lookups and vehicle types again.</summary>
+        static void Reload()
+        {
+            string name = "adm" + Tag();
+            user u = new user { Username = name, Password = "pw-" + name, Administrator = true, PersonType = PersonType.Client };
+            u.Firstname = "Admin"; u.Surname = name;
+            new LoginManager(Db.Cached()).SaveUsers(new users { u });
+            Site admin = LogIn(name, "pw-" + name, "admin.aspx");
+            admin.Get("admin.aspx");
+            Submit(admin, new Dictionary<string, string> { { P + "Button3", "Reload settings" } });
+        }
+
+        /// <summary>A client with a home address and a mileage rate for a van of its own on a delivery service of its own, and its login.</summary>
+        class Customer
+        {
+            public string Tag = ClientPageTests.Tag(), Name, Password = "pw-secret";
+            public client Client;
+            public vehicleType Van;
+            public lookup Service;
+
+            public Customer()
+            {
+                string cs = Db.Cached();
+                ConfigManager cm = new ConfigManager(cs);
+                Van = new vehicleType { Id = Guid.NewGuid(), Description = "Van " + Tag };
+                cm.SaveVehicleTypes(new vehicleTypes { Van });
+                Service = new lookup(lookupTypes.Delivery_Service) { Name = "Same day " + Tag, Description = "Same day " + Tag };
+                cm.SaveLookUp(Service);
+                // The client charge that ApplyDistanceCosts puts on a leg: a client charge lookup with a "4" (mileage) item.
+                lookup mileage = new lookup(lookupTypes.Client_Charges) { Name = "Mileage " + Tag, Description = "Mileage " + Tag };
+                mileage.Items.Add(new lookupItem { Description = "4", LookupId = mileage.Id, Type = lookupItemType.DeliveryServiceChargeType });
+                cm.SaveLookUp(mileage);
+
+                Client = new client(PersonType.Client) { Firstname = "Ann", Surname = "Client " + Tag, Company = "Co " + Tag, Email = "ann" + Tag + "@example.com" };
+                Client.Addresses.Add(new address(AddressType.Home) { PersonID = Client.Id, Street = "1 Home Street " + Tag, Town = "Leeds", Postcode = "LS1 1AA" });
+                Client.ChargeTypes.Add(new chargeType { Description = "Van mile " + Tag, Cost = 2m, Mode = "Mileage", VehicleTypeId = Van, DeliveryService = Service, OwnerId = Client.Id });
+                new ClientManager(cs).SaveClient(Client);
+                Name = "cli" + Tag;
+                user u = (user)Client.Copy(new user());
+                u.Username = Name; u.Password = Password;
+                new LoginManager(cs).SaveUsers(new users { u });
+            }
+        }
+
+        static void Fill(Dictionary<string, string> f, Site s, params string[] idValues)
+        {
+            for (int i = 0; i < idValues.Length; i += 2) f[s.Name(idValues[i])] = idValues[i + 1];
+        }
+
+        [Fact]
+        public void RegistrationCreatesClientWhoCanLogIn()
+        {
+            string tag = Tag(), name = "reg" + tag, email = "reg" + tag + "@example.com";
+            Site s = new Site();
+            s.Get("NewAccount.aspx");
+            var f = new Dictionary<string, string> { { P + "Button1", "Register" } };
+            Fill(f, s, "TextBoxForename", "Rita", "TextBoxSurname", "Reg " + tag, "TextBoxEmail", email, "TextBoxPhone", "0113 496 0000",
+                "TextBoxMobile", "07700 900123", "TextBoxStreet", "2 New Road", "TextBoxCity", "York", "TextBoxPostcode", "YO1 7HH",
+                "$TextBox1", name, "$TextBox2", "pw-" + tag);
+            Submit(s, f);
+            Assert.Contains("Registration Complete", s.Html);
+            Assert.Contains("Thanks for registering.", Assert.Single(Mail.Holding(email)));
+
+            Site client = LogIn(name, "pw-" + tag, "bookings.aspx");
+            Assert.EndsWith("bookings.aspx", client.Url.AbsolutePath);
+            Assert.Contains("My bookings", client.Html);
+            person saved = new LoginManager(Db.Cached()).LoadUser(name);
+            Assert.Equal("Reg " + tag, saved.Surname);
+            Assert.Equal(PersonType.Client, saved.PersonType);
+
+            Site again = new Site();
+            again.Get("NewAccount.aspx");
+            f = new Dictionary<string, string> { { P + "Button1", "Register" } };
+            Fill(f, again, "TextBoxForename", "Other", "TextBoxSurname", "Person", "TextBoxEmail", "other" + email, "TextBoxPhone", "1",
+                "$TextBox1", name.ToUpper(), "$TextBox2", "other-pw");
+            Submit(again, f);
+            Assert.Contains("Username taken, please try a different username.", again.Html);
+            Assert.Equal("pw-" + tag, new LoginManager(Db.Cached()).LoadUser(name).Password);
+        }
+
+        [Fact]
+        public void BookingsListsClientsJobWithLegs()
+        {
+            Customer c = new Customer();
+            job j = new job { Client = c.Client, CRef = "PO " + c.Tag };
+            for (int i = 0; i < 2; i++)
+            {
+                jobLeg leg = j.AddNewLeg();
+                leg.DateTime = DateTime.Today.AddDays(3).AddHours(9 + i);
+                leg.Address.Street = (i == 0 ? "Pickup Lane " : "Drop Road ") + c.Tag;
+            }
+            new JobManager(Db.Cached()).Save(j);
+
+            Site s = LogIn(c.Name, c.Password, "bookings.aspx");
+            Assert.Contains("NewBooking.aspx?id=" + j.Id, s.Html);
+            Assert.Contains("PO " + c.Tag, s.Html);
+            Assert.Contains("Pickup Lane " + c.Tag, s.Html);
+            Assert.Contains("Drop Road " + c.Tag, s.Html);
+            Assert.Contains("images/blank.gif", s.Html); // not yet delivered
+        }
+
+        /// <summary>A client books two places with a van on its own service, a note and a stock item, and completes;
+        /// returns the page's answer to Complete.</summary>
+        static Site Book(Customer c, out job booked)
+        {
+            Site s = LogIn(c.Name, c.Password, "NewBooking.aspx?New=1");
+            Assert.Contains("Van " + c.Tag, s.Html);
+            string vehicles = s.Name("ASPxRadioButtonListVehicles"), services = s.Name("ASPxRadioButtonListService");
+            string van = Regex.Match(s.Html, "name=\"" + Regex.Escape(vehicles) + "\" value=\"(\\d+)\"[^>]*>\\s*<label[^>]*>Van " + c.Tag).Groups[1].Value;
+            Submit(s, new Dictionary<string, string> { { vehicles, van }, { "__EVENTTARGET", vehicles } });
+            string service = Regex.Match(s.Html, "name=\"" + Regex.Escape(services) + "\" value=\"(\\d+)\"[^>]*>\\s*<label[^>]*>Same day " + c.Tag).Groups[1].Value;
+            Submit(s, new Dictionary<string, string> { { services, service }, { "__EVENTTARGET", services } });
+            Assert.Contains("Van mile " + c.Tag, s.Html); // the rate
+
+            string[] legs = Regex.Matches(s.Html, "data-leg=['\"]([0-9a-f-]+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            Assert.Equal(2, legs.Length);
+            string[] places = { "-1.55\",\"y\":\"53.8\",\"postcode\":\"LS1 4AP", "-1.08\",\"y\":\"53.96\",\"postcode\":\"YO1 7HH" };
+            for (int i = 0; i < 2; i++)
+                s.Send(new Uri(new Uri(Site.Root), "NewBooking.aspx/AddLocation"), "application/json; charset=utf-8",
+                    "{\"x\":\"" + places[i] + "\",\"number\":\"" + legs[i] + "\",\"distance\":\"" + (i * 25) + "\"}");
+            s.Get("NewBooking.aspx");
+            Assert.Contains("LS1 4AP", s.Html);
+            Assert.Contains("Cost: £50.00", s.Html); // 25 miles at £2
+
+            Submit(s, new Dictionary<string, string> { { s.Name("notesEditor"), "Ring the bell " + c.Tag }, { s.Name("btnSaveNote"), "Save note" } });
+            Assert.Contains("Ring the bell " + c.Tag, s.Html);
+
+            Submit(s, new Dictionary<string, string> { { s.Name("btnAddStock"), "Add stock" } }); // on the first leg
+            Assert.DoesNotMatch("id=\"[^\"]*ASPxPopupControlAddStock\"[^>]*display:none", s.Html);
+            Submit(s, new Dictionary<string, string> { { s.Name("txtDescription"), "Boxes " + c.Tag }, { s.Name("txtClientNumber"), "CN" + c.Tag },
+                { s.Name("txtNumberOfItems"), "2" }, { s.Name("ASPxButton5"), "Save" } });
+            Assert.Contains("Collection", s.Html);
+
+            Submit(s, new Dictionary<string, string> { { s.Name("ASPxTextBoxCREF"), "PO " + c.Tag }, { s.Name("ASPxButtonCompalte"), "Complete booking" } });
+            booked = null;
+            string cart = Field(s.Html, "cartId");
+            Guid id = cart != null ? new Guid(cart)
+                : (Guid)new JobManager(Db.Cached()).GetClientJobs(c.Client.Id, Guid.Empty).Cast<jobSummary>().Single().Id;
+            booked = new JobManager(Db.Cached()).Load(id);
+            return s;
+        }
+
+        static void WithSettings(Dictionary<string, string> values, Action act)
+        {
+            var old = new Dictionary<applicationInfo, string>();
+            ConfigManager cm = new ConfigManager(Db.Cached());
+            foreach (var v in values)
+            {
+                applicationInfo a = Setting(v.Key, v.Value);
+                old[a] = a.AppValue;
+                a.AppValue = v.Value;
+                cm.SaveAppData(a);
+            }
+            try { Reload(); act(); }
+            finally
+            {
+                foreach (var o in old) { o.Key.AppValue = o.Value; cm.SaveAppData(o.Key); }
+                Reload();
+            }
+        }
+
+        [Fact]
+        public void BookingWithoutPaymentIsHeldAndConfirmed()
+        {
+            Customer c = new Customer();
+            WithSettings(new Dictionary<string, string> { { "ALLOW_PAYMENT", "0" }, { "WEBSITE_MODE", "1" }, { "BOOKING_COMPLETE_PAGE", "bookings.aspx" } }, () =>
+            {
+                job j;
+                Site s = Book(c, out j);
+                Assert.EndsWith("/bookings.aspx", s.Url.AbsolutePath);
+                Assert.Equal(JobState.OnHold, j.JobState);
+                Assert.Equal("PO " + c.Tag, j.CRef);
+                Assert.Equal(2, j.JobLegs.Count);
+                Assert.Equal("LS1 4AP", j.JobLegs.FirstLeg.Address.Street);
+                Assert.Equal(50m, j.JobLegs.Charges.GetTotal(lookupTypes.Client_Charges));
+                Assert.Contains("Ring the bell " + c.Tag, j.Notes.Cast<note>().Select(n => n.NoteText));
+                Assert.Contains("Boxes " + c.Tag, j.JobLegs.StockActions.Cast<stockAction>().SelectMany(a => a.Items.Cast<stockItem>()).Select(i => i.Description));
+                string mail = Assert.Single(Mail.Holding(c.Client.Email));
+                Assert.Contains("Thanks for your booking.", mail);
+                Assert.Contains("Van " + c.Tag, mail);
+            });
+        }
+
+        [Fact]
+        public void BookingWithPaymentIsPostedToProvider()
+        {
+            Customer c = new Customer();
+            string payUrl = new Uri(new Uri(Site.Root), "paytest.aspx").ToString();
+            WithSettings(new Dictionary<string, string> { { "ALLOW_PAYMENT", "1" }, { "WEBSITE_MODE", "1" }, { applicaionInfos.PAYMENT_PROVIDER_URL, payUrl },
+                { applicaionInfos.PAYMENT_PROVIDER_CUR, "GBP" } }, () =>
+            {
+                job j;
+                Site s = Book(c, out j);
+                Assert.Matches("<form[^>]*action=\"" + Regex.Escape(payUrl) + "\"", s.Html);
+                Assert.Equal(j.Id.ToString(), Field(s.Html, "cartId"));
+                Assert.Equal("50.00", Field(s.Html, "amount"));
+                Assert.Equal("GBP", Field(s.Html, "currency"));
+                Assert.Equal(c.Client.Email, Field(s.Html, "email"));
+                Assert.Equal(JobState.Draft, j.JobState);
+                Assert.Empty(Mail.Holding(c.Client.Email));
+            });
+        }
+    }
+}
