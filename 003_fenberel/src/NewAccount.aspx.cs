@@ -34,7 +34,7 @@ namespace fenberel
             currentUser.Firstname = TextBoxForename.Text;
             currentUser.Title = DropDownList1.Text;
             currentUser.Surname = this.TextBoxSurname.Text;
-            address adr = new address(AddressType.Main);
+            address adr = new address(AddressType.Home);
             adr.PersonID = currentUser.Id;
             adr.Street = this.TextBoxStreet.Text;
             adr.Postcode = this.TextBoxPostcode.Text;

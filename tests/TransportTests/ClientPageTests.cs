@@ -255,6 +255,9 @@ namespace TransportTests
                 string mail = Assert.Single(Mail.Holding(c.Client.Email));
                 Assert.Contains("Thanks for your booking.", mail);
                 Assert.Contains("Van " + c.Tag, mail);
+                s.Get("NewBooking.aspx?id=" + j.Id); // the booking opens again from the list
+                Assert.Contains("OnHold", s.Html);
+                Assert.Contains("Ring the bell " + c.Tag, s.Html);
             });
         }
 
