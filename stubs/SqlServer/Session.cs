@@ -1,7 +1,8 @@
 // SQL Server stand-in for this project's tests and runs: speaks TDS 7.4 (the part Mono's
 // System.Data.SqlClient uses) and runs each request on PostgreSQL.
 // This file: one client connection, with its PostgreSQL connection and open transaction:
-// PRELOGIN, LOGIN7, SQL batches, RPCs (stored procedures, sp_executesql), transaction requests.
+// PRELOGIN, LOGIN7, SQL batches, RPCs (stored procedures, sp_executesql, and SQL Server's own
+// sp_helpdb and sp_attach_single_file_db), transaction requests.
 using System.Data;
 using System.Net.Sockets;
 using System.Text;
@@ -108,11 +109,75 @@ class Session(Socket socket, string pgBase, bool trace)
             var args = ps.Where(p => !(p.ByRef && p.Value == null)).ToList();
             string name = proc.Replace("[", "").Replace("]", "");
             if (name.StartsWith("dbo.", StringComparison.OrdinalIgnoreCase)) name = name[4..];
+            string? Arg(string n) => args.FirstOrDefault(p => p.Name.Equals(n, StringComparison.OrdinalIgnoreCase))?.Value as string;
+            if (name.Equals("sp_helpdb", StringComparison.OrdinalIgnoreCase)) { HelpDb(w, Arg("@dbname")); return; }
+            if (name.Equals("sp_attach_single_file_db", StringComparison.OrdinalIgnoreCase)) { AttachFile(w, Arg("@dbname")!, Arg("@physname")!); return; }
             var named = args.Select((p, i) => $"p_{p.Name.TrimStart('@').ToLowerInvariant()} => ${i + 1}");
             cmd = new NpgsqlCommand($"SELECT * FROM {name}({string.Join(", ", named)})", pg);
             foreach (var p in args) cmd.Parameters.Add(new NpgsqlParameter { NpgsqlDbType = p.Type, Value = p.Value ?? DBNull.Value });
         }
         Execute(w, true, cmd, procId == 10);
+    }
+
+    // SQL Server's own system procedures, as LoginManager's desktop set-up uses them. A database "lives in"
+    // the file <name>.mdf of the stand-in's folder; "master" is PostgreSQL's database postgres.
+    static string DatabaseFile(string name) => Path.Combine(AppContext.BaseDirectory, name + ".mdf");
+
+    // sp_helpdb [@dbname]: the databases; for @dbname, that one and then its file (an error when it does not exist).
+    void HelpDb(TdsWriter w, string? dbname)
+    {
+        string? db = dbname == "master" ? "postgres" : dbname;
+        if (db != null)
+        {
+            using var check = new NpgsqlCommand("SELECT 1 FROM pg_database WHERE datname = @db", pg);
+            check.Parameters.AddWithValue("db", db);
+            if (check.ExecuteScalar() == null)
+            {
+                Fail(w, new Exception($"The database '{dbname}' does not exist. Supply a valid database name."), 0xFE);
+                return;
+            }
+        }
+        var cmd = new NpgsqlCommand("SELECT CASE datname WHEN 'postgres' THEN 'master' ELSE datname END AS name FROM pg_database"
+            + " WHERE NOT datistemplate AND (@db::text IS NULL OR datname = @db) ORDER BY 1", pg);
+        cmd.Parameters.AddWithValue("db", (object?)db ?? DBNull.Value);
+        if (dbname != null)
+        {
+            cmd.CommandText += "; SELECT @name AS name, 1 AS fileid, @file AS filename, 'PRIMARY' AS filegroup, 'data only' AS usage";
+            cmd.Parameters.AddWithValue("name", dbname);
+            cmd.Parameters.AddWithValue("file", DatabaseFile(dbname));
+        }
+        Execute(w, true, cmd, false);
+    }
+
+    // sp_attach_single_file_db @dbname, @physname: creates the database and runs the file (PostgreSQL's plain
+    // SQL dump of a database) in it with psql; the database is dropped again when the file fails.
+    void AttachFile(TdsWriter w, string dbname, string physname)
+    {
+        try
+        {
+            string quoted = "\"" + dbname.Replace("\"", "\"\"") + "\"";
+            using (var create = new NpgsqlCommand($"CREATE DATABASE {quoted}", pg)) create.ExecuteNonQuery();
+            var cs = new NpgsqlConnectionStringBuilder(pgBase);
+            var psql = new System.Diagnostics.ProcessStartInfo("psql", ["-q", "-X", "-v", "ON_ERROR_STOP=1", "-d", dbname, "-f", physname])
+                { RedirectStandardError = true, RedirectStandardOutput = true };
+            psql.Environment["PGHOST"] = cs.Host; psql.Environment["PGPORT"] = cs.Port.ToString();
+            psql.Environment["PGUSER"] = cs.Username; psql.Environment["PGPASSWORD"] = cs.Password;
+            using var run = System.Diagnostics.Process.Start(psql)!;
+            run.StandardOutput.ReadToEndAsync();
+            string errors = run.StandardError.ReadToEnd();
+            run.WaitForExit();
+            if (run.ExitCode != 0)
+            {
+                using (var drop = new NpgsqlCommand($"DROP DATABASE {quoted}", pg)) drop.ExecuteNonQuery();
+                throw new Exception($"Could not attach '{physname}' as '{dbname}': {errors.Trim()}");
+            }
+            w.ReturnStatus(0);
+            w.Done(0xFE, 0, 0, 0);
+        }
+        catch (Exception e) when (e is not IOException)
+        {
+            Fail(w, e, 0xFE);
+        }
     }
 
     // Runs a request. In the client's transaction it runs under a savepoint, so that a failed

@@ -78,9 +78,7 @@ namespace TransportTests
             Assert.Equal(16, dm.SaveDriver(d).Tables.Count);
             var loaded = new driver(dm.LoadDriver(d.Id).Tables);
 
-            Assert.Equal("Dan", loaded.Firstname);
-            Assert.Equal("Driver", loaded.Surname);
-            Assert.Equal(PersonType.Driver, loaded.PersonType);
+            Assert.Equal("Dan Driver " + PersonType.Driver, loaded.Firstname + " " + loaded.Surname + " " + loaded.PersonType);
             Assert.Equal("07700 900123", ((phone)loaded.Phones[0]).Number);
             Assert.Equal("ZZ1 1ZZ", ((address)loaded.Addresses[0]).Postcode);
             Assert.Equal(v.Id, loaded.DefaultVehicle.Id);
@@ -109,11 +107,7 @@ namespace TransportTests
 
             pod loaded = dm.LoadPOD(p.Id);
 
-            Assert.Equal("Signed", loaded.PODName);
-            Assert.Equal("sig.png", loaded.Filename);
-            Assert.Equal(p.OwnerID, loaded.OwnerID);
-            Assert.Equal(PODOwnerType.Jobleg, loaded.OwnerType);
-            Assert.Equal(PODType.PDA, loaded.PodType);
+            Assert.Equal("Signed sig.png Jobleg PDA " + p.OwnerID, string.Join(" ", loaded.PODName, loaded.Filename, loaded.OwnerType, loaded.PodType, loaded.OwnerID));
             Assert.Equal(new byte[] { 1, 2, 3, 250 }, loaded.PODImage);
             Assert.Null(dm.LoadPOD(Guid.NewGuid()));
         }
@@ -185,9 +179,7 @@ namespace TransportTests
 
             vehicle loaded = new VehicleManager(Cs).Load(saved.Id);
 
-            Assert.Equal(reg, loaded.Registration);
-            Assert.Equal("7", loaded.Number);
-            Assert.Equal(VehicleState.Active, loaded.VehicleState);
+            Assert.Equal(reg + " 7 Active", string.Join(" ", loaded.Registration, loaded.Number, loaded.VehicleState));
             Assert.Equal("Cab", ((warehouseLocation)loaded.WarehouseLocations[0]).Description);
             Assert.Contains(new VehicleManager(Cs).GetVehicles().Cast<vehicle>(), x => x.Id == saved.Id);
             Assert.Contains(dm.GetVehicles().Cast<vehicle>(), x => x.Registration == reg);
@@ -202,9 +194,7 @@ namespace TransportTests
             var wm = new WarehouseManager(Cs);
             Assert.True(wm.Load(saved.Id));
 
-            Assert.Equal(name, wm.CurrentWarehouse.Description);
-            Assert.Equal(WarehouseType.Normal, wm.CurrentWarehouse.WarehouseType);
-            Assert.Equal("AB1 2CD", wm.CurrentWarehouse.Address.Postcode);
+            Assert.Equal(name + " Normal AB1 2CD", string.Join(" ", wm.CurrentWarehouse.Description, wm.CurrentWarehouse.WarehouseType, wm.CurrentWarehouse.Address.Postcode));
             Assert.Equal(new[] { "Aisle A", "Aisle B" }, wm.CurrentWarehouse.Locations.Cast<warehouseLocation>().Select(l => l.Description));
             Assert.Contains(wm.Load().Cast<warehouse>(), x => x.Description == name);
         }
@@ -230,10 +220,7 @@ namespace TransportTests
             stockCount count = new WarehouseManager(Cs).GetStockBetweenDates(start, end, Guid.Empty, StockCountType.stock_type, w.Id)
                 .Cast<stockCount>().Single(c => c.StockType.Id == type);
 
-            Assert.Equal(1, count.StartCount);
-            Assert.Equal(1, count.InCount);
-            Assert.Equal(1, count.OutCount);
-            Assert.Equal(1, count.EndCount);
+            Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { count.StartCount, count.InCount, count.OutCount, count.EndCount });
         }
     }
 }
