@@ -19,7 +19,7 @@ namespace fenberel
         {
             try
             {
-                MailMessage Mailer = new System.Net.Mail.MailMessage();
+                MailMessage Mailer = Classes.SiteMail.NewMessage();
                 // On a new MailMessage, From is filled from the mailSettings in the config file,
                 // so the message is addressed to the configured sender.
                 Mailer.To.Add(Mailer.From.Address);

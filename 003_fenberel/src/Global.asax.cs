@@ -44,6 +44,15 @@ namespace fenberel
 
         }
 
+        protected void Application_EndRequest(object sender, EventArgs e)
+        {
+            // Mono's FormsAuthentication.RedirectToLoginPage leaves out the ReturnUrl that .NET adds,
+            // so the login page could not go back to the page that sent the visitor there.
+            if (Response.StatusCode == 302 && Response.RedirectLocation != null && !Response.RedirectLocation.Contains("?")
+                && Response.RedirectLocation.EndsWith(FormsAuthentication.LoginUrl, StringComparison.OrdinalIgnoreCase))
+                Response.RedirectLocation += "?ReturnUrl=" + HttpUtility.UrlEncode(Request.RawUrl);
+        }
+
         protected void Application_AuthenticateRequest(object sender, EventArgs e)
         {
 

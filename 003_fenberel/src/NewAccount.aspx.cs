@@ -104,7 +104,7 @@ namespace fenberel
         /// </summary>
         void sendmail()
         {
-            System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
+            System.Net.Mail.MailMessage mail = Classes.SiteMail.NewMessage();
             mail.Body += string.Format("Hello {0}{1}", (ViewState["client"]as client).Fullname, Environment.NewLine);
             mail.Body += "Thanks for registering." + Environment.NewLine;
             mail.To.Add(new System.Net.Mail.MailAddress((ViewState["client"] as client).Email));

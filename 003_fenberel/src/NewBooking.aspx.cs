@@ -379,7 +379,7 @@ namespace fenberel
 
             private void sendmail()
             {
-                System.Net.Mail.MailMessage mail = new MailMessage();
+                System.Net.Mail.MailMessage mail = SiteMail.NewMessage();
 
                 mail.BodyEncoding = UTF8Encoding.UTF8;
 
