@@ -34,11 +34,7 @@ if ! listening 1433; then
     wait_for 1433
 fi
 
-# Mono's SmtpClient takes only an absolute pickup folder: web.config gets this checkout's app_data/mail.
-MAIL=$ROOT/003_fenberel/src/app_data/mail
-mkdir -p "$MAIL"
-grep -q "pickupDirectoryLocation=\"$MAIL\"" 003_fenberel/src/web.config ||
-    sed -i "s#pickupDirectoryLocation=\"[^\"]*\"#pickupDirectoryLocation=\"$MAIL\"#" 003_fenberel/src/web.config
+mkdir -p 003_fenberel/src/app_data/mail   # the mail pickup folder (web.config)
 
 if ! listening 9000; then
     MONO_IOMAP=all setsid nohup fastcgi-mono-server4 /applications=/:$ROOT/003_fenberel/src /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &

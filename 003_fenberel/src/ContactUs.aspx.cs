@@ -32,7 +32,7 @@ namespace fenberel
                 HttpUtility.HtmlEncode(this.ddlhear.Text));
                 Mailer.IsBodyHtml = true;
                 Mailer.Subject = "Customer message from website.";
-                System.Net.Mail.SmtpClient emailclient = new System.Net.Mail.SmtpClient();
+                System.Net.Mail.SmtpClient emailclient = Classes.SiteMail.NewClient();
                 // From is replaced by the visitor's address only after To has been set from the
                 // configured one.
                 Mailer.From = new System.Net.Mail.MailAddress(this.TextBoxEmail.Text);

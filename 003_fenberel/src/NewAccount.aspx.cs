@@ -111,7 +111,7 @@ namespace fenberel
             // Sending a blind copy to the sender keeps a copy of each confirmation.
             mail.Bcc.Add(mail.From.Address);
             mail.Subject = "Your registration";
-            System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
+            System.Net.Mail.SmtpClient smtp = Classes.SiteMail.NewClient();
             smtp.Send(mail);
         }
 

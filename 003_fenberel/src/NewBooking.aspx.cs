@@ -403,7 +403,7 @@ namespace fenberel
               
                 mail.Subject = "Your Booking";
 
-                SmtpClient sc = new SmtpClient();
+                SmtpClient sc = SiteMail.NewClient();
 
                 sc.Send(mail);
 
