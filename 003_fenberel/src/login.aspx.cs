@@ -36,7 +36,12 @@ namespace fenberel
                 return;
             }
             Classes.CurrentUser.Login = l;
-            FormsAuthentication.RedirectFromLoginPage(l.User.Username, false);
+            // Back to the page that asked for the log-in; only one of this site (Mono's
+            // RedirectFromLoginPage would follow any address).
+            string back = Request.QueryString["ReturnUrl"];
+            if (back == null || !back.StartsWith("/") || back.StartsWith("//") || back.StartsWith("/\\"))
+                back = FormsAuthentication.DefaultUrl;
+            Response.Redirect(back);
         }
     }
 }
