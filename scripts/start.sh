@@ -34,6 +34,8 @@ if ! listening 1433; then
     wait_for 1433
 fi
 
+mkdir -p 003_fenberel/src/app_data/mail   # the mail pickup folder (web.config)
+
 if ! listening 9000; then
     MONO_IOMAP=all setsid nohup fastcgi-mono-server4 /applications=/:$ROOT/003_fenberel/src /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &
     echo $! > "$RUN/fastcgi.pid"

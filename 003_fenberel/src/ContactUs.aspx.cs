@@ -19,7 +19,7 @@ namespace fenberel
         {
             try
             {
-                MailMessage Mailer = new System.Net.Mail.MailMessage();
+                MailMessage Mailer = Classes.SiteMail.NewMessage();
                 // On a new MailMessage, From is filled from the mailSettings in the config file,
                 // so the message is addressed to the configured sender.
                 Mailer.To.Add(Mailer.From.Address);
@@ -32,7 +32,7 @@ namespace fenberel
                 HttpUtility.HtmlEncode(this.ddlhear.Text));
                 Mailer.IsBodyHtml = true;
                 Mailer.Subject = "Customer message from website.";
-                System.Net.Mail.SmtpClient emailclient = new System.Net.Mail.SmtpClient();
+                System.Net.Mail.SmtpClient emailclient = Classes.SiteMail.NewClient();
                 // From is replaced by the visitor's address only after To has been set from the
                 // configured one.
                 Mailer.From = new System.Net.Mail.MailAddress(this.TextBoxEmail.Text);

@@ -104,14 +104,14 @@ namespace fenberel
         /// </summary>
         void sendmail()
         {
-            System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
+            System.Net.Mail.MailMessage mail = Classes.SiteMail.NewMessage();
             mail.Body += string.Format("Hello {0}{1}", (ViewState["client"]as client).Fullname, Environment.NewLine);
             mail.Body += "Thanks for registering." + Environment.NewLine;
             mail.To.Add(new System.Net.Mail.MailAddress((ViewState["client"] as client).Email));
             // Sending a blind copy to the sender keeps a copy of each confirmation.
             mail.Bcc.Add(mail.From.Address);
             mail.Subject = "Your registration";
-            System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
+            System.Net.Mail.SmtpClient smtp = Classes.SiteMail.NewClient();
             smtp.Send(mail);
         }
 
