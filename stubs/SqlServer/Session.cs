@@ -7,6 +7,7 @@ using System.Data;
 using System.Net.Sockets;
 using System.Text;
 using Npgsql;
+using NpgsqlTypes;
 
 namespace SqlServerStandIn;
 
@@ -68,7 +69,7 @@ class Session(Socket socket, string pgBase, bool trace)
         int requested = BitConverter.ToInt32(d, 8);
         string db = Encoding.Unicode.GetString(d, BitConverter.ToUInt16(d, 68), 2 * BitConverter.ToUInt16(d, 70));
         if (db == "") db = "master";
-        var cs = new NpgsqlConnectionStringBuilder(pgBase) { Database = db == "master" ? "postgres" : db };
+        var cs = new NpgsqlConnectionStringBuilder(pgBase) { Database = db == "master" ? "postgres" : db, Pooling = false };
         pg = new NpgsqlConnection(cs.ConnectionString);
         try { pg.Open(); }
         catch (Exception e)
@@ -101,7 +102,7 @@ class Session(Socket socket, string pgBase, bool trace)
         {
             cmd = new NpgsqlCommand((string)ps[0].Value!, pg);
             foreach (var p in ps.Skip(2))
-                cmd.Parameters.Add(new NpgsqlParameter(p.Name.TrimStart('@'), p.Type) { Value = p.Value ?? DBNull.Value });
+                cmd.Parameters.Add(new NpgsqlParameter(p.Name.TrimStart('@'), p.Type == NpgsqlDbType.Text ? NpgsqlDbType.Unknown : p.Type) { Value = p.Value ?? DBNull.Value }); // text as SQL Server converts it: to the column's type
         }
         else if (procId != 0) throw new NotSupportedException($"RPC procedure id {procId}");
         else // stored procedure sp_x @A_B, @C -> SELECT * FROM sp_x(p_a_b => $1, p_c => $2); output parameters left out

@@ -2,6 +2,9 @@ using System;
 using TransportEntities;
 using TransportProcesses;
 
+// The cache and the site's settings are shared: the test classes run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TransportTests
 {
     /// <summary>
