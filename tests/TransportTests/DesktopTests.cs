@@ -151,6 +151,7 @@ namespace TransportTests
         {
             user admin = SavedUser(PersonType.Operator, true);
             UseDatabase(TestDatabase());
+            cache.currentLogin = Guid.NewGuid(); // a desktop program of its own: other tests logged in under the same key
             var lm = new LoginManager(Cs);
 
             Assert.Null(lm.Login(admin.Username, "wrong1"));
