@@ -206,7 +206,7 @@ namespace TransportTests
             Assert.DoesNotMatch("id=\"[^\"]*ASPxPopupControlAddStock\"[^>]*display:none", s.Html);
             Submit(s, new Dictionary<string, string> { { s.Name("txtDescription"), "Boxes " + c.Tag }, { s.Name("txtClientNumber"), "CN" + c.Tag },
                 { s.Name("txtNumberOfItems"), "2" }, { s.Name("ASPxButton5"), "Save" } });
-            Assert.Contains("Collection", s.Html);
+            Assert.Contains("Boxes " + c.Tag, s.Html); // the item under its leg
 
             Submit(s, new Dictionary<string, string> { { s.Name("ASPxTextBoxCREF"), "PO " + c.Tag }, { s.Name("ASPxButtonCompalte"), "Complete booking" } });
             booked = null;
@@ -249,10 +249,11 @@ namespace TransportTests
                 Assert.Equal("PO " + c.Tag, j.CRef);
                 Assert.Equal(2, j.JobLegs.Count);
                 Assert.Equal("LS1 4AP", j.JobLegs.FirstLeg.Address.Street);
-                Assert.Equal(50m, j.JobLegs.Charges.GetTotal(lookupTypes.Client_Charges));
+                Assert.Equal(50m, j.JobLegs.Charges.Cast<charge>().Sum(ch => ch.Cost));
                 Assert.Contains("Ring the bell " + c.Tag, j.Notes.Cast<note>().Select(n => n.NoteText));
                 Assert.Contains("Boxes " + c.Tag, j.JobLegs.StockActions.Cast<stockAction>().SelectMany(a => a.Items.Cast<stockItem>()).Select(i => i.Description));
-                string mail = Assert.Single(Mail.Holding(c.Client.Email));
+                string eml = Assert.Single(System.IO.Directory.GetFiles(Mail.Folder, "*.eml").Select(System.IO.File.ReadAllText).Where(m => m.Contains(c.Client.Email))), body = eml.Substring(eml.IndexOf("\r\n\r\n") + 4);
+                string mail = eml.Contains("Content-Transfer-Encoding: base64") ? System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(body)) : body;
                 Assert.Contains("Thanks for your booking.", mail);
                 Assert.Contains("Van " + c.Tag, mail);
                 s.Get("NewBooking.aspx?id=" + j.Id); // the booking opens again from the list
