@@ -217,13 +217,17 @@ namespace TransportTests
             return s;
         }
 
+        /// <summary>The defaults the code gives these settings when they are missing (what a missing one is put back as).</summary>
+        static readonly Dictionary<string, string> Defaults = new Dictionary<string, string> { { "ALLOW_PAYMENT", "true" }, { "WEBSITE_MODE", "0" },
+            { "BOOKING_COMPLETE_PAGE", "bookings.aspx" }, { applicaionInfos.PAYMENT_PROVIDER_URL, "" }, { applicaionInfos.PAYMENT_PROVIDER_CUR, "GBP" } };
+
         static void WithSettings(Dictionary<string, string> values, Action act)
         {
             var old = new Dictionary<applicationInfo, string>();
             ConfigManager cm = new ConfigManager(Db.Cached());
             foreach (var v in values)
             {
-                applicationInfo a = Setting(v.Key, v.Value);
+                applicationInfo a = Setting(v.Key, Defaults[v.Key]);
                 old[a] = a.AppValue;
                 a.AppValue = v.Value;
                 cm.SaveAppData(a);
