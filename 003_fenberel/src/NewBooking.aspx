@@ -98,9 +98,8 @@
                     </DetailRow>
                 </Templates>
             </dx:ASPxGridView>
-        </ContentTemplate>
-    </asp:UpdatePanel>
-    <asp:UpdateProgress ID="UpdateProgress1" runat="server" AssociatedUpdatePanelID="UpdatePanel1"><ProgressTemplate>Please wait...</ProgressTemplate></asp:UpdateProgress>
+
+    <%-- The grid's buttons open these popups, so they are re-rendered with the grid on a partial postback. --%>
 
     <dx:ASPxPopupControl ID="ASPxPopupControlJobLeg" runat="server" HeaderText="Address details" ClientInstanceName="JobLeg">
         <ContentCollection>
@@ -171,6 +170,10 @@
             </dx:PopupControlContentControl>
         </ContentCollection>
     </dx:ASPxPopupControl>
+
+        </ContentTemplate>
+    </asp:UpdatePanel>
+    <asp:UpdateProgress ID="UpdateProgress1" runat="server" AssociatedUpdatePanelID="UpdatePanel1"><ProgressTemplate>Please wait...</ProgressTemplate></asp:UpdateProgress>
 
     <div class="charge">
         Total: <dx:ASPxLabel ID="ASPxLabel1" runat="server" />
