@@ -109,8 +109,8 @@ namespace fenberel
 
         /// <summary>
         /// Builds a list of the distinct vehicle types offered in region l for transfer t. A type
-        /// is added only while vts.ById still returns an entry with a null Description, which is
-        /// taken to mean the type is not yet in the list.
+        /// is added only while vts.ById returns a fresh entry (another Id), which means the type is
+        /// not yet in the list (a fresh vehicleType's Description is "", never null).
         /// </summary>
         private void loadVehicles(lookup l, transfer t)
         {
@@ -118,7 +118,7 @@ namespace fenberel
             foreach (chargeType c in t.ChargeTypes)
             {
                 if (c.Region.Id == l.Id &&
-                     vts.ById(c.VehicleTypeId.Id).Description == null &&
+                     vts.ById(c.VehicleTypeId.Id).Id != c.VehicleTypeId.Id &&
                     !c.Deleted) vts.Add(cache.VehicleTypes.ById(c.VehicleTypeId.Id));
             }
             rblVehicles.DataSource = vts;
@@ -554,21 +554,22 @@ namespace fenberel
         }
 
         /// <summary>
-        /// Fails when the chosen time plus the advance hours falls before now. A date that cannot
-        /// be parsed throws here rather than failing validation.
+        /// Fails when the chosen time plus the advance hours falls before now, and when the date is
+        /// empty or cannot be parsed (btnBook_Click parses it later without a check).
         /// </summary>
         protected void cvDate_ServerValidate(object source, ServerValidateEventArgs args)
         {
-            if (DateTime.Parse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text)).AddHours(cache.AppInfo.GetByValueName(applicaionInfos.ADV_BK_HRS, "0").AppIntValue) < DateTime.Now)
+            DateTime d;
+            if (txtLegDate.Text.Trim().Length == 0 || !DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d) || d.AddHours(cache.AppInfo.GetByValueName(applicaionInfos.ADV_BK_HRS, "0").AppIntValue) < DateTime.Now)
                 args.IsValid = false;
         }
 
         protected void cvDateReturn_ServerValidate(object source, ServerValidateEventArgs args)
         {
-            DateTime d1 = DateTime.Parse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text));
+            DateTime d1, d2;
             // The return time has to be strictly later than the outbound time. CompareTo returns 1
             // only when it is later.
-            if (DateTime.Parse(string.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text)).CompareTo(d1) != 1) args.IsValid = false;
+            if ((cbReturn.Checked || TextBox1.Text.Trim().Length > 0) && (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d1) || !DateTime.TryParse(string.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text), out d2) || d2.CompareTo(d1) != 1)) args.IsValid = false;
         }
     }
 }

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Web;
+using TransportEntities;
+using TransportProcesses;
+using Xunit;
+
+namespace TransportTests
+{
+    /// <summary>
+    /// Tests that change site settings or the live web.config (which restarts the site) run alone,
+    /// after the parallel classes.
+    /// </summary>
+    [CollectionDefinition("Site settings", DisableParallelization = true)]
+    public class SiteSettingsCollection { }
+
+    /// <summary>BookingTransfers.aspx (airport transfer wizard) and admin.aspx, driven as a browser does.</summary>
+    [Collection("Site settings")]
+    public class TransferAdminTests
+    {
+        const string Wiz = "ctl00$ContentPlaceHolder1$wiz$";
+
+        /// <summary>Every field a browser would post: inputs with their values, ticked boxes, selected options, text areas.</summary>
+        static Dictionary<string, string> Form(string html)
+        {
+            var f = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(html, "<input[^>]*>"))
+            {
+                string name = Attr(m.Value, "name"), type = (Attr(m.Value, "type") ?? "text").ToLower();
+                if (name == null || type == "submit" || type == "image" || type == "hidden") continue;
+                if ((type == "checkbox" || type == "radio") && !m.Value.Contains("checked")) continue;
+                f[name] = Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : "");
+            }
+            foreach (Match m in Regex.Matches(html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+            {
+                Match o = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>");
+                if (!o.Success) o = Regex.Match(m.Groups[2].Value, "<option[^>]*>");
+                if (o.Success) f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = Attr(o.Value, "value") ?? "";
+            }
+            foreach (Match m in Regex.Matches(html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline))
+                f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = HttpUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
+            return f;
+        }
+
+        static string Attr(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+            return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+
+        /// <summary>Posts the page's whole form with the given fields changed.</summary>
+        static string Submit(Site s, Dictionary<string, string> changes)
+        {
+            var f = Form(s.Html);
+            foreach (var c in changes) f[c.Key] = c.Value;
+            return s.Post(f);
+        }
+
+        static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        /// <summary>A client user (WebLogin takes clients only), saved through LoginManager, logged in through login.aspx.</summary>
+        static Site LogIn(bool administrator)
+        {
+            string cs = Db.Cached(), name = "adm" + Tag();
+            user u = new user { Username = name, Password = "pw-" + name, Administrator = administrator, PersonType = PersonType.Client };
+            u.Firstname = "Test"; u.Surname = name;
+            new LoginManager(cs).SaveUsers(new users { u });
+            Site s = new Site();
+            s.Get("login.aspx?ReturnUrl=%2fDefault.aspx");
+            s.Post(new Dictionary<string, string> { { s.Name("txtUsername"), name }, { s.Name("txtPassword"), "pw-" + name }, { s.Name("btnLogin"), "Log in" } });
+            return s;
+        }
+
+        static void AdminClick(Site admin, string button, Dictionary<string, string> changes = null)
+        {
+            admin.Get("admin.aspx");
+            Assert.Contains("ASPxButton1", admin.Html);
+            var f = changes ?? new Dictionary<string, string>();
+            f["ctl00$ContentPlaceHolder1$" + button] = "x";
+            Submit(admin, f);
+        }
+
+        static applicationInfo Setting(string name, string def)
+        {
+            return new ConfigManager(Db.Cached()).GetAppData(null, name).GetByValueName(name, def);
+        }
+
+        [Fact]
+        public void VisitorBooksTransferAndIsSentToPayment()
+        {
+            string cs = Db.Cached(), tag = Tag(), zip = "Q" + new Random().Next(1000, 9999);
+            ConfigManager cm = new ConfigManager(cs);
+            // A vehicle, a region whose postcode prefix is zip, a cost type; a transfer address owning two charges.
+            vehicleType vt = new vehicleType { Description = "Saloon " + tag };
+            cm.SaveVehicleTypes(new vehicleTypes { vt });
+            lookup region = new lookup(lookupTypes.Regions) { Name = "Region " + tag };
+            region.Items.Add(new lookupItem { Description = zip, LookupId = region.Id });
+            cm.SaveLookUp(region);
+            lookup fare = new lookup(lookupTypes.Client_Charges) { Name = "Fare " + tag };
+            cm.SaveLookUp(fare);
+            address airport = new address { Name = "Airport " + tag, Street = "Terminal 1", Town = "Stansted", Postcode = "CM24 1QW" };
+            chargeTypes cts = new chargeTypes();
+            foreach (var p in new[] { Tuple.Create("CollectAtSite", 20m), Tuple.Create("CollectAtAirport", 25m) })
+                cts.Add(new chargeType { Action = p.Item1, Cost = p.Item2, Description = "Saloon to " + tag, OwnerId = airport.Id, Region = region, VehicleTypeId = vt, CostType = fare });
+            new JobManager(cs).SaveTransfers(new List<transfer> { new transfer(airport, cts) });
+            applicationInfo serves = Setting(applicaionInfos.TRANSFER + "_" + tag, airport.Id.ToString());
+            cm.SaveAppData(serves);
+            applicationInfo url = Setting(applicaionInfos.PAYMENT_PROVIDER_URL, "");
+            string oldUrl = url.AppValue, payUrl = new Uri(new Uri(Site.Root), "paytest.aspx").ToString();
+            url.AppValue = payUrl;
+            cm.SaveAppData(url);
+            int reference = int.Parse(Setting(applicaionInfos.JOB_REF, "1").AppValue);
+            Site admin = LogIn(true);
+            try
+            {
+                AdminClick(admin, "Button3"); // reload the site's cache
+
+                Site s = new Site();
+                s.Get("BookingTransfers.aspx");
+                Assert.Contains("ctl00_ContentPlaceHolder1_wiz_" + ((chargeType)cts[0]).Id, s.Html); // Book Now tile
+                Submit(s, new Dictionary<string, string> { { Wiz + "txtZip", zip + " 1AB" }, { Wiz + "DropDownListTransfers", airport.Id.ToString() },
+                    { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
+                Assert.Contains(vt.Id.ToString(), s.Html);
+                Assert.EndsWith("20.00", Regex.Match(s.Html, "Total: [^<]*").Value); // the price for the choice
+
+                var step2 = new Dictionary<string, string> { { Wiz + "rblTransferType", "To Airport" }, { Wiz + "rblVehicles", vt.Id.ToString() },
+                    { Wiz + "txtLegDate", "31/02/2030" }, { Wiz + "DropDownList3", "10" }, { Wiz + "DropDownList4", "30" },
+                    { Wiz + "txtFlightNumber", "BA123" }, { Wiz + "txtDepartCity", "Malaga" }, { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } };
+                Submit(s, step2); // a date that can't be read is refused
+                Assert.Contains("Bookings must be 0 hours in advance.", s.Html);
+                Assert.Contains("txtFlightNumber", s.Html);
+                step2[Wiz + "txtLegDate"] = DateTime.Today.AddDays(7).ToString("dd/MM/yyyy");
+                Submit(s, step2);
+                Assert.Contains("txtEmail", s.Html);
+
+                Submit(s, new Dictionary<string, string> { { Wiz + "txtName", "Ann Visitor " + tag }, { Wiz + "ucAddress$txtStreet", "1 High Street" },
+                    { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" }, { Wiz + "txtSpecial", "Child seat " + tag },
+                    { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } });
+                Assert.Contains("BA123", s.Html); // the legs on the last step
+
+                Submit(s, new Dictionary<string, string> { { Wiz + "FinishNavigationTemplateContainerID$FinishButton", "Finish" } });
+                Assert.Matches("<form[^>]*action=\"" + Regex.Escape(payUrl) + "\"", s.Html);
+                Assert.Contains("value=\"ann@example.com\"", s.Html);
+                Assert.Contains("name=\"amount\" type=\"hidden\" value=\"20.00\"", s.Html);
+                Guid jobId = new Guid(Regex.Match(s.Html, "name=\"cartId\" type=\"hidden\" value=\"([^\"]*)\"").Groups[1].Value);
+
+                job j = new JobManager(cs).Load(jobId);
+                Assert.Matches("^WEB\\d+$", j.Ref);
+                Assert.True(int.Parse(j.Ref.Substring(3)) >= reference);
+                Assert.True(int.Parse(Setting(applicaionInfos.JOB_REF, "1").AppValue) > int.Parse(j.Ref.Substring(3)));
+                Assert.Equal(2, j.JobLegs.Count);
+                Assert.Equal(1, j.JobLegs.FirstLeg.Charges.Count);
+                Assert.Equal(20m, ((charge)j.JobLegs.FirstLeg.Charges[0]).Cost);
+                Assert.Contains("***SPECIAL INSTRUCTION*** Child seat " + tag, ((note)j.Notes[0]).NoteText);
+            }
+            finally
+            {
+                url.AppValue = oldUrl;
+                cm.SaveAppData(url);
+                AdminClick(admin, "Button3");
+            }
+        }
+
+        [Fact]
+        public void PostcodeWithNoTransferIsRefused()
+        {
+            Site s = new Site();
+            s.Get("BookingTransfers.aspx");
+            s.Post(new Dictionary<string, string> { { Wiz + "txtZip", "ZZ99 9ZZ" }, { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
+            Assert.Contains("Sorry, we have no transfer for that postcode.", s.Html);
+            Assert.Contains(Wiz + "txtZip", s.Html);
+        }
+
+        [Fact]
+        public void AdministratorSavesSetting()
+        {
+            Site admin = LogIn(true);
+            string old = Setting(applicaionInfos.AVERAGE_SPEED, "50").AppValue;
+            try
+            {
+                AdminClick(admin, "ASPxButton1", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtSpeed", "61" } });
+                Assert.Equal("61", Setting(applicaionInfos.AVERAGE_SPEED, "50").AppValue);
+                admin.Get("admin.aspx");
+                Assert.Contains("value=\"61\"", admin.Html);
+                Assert.Matches("id=\"ctl00_ContentPlaceHolder1_lblDbError\"[^>]*></span>", admin.Html); // loadSettings ran to the end
+            }
+            finally
+            {
+                AdminClick(admin, "ASPxButton1", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtSpeed", old } });
+            }
+        }
+
+        [Fact]
+        public void OnlyAdministratorsReachAdminPage()
+        {
+            Site client = LogIn(false);
+            client.Get("admin.aspx");
+            Assert.Contains("login.aspx", client.Url.ToString());
+            Site visitor = new Site();
+            visitor.Get("admin.aspx");
+            Assert.Contains("login.aspx", visitor.Url.ToString());
+        }
+
+        [Fact]
+        public void UpdateDatabaseKeepsProceduresWorking()
+        {
+            Site admin = LogIn(true);
+            AdminClick(admin, "btnCreateDb");
+            Assert.Contains("Update completed", admin.Html);
+            Assert.NotNull(new ConfigManager(Db.Cached()).GetAppData(null, applicaionInfos.JOB_REF));
+            new JobManager(Db.Cached()).GetTransfers();
+            admin.Get("BookingTransfers.aspx");
+            Assert.Contains("DropDownListTransfers", admin.Html);
+        }
+
+        [Fact]
+        public void WebConfigSaveWritesStyleName()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "003_fenberel/src/web.config"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            string path = Path.Combine(dir, "003_fenberel/src/web.config");
+            byte[] original = File.ReadAllBytes(path);
+            Site admin = LogIn(true);
+            try
+            {
+                AdminClick(admin, "Button2", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtStyleName", "teststyle" } });
+                Assert.Contains("web.config saved", admin.Html);
+                Assert.Contains("value=\"teststyle\"", File.ReadAllText(path));
+            }
+            finally
+            {
+                File.WriteAllBytes(path, original);
+            }
+        }
+    }
+}
