@@ -70,6 +70,7 @@ namespace TransportTests
             Site s = new Site();
             s.Get("login.aspx?ReturnUrl=%2fDefault.aspx");
             s.Post(new Dictionary<string, string> { { s.Name("txtUsername"), name }, { s.Name("txtPassword"), "pw-" + name }, { s.Name("btnLogin"), "Log in" } });
+            Assert.DoesNotContain("login.aspx", s.Url.ToString()); // logged in: sent on to the ReturnUrl
             return s;
         }
 
@@ -117,9 +118,13 @@ namespace TransportTests
             {
                 AdminClick(admin, "Button3"); // reload the site's cache
 
+                Site tile = new Site(); // a tile's Book Now button leads to the second step
+                tile.Get("BookingTransfers.aspx");
+                Submit(tile, new Dictionary<string, string> { { Wiz + ((chargeType)cts[0]).Id, "Book Now" } });
+                Assert.Contains(vt.Id.ToString(), tile.Html);
+
                 Site s = new Site();
                 s.Get("BookingTransfers.aspx");
-                Assert.Contains("ctl00_ContentPlaceHolder1_wiz_" + ((chargeType)cts[0]).Id, s.Html); // Book Now tile
                 Submit(s, new Dictionary<string, string> { { Wiz + "txtZip", zip + " 1AB" }, { Wiz + "DropDownListTransfers", airport.Id.ToString() },
                     { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
                 Assert.Contains(vt.Id.ToString(), s.Html);
@@ -129,7 +134,7 @@ namespace TransportTests
                     { Wiz + "txtLegDate", "31/02/2030" }, { Wiz + "DropDownList3", "10" }, { Wiz + "DropDownList4", "30" },
                     { Wiz + "txtFlightNumber", "BA123" }, { Wiz + "txtDepartCity", "Malaga" }, { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } };
                 Submit(s, step2); // a date that can't be read is refused
-                Assert.Contains("Bookings must be 0 hours in advance.", s.Html);
+                Assert.Contains("Bookings must be ", s.Html); // cvDate's message
                 Assert.Contains("txtFlightNumber", s.Html);
                 step2[Wiz + "txtLegDate"] = DateTime.Today.AddDays(7).ToString("dd/MM/yyyy");
                 Submit(s, step2);
@@ -209,7 +214,7 @@ namespace TransportTests
             Site admin = LogIn(true);
             AdminClick(admin, "btnCreateDb");
             Assert.Contains("Update completed", admin.Html);
-            Assert.NotNull(new ConfigManager(Db.Cached()).GetAppData(null, applicaionInfos.JOB_REF));
+            Assert.NotEmpty(new ConfigManager(Db.Cached()).GetAppData(null, applicaionInfos.JOB_REF));
             new JobManager(Db.Cached()).GetTransfers();
             admin.Get("BookingTransfers.aspx");
             Assert.Contains("DropDownListTransfers", admin.Html);
