@@ -22,7 +22,7 @@ pg_ctlcluster 15 main start 2>/dev/null || true
 wait_for 5432
 su postgres -c "psql -qX -c \"ALTER USER postgres PASSWORD 'postgres'\"" >/dev/null
 APP_DATA=003_fenberel/src/app_data
-if [ "${FRESH_DB:-}" = 1 ]; then dropdb --if-exists transport_db; fi
+if [ "${FRESH_DB:-}" = 1 ]; then dropdb --force --if-exists transport_db; fi
 if [ -z "$(psql -XtA -d postgres -c "select 1 from pg_database where datname = 'transport_db'")" ]; then
     createdb transport_db
     python3 scripts/loadsql.py transport_db $APP_DATA/createdb.sql $APP_DATA/createsp.sql
@@ -33,6 +33,8 @@ if ! listening 1433; then
     echo $! > "$RUN/sqlserver.pid"
     wait_for 1433
 fi
+
+mkdir -p 003_fenberel/src/app_data/mail   # the mail pickup folder (web.config)
 
 if ! listening 9000; then
     MONO_IOMAP=all setsid nohup fastcgi-mono-server4 /applications=/:$ROOT/003_fenberel/src /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &

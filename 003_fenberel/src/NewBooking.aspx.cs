@@ -379,7 +379,7 @@ namespace fenberel
 
             private void sendmail()
             {
-                System.Net.Mail.MailMessage mail = new MailMessage();
+                System.Net.Mail.MailMessage mail = SiteMail.NewMessage();
 
                 mail.BodyEncoding = UTF8Encoding.UTF8;
 
@@ -403,7 +403,7 @@ namespace fenberel
               
                 mail.Subject = "Your Booking";
 
-                SmtpClient sc = new SmtpClient();
+                SmtpClient sc = SiteMail.NewClient();
 
                 sc.Send(mail);
 
