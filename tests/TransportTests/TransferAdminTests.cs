@@ -10,13 +10,9 @@ using Xunit;
 namespace TransportTests
 {
     /// <summary>
-    /// Tests that change site settings or the live web.config (which restarts the site) run alone,
-    /// after the parallel classes.
+    /// BookingTransfers.aspx (airport transfer wizard) and admin.aspx, driven as a browser does. The tests change
+    /// site settings and the live web.config (which restarts the site) and put them back; classes run one at a time.
     /// </summary>
-    [CollectionDefinition("Site settings", DisableParallelization = true)]
-    public class SiteSettingsCollection { }
-
-    /// <summary>BookingTransfers.aspx (airport transfer wizard) and admin.aspx, driven as a browser does.</summary>
     [Collection("Site settings")]
     public class TransferAdminTests
     {
