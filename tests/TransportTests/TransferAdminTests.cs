@@ -136,7 +136,7 @@ namespace TransportTests
                 Submit(s, step2);
                 Assert.Contains("txtEmail", s.Html);
 
-                Submit(s, new Dictionary<string, string> { { Wiz + "txtName", "Ann Visitor " + tag }, { Wiz + "ucAddress$txtStreet", "1 High Street" },
+                Submit(s, new Dictionary<string, string> { { Wiz + "txtName", "Ann Visitor " + tag }, { Wiz + "ucAddress$txtStreet", "1 High Street" }, { Wiz + "ucAddress$txtZip", "SW1A 1AA" },
                     { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" }, { Wiz + "txtSpecial", "Child seat " + tag },
                     { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } });
                 Assert.Contains("BA123", s.Html); // the legs on the last step
