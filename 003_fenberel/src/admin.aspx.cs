@@ -115,6 +115,8 @@ namespace fenberel
                 mailSettings.Smtp.Network.Host = txtEmailServer.Text;
                 mailSettings.Smtp.Network.Password = txtSmtpPassword.Text;
                 mailSettings.Smtp.Network.UserName = txtSmtpUsername.Text;
+                // Mono writes back only the parts set here: without this line the pickup folder is dropped from the file.
+                mailSettings.Smtp.SpecifiedPickupDirectory.PickupDirectoryLocation = mailSettings.Smtp.SpecifiedPickupDirectory.PickupDirectoryLocation;
 
                 rootWebConfig.AppSettings.Settings["stylename"].Value = txtStyleName.Text;
                 rootWebConfig.ConnectionStrings.ConnectionStrings["ConnectionString"].ConnectionString = txtDb.Text;

@@ -228,7 +228,9 @@ namespace TransportTests
             {
                 AdminClick(admin, "Button2", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtStyleName", "teststyle" } });
                 Assert.Contains("web.config saved", admin.Html);
-                Assert.Contains("value=\"teststyle\"", File.ReadAllText(path));
+                string saved = File.ReadAllText(path);
+                Assert.Contains("value=\"teststyle\"", saved);
+                Assert.Contains("pickupDirectoryLocation=", saved); // the mail settings are kept
             }
             finally
             {
