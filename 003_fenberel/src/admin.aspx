@@ -1,5 +1,4 @@
 <%@ Page Language="C#" MasterPageFile="~/home.master" AutoEventWireup="true" CodeBehind="admin.aspx.cs" Inherits="fenberel.Admin" %>
-<%@ Register TagPrefix="dx" Namespace="DevExpress.Web.ASPxClasses" Assembly="DevExpress.Web" %>
 <asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <h1>Administration</h1>
     <asp:Label ID="lblDbError" runat="server" CssClass="error" />
