@@ -80,7 +80,7 @@
                 <asp:Panel ID="divReturn" runat="server">
                     Return date: <asp:TextBox ID="TextBox1" runat="server" />
                     <ajax:CalendarExtender ID="CalendarExtender1" runat="server" TargetControlID="TextBox1" Format="dd/MM/yyyy" />
-                    <asp:CustomValidator ID="cvDateReturn" runat="server" ControlToValidate="TextBox1" ValidateEmptyText="true" Display="Dynamic" Text="*"
+                    <asp:CustomValidator ID="cvDateReturn" runat="server" ControlToValidate="TextBox1" Display="Dynamic" Text="*"
                         ErrorMessage="The return must be after the outward journey." OnServerValidate="cvDateReturn_ServerValidate" />
                     Time: <asp:DropDownList ID="DropDownList1" runat="server">
                         <asp:ListItem>00</asp:ListItem>

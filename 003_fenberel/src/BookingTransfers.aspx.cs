@@ -560,7 +560,7 @@ namespace fenberel
         protected void cvDate_ServerValidate(object source, ServerValidateEventArgs args)
         {
             DateTime d;
-            if (txtLegDate.Text.Trim().Length == 0 || !DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d) || d.AddHours(cache.AppInfo.GetByValueName(applicaionInfos.ADV_BK_HRS, "0").AppIntValue) < DateTime.Now)
+            if (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d) || d.AddHours(cache.AppInfo.GetByValueName(applicaionInfos.ADV_BK_HRS, "0").AppIntValue) < DateTime.Now)
                 args.IsValid = false;
         }
 
@@ -569,7 +569,7 @@ namespace fenberel
             DateTime d1, d2;
             // The return time has to be strictly later than the outbound time. CompareTo returns 1
             // only when it is later.
-            if ((cbReturn.Checked || TextBox1.Text.Trim().Length > 0) && (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d1) || !DateTime.TryParse(string.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text), out d2) || d2.CompareTo(d1) != 1)) args.IsValid = false;
+            if (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d1) || !DateTime.TryParse(string.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text), out d2) || d2.CompareTo(d1) != 1) args.IsValid = false;
         }
     }
 }
