@@ -144,6 +144,10 @@ namespace TransportTests
             person saved = new LoginManager(Db.Cached()).LoadUser(name);
             Assert.Equal("Reg " + tag, saved.Surname);
             Assert.Equal(PersonType.Client, saved.PersonType);
+            client.Get("NewBooking.aspx?New=1"); // the registered address is the one "My address" puts on a leg
+            string home = Regex.Matches(client.Html, "name=\"([^\"]*btnMyAddress)\"").Cast<Match>().Last().Groups[1].Value;
+            Submit(client, new Dictionary<string, string> { { home, "My address" } });
+            Assert.Contains("Dropoff Details: 2 New Road", client.Html);
 
             Site again = new Site();
             again.Get("NewAccount.aspx");
