@@ -75,8 +75,8 @@ namespace TransportEntities
   {
     Business,
     Home,
-    Other,
-    Main
+    Other
+
   }
 
 

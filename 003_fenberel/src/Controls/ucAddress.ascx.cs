@@ -63,7 +63,7 @@ namespace fenberel.Controls
         {
             // A null result from the lookup clears the stored address, so GetAddress then falls
             // back to an empty one.
-            TransportEntities.address a = fenberel.Classes.CurrentUser.Login.User.Addresses.GetAddressType(TransportEntities.AddressType.Main.ToString());
+            TransportEntities.address a = fenberel.Classes.CurrentUser.Login.User.Addresses.GetAddressType(TransportEntities.AddressType.Home.ToString());
             ViewState["address"] = a;
         }
 
