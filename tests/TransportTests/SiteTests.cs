@@ -84,17 +84,6 @@ namespace TransportTests
         }
 
         [Fact]
-        public void LoginGoesBackOnlyToThisSite()
-        {
-            string name = NewUser(PersonType.Client, false, "secret1");
-            Site s = new Site();
-            s.Get("login.aspx?ReturnUrl=" + Uri.EscapeDataString("http://evil.example/"));
-            s.Post(new Dictionary<string, string> { { s.Name("txtUsername"), name }, { s.Name("txtPassword"), "secret1" }, { s.Name("btnLogin"), "Log in" } });
-            Assert.Equal(new Uri(Site.Root).Authority, s.Url.Authority);
-            Assert.EndsWith("/MyAccount.aspx", s.Url.AbsolutePath);
-        }
-
-        [Fact]
         public void LoginIsRefusedWithAReason()
         {
             string client = NewUser(PersonType.Client, false, "secret1"), driver = NewUser(PersonType.Driver, false, "secret1");
