@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
+using TransportEntities;
+using TransportProcesses;
+using Xunit;
+
+namespace TransportTests
+{
+    /// <summary>
+    /// WebSiteServices.asmx as the desktop and driver clients call it: SOAP 1.1 envelopes posted to the running site,
+    /// byte[] arguments and answers being the gzipped XML of the entities' own Serialise/Deserialise.
+    /// </summary>
+    public class ServiceTests
+    {
+        static readonly XNamespace Ns = "http://tempuri.org/", SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
+        static readonly string Key = new ConfigManager(Db.ConnectionString).GetAppData(null, applicaionInfos.APP_KEY)
+            .GetByValueName(applicaionInfos.APP_KEY, "").AppValue;
+
+        /// <summary>Posts method(name1, value1, name2, value2, ...) and gives its Result element; a SOAP fault throws
+        /// with its faultstring. A null value is left out (a null Nullable).</summary>
+        static XElement Call(string method, params object[] args)
+        {
+            XElement call = new XElement(Ns + method);
+            for (int i = 0; i < args.Length; i += 2)
+            {
+                object v = args[i + 1];
+                if (v == null) continue;
+                call.Add(new XElement(Ns + (string)args[i],
+                    v is byte[] ? Convert.ToBase64String((byte[])v)
+                    : v is DateTime ? XmlConvert.ToString((DateTime)v, XmlDateTimeSerializationMode.Unspecified)
+                    : v is bool ? ((bool)v ? "true" : "false") : v.ToString()));
+            }
+            string envelope = new XDocument(new XElement(SoapNs + "Envelope", new XAttribute(XNamespace.Xmlns + "soap", SoapNs),
+                new XElement(SoapNs + "Body", call))).ToString();
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(new Uri(Site.Root), "WebSiteServices.asmx"));
+            request.Method = "POST";
+            request.ContentType = "text/xml; charset=utf-8";
+            request.Headers["SOAPAction"] = "\"http://tempuri.org/" + method + "\"";
+            request.Timeout = 120000;
+            byte[] body = Encoding.UTF8.GetBytes(envelope);
+            using (Stream s = request.GetRequestStream()) s.Write(body, 0, body.Length);
+            string answer;
+            try
+            {
+                using (WebResponse response = request.GetResponse())
+                using (StreamReader r = new StreamReader(response.GetResponseStream())) answer = r.ReadToEnd();
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                using (StreamReader r = new StreamReader(e.Response.GetResponseStream())) answer = r.ReadToEnd();
+            }
+            XElement bodyOut = XDocument.Parse(answer).Root.Element(SoapNs + "Body");
+            XElement fault = bodyOut.Element(SoapNs + "Fault");
+            if (fault != null) throw new Exception(method + ": " + (string)fault.Element("faultstring"));
+            return bodyOut.Element(Ns + method + "Response").Element(Ns + method + "Result");
+        }
+
+        static byte[] Bytes(string method, params object[] args)
+        {
+            XElement r = Call(method, args);
+            return r == null || r.Value == "" ? null : Convert.FromBase64String(r.Value);
+        }
+
+        static T Xml<T>(byte[] b, params Type[] extra)
+        {
+            return (T)new System.Xml.Serialization.XmlSerializer(typeof(T), extra).Deserialize(new MemoryStream(GZipTest.GZipDecompress(b)));
+        }
+
+        static string Fresh(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 10); }
+
+        [Fact]
+        public void WrongKeyIsRefused()
+        {
+            Exception e = Assert.ThrowsAny<Exception>(() => Call("GetLicences", "secKey", "not-the-key"));
+            Assert.Contains("Invalid Security Key", e.Message);
+        }
+
+        [Fact]
+        public void UsersLoginsAndLicences()
+        {
+            user u = new user { Username = Fresh("svc"), Password = "secret1", Firstname = "Sam", Surname = "Service" };
+            Assert.Equal("true", Call("SaveUser", "buser", user.Serialise(u, true), "secKey", Key).Value);
+            user back = user.Deserialise(Bytes("GetUser", "username", u.Username, "secKey", Key), true);
+            Assert.Equal(u.Id, back.Id);
+            Assert.Equal("secret1", back.Password);
+
+            users us = new users();
+            user u2 = new user { Username = Fresh("svc"), Password = "secret2" };
+            us.Add(u2);
+            Call("SaveUsers", "busers", users.Serialise(us, true), "secKey", Key);
+            Assert.Equal(u2.Id, user.Deserialise(Bytes("GetUser", "username", u2.Username, "secKey", Key), true).Id);
+
+            login l = Xml<login>(Bytes("Login", "username", u.Username, "password", "secret1", "secKey", Key));
+            Assert.Equal(u.Id, l.User.Id);
+            Assert.Null(Xml<login>(Bytes("Login", "username", u.Username, "password", "wrong1", "secKey", Key)));
+
+            login l2 = new login(back) { Machinename = Fresh("pc"), MachineUsername = "driver" };
+            Call("SaveLogin", "blogin", login.Serialise(l2, true), "secKey", Key);
+            logins all = Xml<logins>(Bytes("GetLogins", "secKey", Key), typeof(login));
+            Assert.Contains(all.Cast<login>(), x => x.Id == l2.Id && x.Machinename == l2.Machinename && x.User.Id == u.Id);
+            Assert.Contains(all.Cast<login>(), x => x.Id == l.Id);
+            Assert.Empty(Xml<licences>(Bytes("GetLicences", "secKey", Key)));
+        }
+    }
+}
