@@ -106,5 +106,42 @@ namespace TransportTests
             Assert.Contains(all.Cast<login>(), x => x.Id == l.Id);
             Assert.Empty(Xml<licences>(Bytes("GetLicences", "secKey", Key)));
         }
+
+        static System.Data.DataSet DataSetOf(XElement result)
+        {
+            System.Data.DataSet ds = new System.Data.DataSet();
+            ((System.Xml.Serialization.IXmlSerializable)ds).ReadXml(result.CreateReader());
+            return ds;
+        }
+
+        [Fact]
+        public void LookupsAndSettings()
+        {
+            lookups ls = new lookups();
+            lookup l = new lookup(lookupTypes.Stock_Types) { Name = Fresh("Pallet"), Description = "A pallet", Code = "PAL" };
+            l.Items.Add(new lookupItem { Description = "Euro pallet", LookupId = l.Id });
+            ls.Add(l);
+            Assert.Equal("true", Call("SaveLookups", "blookups", lookups.Serialise(ls, true), "secKey", Key).Value);
+            lookups back = lookups.Deserialise(Bytes("GetLookups", "secKey", Key, "lookupType", (int)lookupTypes.Stock_Types), true);
+            Assert.Contains(back.Cast<lookup>(), x => x.Id == l.Id && x.Name == l.Name && x.Type == lookupTypes.Stock_Types);
+            Assert.DoesNotContain(lookups.Deserialise(Bytes("GetLookups", "secKey", Key, "lookupType", (int)lookupTypes.Driver_Costs), true)
+                .Cast<lookup>(), x => x.Id == l.Id);
+
+            vehicleTypes vts = new vehicleTypes();
+            vehicleType vt = new vehicleType { Description = Fresh("Van"), Capacity = 3.5m, MaxPassengers = 2 };
+            vts.Add(vt);
+            Call("SaveVehicleTypes", "bData", vehicleTypes.Serialise(vts, true), "secKey", Key);
+
+            applicaionInfos infos = new applicaionInfos();
+            applicationInfo info = new applicationInfo { AppValueName = Fresh("svc_setting"), AppValue = "42" };
+            infos.Add(info);
+            Call("SaveAppInfo", "bAppInfo", infos.Serialise(true), "secKey", Key);
+
+            System.Data.DataSet cacheData = DataSetOf(Call("GetCache", "secKey", Key));
+            Assert.Contains(cacheData.Tables[4].Rows.Cast<System.Data.DataRow>(), r => (string)r["app_value_name"] == info.AppValueName && (string)r["app_value"] == "42");
+            Assert.Contains(cacheData.Tables[8].Rows.Cast<System.Data.DataRow>(), r => (Guid)r["lookup_id"] == l.Id);
+            Assert.Contains(cacheData.Tables[13].Rows.Cast<System.Data.DataRow>(), r => (Guid)r["lookup_id"] == l.Id && (string)r["description"] == "Euro pallet");
+            Assert.Contains(cacheData.Tables[11].Rows.Cast<System.Data.DataRow>(), r => (Guid)r["vehicle_type_id"] == vt.Id && (string)r["description"] == vt.Description);
+        }
     }
 }
