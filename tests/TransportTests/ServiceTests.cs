@@ -143,5 +143,38 @@ namespace TransportTests
             Assert.Contains(cacheData.Tables[13].Rows.Cast<System.Data.DataRow>(), r => (Guid)r["lookup_id"] == l.Id && (string)r["description"] == "Euro pallet");
             Assert.Contains(cacheData.Tables[11].Rows.Cast<System.Data.DataRow>(), r => (Guid)r["vehicle_type_id"] == vt.Id && (string)r["description"] == vt.Description);
         }
+
+        [Fact]
+        public void ClientContactsBillsAndChargeTypes()
+        {
+            client c = new client { Firstname = "Carla", Surname = "Client", Company = Fresh("Co"), Email = "carla@example.com" };
+            c.Phones.Add(new phone { Number = "0123456", PhoneType = PhoneType.Business, PersonID = c.Id });
+            c.Addresses.Add(new address { Street = "1 High St", Town = "Leeds", Postcode = "LS1 1AA", PersonID = c.Id });
+            c.ChargeTypes.Add(new chargeType { Description = "Per pallet", Cost = 12.5m, OwnerId = c.Id });
+            contacts cs = new contacts();
+            contact k = new contact(PersonType.Contact) { Firstname = "Ken", Surname = "Contact", ContactOwner = c.Id };
+            k.Addresses.Add(new address { Street = "2 Low St", Town = "York", Postcode = "YO1 1AA", PersonID = k.Id });
+            cs.Add(k);
+            Call("SaveClient", "bClient", client.Serialise(c, true), "bContacts", contacts.Serialise(cs, true), "secKey", Key);
+
+            client back = client.Deserialise(Bytes("LoadClient", "Id", c.Id, "secKey", Key), true);
+            Assert.Equal(c.Company, back.Company);
+            Assert.Equal("0123456", back.Phones.Cast<phone>().Single().Number);
+            Assert.Equal("LS1 1AA", back.Addresses.Cast<address>().Single().Postcode);
+            Assert.Equal("Carla", person.Deserialise(Bytes("LoadPerson", "Id", c.Id, "secKey", Key), true).Firstname);
+            Assert.Contains(people.Deserialise(Bytes("GetPeople", "findType", (int)FindType.Client, "secKey", Key), true).Cast<person>(), x => x.Id == c.Id);
+            contacts ks = contacts.Deserialise(Bytes("GetContacts", "ownerID", c.Id, "secKey", Key), true);
+            Assert.Equal("Ken", ks.Cast<person>().Single(x => x.Id == k.Id).Firstname);
+            Assert.Equal(12.5m, chargeTypes.Deserialise(Bytes("GetChargeTypes", "id", c.Id, "secKey", Key), true).Cast<chargeType>().Single().Cost);
+
+            bills bs = new bills();
+            bill b = new bill(c) { Amount = 30m };
+            bs.Add(b);
+            charges chs = new charges();
+            chs.Add(new charge(new lookup(lookupTypes.Client_Payments_and_Credit)) { Description = "Delivery", Cost = 30m, PersonID = c.Id, BillID = b.Id });
+            bills saved = bills.Deserialise(Bytes("SaveBills", "bSavebills", bills.Serialise(bs, true), "bSavecharges", charges.Serialise(chs, true),
+                "type", (int)PersonType.Client, "secKey", Key), true);
+            Assert.Contains(saved.Cast<bill>(), x => x.Id == b.Id && x.Amount == 30m);
+        }
     }
 }
