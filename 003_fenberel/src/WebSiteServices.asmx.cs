@@ -573,7 +573,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(jobSummaries), new Type[] { typeof(jobSummary) });
+                XmlSerializer xmlSerializer = jobSummaries.Serialiser; // its legs are jobLegs: the plain jobSummary serializer refused them
                 jobSummaries jb = new JobManager(constr).Get(null);
                 xmlSerializer.Serialize(myMemoryStream, jb);
             }

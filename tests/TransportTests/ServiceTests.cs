@@ -176,5 +176,50 @@ namespace TransportTests
                 "type", (int)PersonType.Client, "secKey", Key), true);
             Assert.Contains(saved.Cast<bill>(), x => x.Id == b.Id && x.Amount == 30m);
         }
+
+        [Fact]
+        public void JobFoundByDateAndSearchThenStateChanged()
+        {
+            DateTime day = new DateTime(2040, 1, 1).AddDays(new Random().Next(3000));
+            job j = new job { CRef = Fresh("cr"), JobName = Fresh("Move") };
+            jobLeg from = j.AddNewLeg(), to = j.AddNewLeg();
+            from.Address = new address { Street = "1 Quay", Town = "Hull", Postcode = "HU1 1AA" };
+            from.DateTime = day.AddHours(9);
+            to.Address = new address { Street = "9 Mill", Town = "Bath", Postcode = "BA1 9ZZ" };
+            to.DateTime = day.AddHours(13);
+            job saved = job.Deserialise(Bytes("SaveWebJob", "webjob", job.Serialise(j, true), "secKey", Key), true);
+            Assert.Equal(j.Id, saved.Id);
+            Assert.False(string.IsNullOrEmpty(saved.Ref));
+
+            job back = job.Deserialise(Bytes("GetWebJob", "id", j.Id, "secKey", Key), true);
+            Assert.Equal(j.CRef, back.CRef);
+            Assert.Equal(new[] { "HU1 1AA", "BA1 9ZZ" }, back.JobLegs.Cast<jobLeg>().OrderBy(l => l.Order).Select(l => l.Address.Postcode));
+
+            jobSummaries byDate = jobSummaries.Deserialise(Bytes("GetJobsByDate", "start", day, "end", day.AddDays(1), "secKey", Key), true);
+            Assert.Equal(j.Id, byDate.Cast<jobSummary>().Single().Id);
+            Assert.Empty(jobSummaries.Deserialise(Bytes("GetJobsByDate", "start", day.AddDays(1), "end", day.AddDays(2), "secKey", Key), true));
+            jobSummaries found = jobSummaries.Deserialise(Bytes("SearchJobs", "start", DateTime.MinValue, "end", DateTime.MinValue, "reference", "",
+                "cref", j.CRef, "name", "", "postcode", "BA1 9ZZ", "from", null, "to", null, "secKey", Key), true);
+            Assert.Equal(j.Id, found.Cast<jobSummary>().Single().Id);
+            Assert.Contains(jobSummaries.Deserialise(Bytes("GetStockInfo", "start", day, "end", day.AddDays(1), "secKey", Key), true).Cast<jobSummary>(), x => x.Id == j.Id);
+
+            Call("SetJobState", "Id", j.Id, "jobstate", (int)JobState.Accepted, "secKey", Key);
+            Call("SetCompleted", "JobLegID", to.Id, "dt", day.AddHours(14), "secKey", Key);
+            back = job.Deserialise(Bytes("GetWebJob", "id", j.Id, "secKey", Key), true);
+            Assert.Equal(JobState.Accepted, back.JobState);
+            Assert.Equal(day.AddHours(14), back.JobLegs.Cast<jobLeg>().Single(l => l.Id == to.Id).DriverCompleted);
+            Assert.Contains(jobSummaries.Deserialise(Bytes("GetWebJobs", "secKey", Key, "jobType", (int)JobState.Accepted), true).Cast<jobSummary>(), x => x.Id == j.Id);
+            Assert.Contains(jobSummaries.Deserialise(Bytes("GetJobs", "secKey", Key), true).Cast<jobSummary>(), x => x.Id == j.Id);
+
+            routes rs = new routes();
+            route r = new route { Description = Fresh("Round"), Start = day };
+            from.RouteId = r.Id;
+            r.Jobs.Add(from);
+            rs.List.Add(r);
+            Call("SaveRoutes", "b", routes.Serialise(rs, true), "secKey", Key);
+            route rb = routes.Deserialise(Bytes("GetRoutess", "date", day, "secKey", Key), true).GetById(r.Id);
+            Assert.Equal(r.Description, rb.Description);
+            Assert.Equal(from.Id, rb.Jobs.Cast<jobLeg>().Single().Id);
+        }
     }
 }
