@@ -221,5 +221,40 @@ namespace TransportTests
             Assert.Equal(r.Description, rb.Description);
             Assert.Equal(from.Id, rb.Jobs.Cast<jobLeg>().Single().Id);
         }
+
+        [Fact]
+        public void DriverWithVehicleLocationAndPod()
+        {
+            vehicle v = new vehicle { Registration = Fresh("R"), Number = "7", Notes = "Long wheelbase" };
+            Call("SaveVehicle", "bvehicle", vehicle.Serialise(v, true), "secKey", Key);
+            Assert.Equal(v.Registration, vehicle.Deserialise(Bytes("GetVehicle", "vehicleId", v.Id, "secKey", Key), true).Registration);
+            Assert.Equal("Long wheelbase", vehicle.Deserialise(Bytes("LoadVehicle", "vehicleid", v.Id, "secKey", Key), true).Notes);
+            Assert.Contains(vehicles.Deserialise(Bytes("GetVehicles", "secKey", Key), true).Cast<vehicle>(), x => x.Id == v.Id);
+
+            driver d = new driver { Firstname = "Dan", Surname = Fresh("Driver"), DefaultVehicle = v };
+            d.Addresses.Add(new address { Street = "3 Depot Rd", Town = "Derby", Postcode = "DE1 3AA", PersonID = d.Id });
+            Assert.Equal(d.Id, new driver(DataSetOf(Call("SaveDriver", "bDriver", driver.Serialise(d, true), "secKey", Key)).Tables).Id);
+            driver back = new driver(DataSetOf(Call("LoadDriver", "Id", d.Id, "secKey", Key)).Tables);
+            Assert.Equal(d.Surname, back.Surname);
+            Assert.Equal(v.Id, back.DefaultVehicle.Id);
+            Assert.Equal("DE1 3AA", back.Addresses.Cast<address>().Single().Postcode);
+
+            Call("SaveLocation", "bLocation", location.Serialise(new location { PersonID = d.Id, Longitude = -1.47, Latitude = 52.92 }, true), "secKey", Key);
+            location at = Xml<location>(Bytes("GetDriverLocation", "DriverID", d.Id, "secKey", Key));
+            Assert.Equal(52.92, at.Latitude);
+            Assert.Equal(-1.47, at.Longitude);
+
+            job j = new job { CRef = Fresh("pod") };
+            jobLeg leg = j.AddNewLeg();
+            leg.Address = new address { Street = "4 Dock", Town = "Hull", Postcode = "HU2 4AA" };
+            Bytes("SaveWebJob", "webjob", job.Serialise(j, true), "secKey", Key);
+            pod p = new pod { PODName = "Signed by Pat", PODNumber = "P1", OwnerID = leg.Id, OwnerType = PODOwnerType.Jobleg, PodType = PODType.PDA,
+                PODTime = new DateTime(2030, 5, 6, 7, 8, 0), PODImage = new byte[] { 1, 2, 3, 4 }, Filename = "pod.jpg" };
+            Call("SavePOD", "bPOD", pod.Serialise(p, true), "secKey", Key);
+            pod pb = job.Deserialise(Bytes("GetWebJob", "id", j.Id, "secKey", Key), true).JobLegs.Cast<jobLeg>().Single().PODs.Single();
+            Assert.Equal(p.Id, pb.Id);
+            Assert.Equal("Signed by Pat", pb.PODName);
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, pb.PODImage);
+        }
     }
 }
