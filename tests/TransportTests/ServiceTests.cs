@@ -256,5 +256,55 @@ namespace TransportTests
             Assert.Equal("Signed by Pat", pb.PODName);
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, pb.PODImage);
         }
+
+        [Fact]
+        public void StockItemsWithHistoryAndWarehouse()
+        {
+            WarehouseManager wm = new WarehouseManager(Db.Cached());
+            wm.NewWarehouse();
+            warehouse w = wm.CurrentWarehouse;
+            w.Description = Fresh("Depot");
+            w.Address = new address { Street = "5 Yard", Town = "Leeds", Postcode = "LS9 5AA" };
+            warehouseLocation bay = new warehouseLocation(w) { Description = "Bay 1", WarehouseID = w.Id };
+            w.Locations.Add(bay);
+            wm.Save();
+
+            string clientNumber = Fresh("C");
+            Guid owner = Guid.NewGuid(), collection = Guid.NewGuid(), delivery = Guid.NewGuid();
+            DateTime day = new DateTime(2035, 6, 1);
+            stockItems items = new stockItems();
+            for (int i = 0; i < 2; i++)
+                items.Add(new stockItem { ItemNumber = clientNumber + "-" + i, ClientNumber = clientNumber, Description = "Crate", OwnerId = owner,
+                    LocatiobID = bay.Id, SaveLocation = true, Action = StockActionType.Collection, ActionID = collection, HistoryID = Guid.NewGuid(), Date = day });
+            stockActions actions = new stockActions();
+            actions.Add(new stockAction { Action = StockActionType.Collection, Consignment = clientNumber });
+            Assert.Equal("true", Call("SaveActions", "bActions", stockActions.Serialise(actions, true), "secKey", Key).Value);
+            Call("SaveStock", "bStock", stockItems.Serialise(items, true), "secKey", Key);
+            stockItem moved = (stockItem)items[0];
+            moved.Action = StockActionType.Delivery;
+            moved.ActionID = delivery;
+            moved.HistoryID = Guid.NewGuid();
+            moved.Date = day.AddDays(2);
+            stockItems one = new stockItems();
+            one.Add(moved);
+            Call("SaveStock", "bStock", stockItems.Serialise(one, true), "secKey", Key);
+
+            stockItems found = stockItems.Deserialise(Bytes("GetStockItems", "heldby", Guid.Empty, "stocktype", Guid.Empty, "locationid", Guid.Empty,
+                "warehouseid", w.Id, "itemNumber", "", "clientnum", clientNumber, "ownerid", Guid.Empty, "secKey", Key), true);
+            Assert.Equal(new[] { clientNumber + "-0", clientNumber + "-1" }, found.Cast<stockItem>().Select(x => x.ItemNumber).OrderBy(x => x));
+            Assert.Equal(2, stockItems.Deserialise(Bytes("GetWareHouseLocationItems", "locationID", bay.Id, "secKey", Key), true).Count);
+            Assert.Contains(clientNumber, Call("LoadCustomerNumbers", "secKey", Key).Elements().Select(e => e.Value));
+            stockItems history = stockItems.Deserialise(Bytes("GetStockItemHistory", "itemid", moved.Id, "secKey", Key), true);
+            Assert.Equal(new[] { StockActionType.Collection, StockActionType.Delivery }, history.Cast<stockItem>().Select(x => x.Action).ToArray());
+            stockCountCollection counts = Xml<stockCountCollection>(Bytes("GetStockBetweenDates", "start", day.AddDays(1), "end", day.AddDays(3),
+                "clientid", owner, "stc", (int)StockCountType.client_number, "warehouseid", Guid.Empty, "secKey", Key), typeof(stockCount), typeof(stockItems), typeof(stockItem));
+            Assert.Contains(counts.Cast<stockCount>(), c => c.Description == clientNumber);
+
+            warehouse wb = warehouse.Deserialise(Bytes("LoadWarehouse", "warehouseid", w.Id, "secKey", Key), true);
+            Assert.Equal(w.Description, wb.Description);
+            Assert.Equal("Bay 1", wb.Locations.Cast<warehouseLocation>().Single().Description);
+            Assert.Contains(Xml<warehouses>(Bytes("LoadWarehouses", "secKey", Key), typeof(warehouse)).Cast<warehouse>(), x => x.Id == w.Id);
+            Assert.Contains(Xml<warehouseLocations>(Bytes("GetWarehouseLocations", "secKey", Key), typeof(warehouseLocation)).Cast<warehouseLocation>(), x => x.Id == bay.Id);
+        }
     }
 }
