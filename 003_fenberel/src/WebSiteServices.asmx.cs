@@ -649,7 +649,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(licences));
+                XmlSerializer xmlSerializer = TransportEntities.licences.Serialiser; // knows licence: the plain licences serializer refused any licence
                 licences licences = new LoginManager(constr).GetLicences();
                 xmlSerializer.Serialize(myMemoryStream, licences);
             }

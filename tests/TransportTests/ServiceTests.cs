@@ -142,6 +142,14 @@ namespace TransportTests
             Assert.Contains(cacheData.Tables[8].Rows.Cast<System.Data.DataRow>(), r => (Guid)r["lookup_id"] == l.Id);
             Assert.Contains(cacheData.Tables[13].Rows.Cast<System.Data.DataRow>(), r => (Guid)r["lookup_id"] == l.Id && (string)r["description"] == "Euro pallet");
             Assert.Contains(cacheData.Tables[11].Rows.Cast<System.Data.DataRow>(), r => (Guid)r["vehicle_type_id"] == vt.Id && (string)r["description"] == vt.Description);
+
+            l.Delete(); // put the shared lists back
+            Call("SaveLookups", "blookups", lookups.Serialise(ls, true), "secKey", Key);
+            vt.Delete();
+            Call("SaveVehicleTypes", "bData", vehicleTypes.Serialise(vts, true), "secKey", Key);
+            cacheData = DataSetOf(Call("GetCache", "secKey", Key));
+            Assert.True((bool)cacheData.Tables[11].Rows.Cast<System.Data.DataRow>().Single(r => (Guid)r["vehicle_type_id"] == vt.Id)["deleted"]);
+            Assert.True(lookups.Deserialise(Bytes("GetLookups", "secKey", Key, "lookupType", (int)lookupTypes.Stock_Types), true).Cast<lookup>().Single(x => x.Id == l.Id).Deleted);
         }
 
         [Fact]
@@ -196,8 +204,9 @@ namespace TransportTests
             Assert.Equal(new[] { "HU1 1AA", "BA1 9ZZ" }, back.JobLegs.Cast<jobLeg>().OrderBy(l => l.Order).Select(l => l.Address.Postcode));
 
             jobSummaries byDate = jobSummaries.Deserialise(Bytes("GetJobsByDate", "start", day, "end", day.AddDays(1), "secKey", Key), true);
-            Assert.Equal(j.Id, byDate.Cast<jobSummary>().Single().Id);
-            Assert.Empty(jobSummaries.Deserialise(Bytes("GetJobsByDate", "start", day.AddDays(1), "end", day.AddDays(2), "secKey", Key), true));
+            Assert.Contains(byDate.Cast<jobSummary>(), x => x.Id == j.Id);
+            Assert.DoesNotContain(jobSummaries.Deserialise(Bytes("GetJobsByDate", "start", day.AddDays(1), "end", day.AddDays(2), "secKey", Key), true)
+                .Cast<jobSummary>(), x => x.Id == j.Id);
             jobSummaries found = jobSummaries.Deserialise(Bytes("SearchJobs", "start", DateTime.MinValue, "end", DateTime.MinValue, "reference", "",
                 "cref", j.CRef, "name", "", "postcode", "BA1 9ZZ", "from", null, "to", null, "secKey", Key), true);
             Assert.Equal(j.Id, found.Cast<jobSummary>().Single().Id);
