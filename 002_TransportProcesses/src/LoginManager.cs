@@ -66,7 +66,7 @@ namespace TransportProcesses
                     
                     c.Logins = LoadLogins();
 
-                    return c.Logins.ByKey(newLogin.Key);
+                    return c.Logins.ById(newLogin.Id); // by id: every login made by one process (the web service) shares its key
                 }
                 else
                     return null;
