@@ -97,6 +97,7 @@ namespace TransportTests
 
             login l = Xml<login>(Bytes("Login", "username", u.Username, "password", "secret1", "secKey", Key));
             Assert.Equal(u.Id, l.User.Id);
+            Assert.Equal(u2.Id, Xml<login>(Bytes("Login", "username", u2.Username, "password", "secret2", "secKey", Key)).User.Id); // each login its own
             Assert.Null(Xml<login>(Bytes("Login", "username", u.Username, "password", "wrong1", "secKey", Key)));
 
             login l2 = new login(back) { Machinename = Fresh("pc"), MachineUsername = "driver" };
