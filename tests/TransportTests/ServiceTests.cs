@@ -71,6 +71,14 @@ namespace TransportTests
             return (T)new System.Xml.Serialization.XmlSerializer(typeof(T), extra).Deserialize(new MemoryStream(GZipTest.GZipDecompress(b)));
         }
 
+        /// <summary>A DataSet answer (schema and diffgram) read as a client proxy reads it.</summary>
+        static System.Data.DataSet DataSetOf(XElement result)
+        {
+            System.Data.DataSet ds = new System.Data.DataSet();
+            ((System.Xml.Serialization.IXmlSerializable)ds).ReadXml(result.CreateReader());
+            return ds;
+        }
+
         static string Fresh(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 10); }
 
         [Fact]
@@ -95,24 +103,17 @@ namespace TransportTests
             Call("SaveUsers", "busers", users.Serialise(us, true), "secKey", Key);
             Assert.Equal(u2.Id, user.Deserialise(Bytes("GetUser", "username", u2.Username, "secKey", Key), true).Id);
 
-            login l = Xml<login>(Bytes("Login", "username", u.Username, "password", "secret1", "secKey", Key));
+            login l = login.Deserialise(Bytes("Login", "username", u.Username, "password", "secret1", "secKey", Key), true);
             Assert.Equal(u.Id, l.User.Id);
-            Assert.Equal(u2.Id, Xml<login>(Bytes("Login", "username", u2.Username, "password", "secret2", "secKey", Key)).User.Id); // each login its own
-            Assert.Null(Xml<login>(Bytes("Login", "username", u.Username, "password", "wrong1", "secKey", Key)));
+            Assert.Equal(u2.Id, login.Deserialise(Bytes("Login", "username", u2.Username, "password", "secret2", "secKey", Key), true).User.Id); // each login its own
+            Assert.Null(login.Deserialise(Bytes("Login", "username", u.Username, "password", "wrong1", "secKey", Key), true));
 
             login l2 = new login(back) { Machinename = Fresh("pc"), MachineUsername = "driver" };
             Call("SaveLogin", "blogin", login.Serialise(l2, true), "secKey", Key);
             logins all = Xml<logins>(Bytes("GetLogins", "secKey", Key), typeof(login));
             Assert.Contains(all.Cast<login>(), x => x.Id == l2.Id && x.Machinename == l2.Machinename && x.User.Id == u.Id);
             Assert.Contains(all.Cast<login>(), x => x.Id == l.Id);
-            Assert.Empty(Xml<licences>(Bytes("GetLicences", "secKey", Key)));
-        }
-
-        static System.Data.DataSet DataSetOf(XElement result)
-        {
-            System.Data.DataSet ds = new System.Data.DataSet();
-            ((System.Xml.Serialization.IXmlSerializable)ds).ReadXml(result.CreateReader());
-            return ds;
+            Assert.Empty(licences.Deserialise(Bytes("GetLicences", "secKey", Key), true));
         }
 
         [Fact]
@@ -250,7 +251,7 @@ namespace TransportTests
             Assert.Equal("DE1 3AA", back.Addresses.Cast<address>().Single().Postcode);
 
             Call("SaveLocation", "bLocation", location.Serialise(new location { PersonID = d.Id, Longitude = -1.47, Latitude = 52.92 }, true), "secKey", Key);
-            location at = Xml<location>(Bytes("GetDriverLocation", "DriverID", d.Id, "secKey", Key));
+            location at = location.Deserialise(Bytes("GetDriverLocation", "DriverID", d.Id, "secKey", Key), true);
             Assert.Equal(52.92, at.Latitude);
             Assert.Equal(-1.47, at.Longitude);
 
