@@ -487,6 +487,9 @@ namespace fenberel
             MemoryStream myMemoryStream = new MemoryStream();
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
+            WarehouseManager wm = new WarehouseManager(constr); warehouseLocations locations = new warehouseLocations(); // nothing was loaded: the locations of every warehouse
+            foreach (warehouse w in wm.Load()) { wm.Load(w.Id); locations.AddRange(wm.CurrentWarehouse.Locations); }
+            new XmlSerializer(typeof(warehouseLocations), new Type[] { typeof(warehouseLocation) }).Serialize(myMemoryStream, locations);
             return TransportEntities.GZipTest.GZipCompress(myMemoryStream.ToArray());
         }
 
@@ -573,7 +576,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(jobSummaries), new Type[] { typeof(jobSummary) });
+                XmlSerializer xmlSerializer = jobSummaries.Serialiser; // its legs are jobLegs: the plain jobSummary serializer refused them
                 jobSummaries jb = new JobManager(constr).Get(null);
                 xmlSerializer.Serialize(myMemoryStream, jb);
             }
@@ -646,7 +649,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(licences));
+                XmlSerializer xmlSerializer = TransportEntities.licences.Serialiser; // knows licence: the plain licences serializer refused any licence
                 licences licences = new LoginManager(constr).GetLicences();
                 xmlSerializer.Serialize(myMemoryStream, licences);
             }
