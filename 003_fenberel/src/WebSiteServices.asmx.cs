@@ -487,8 +487,14 @@ namespace fenberel
             MemoryStream myMemoryStream = new MemoryStream();
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
-            WarehouseManager wm = new WarehouseManager(constr); warehouseLocations locations = new warehouseLocations(); // nothing was loaded: the locations of every warehouse
-            foreach (warehouse w in wm.Load()) { wm.Load(w.Id); locations.AddRange(wm.CurrentWarehouse.Locations); }
+            // The locations of every warehouse.
+            WarehouseManager wm = new WarehouseManager(constr);
+            warehouseLocations locations = new warehouseLocations();
+            foreach (warehouse w in wm.Load())
+            {
+                wm.Load(w.Id);
+                locations.AddRange(wm.CurrentWarehouse.Locations);
+            }
             new XmlSerializer(typeof(warehouseLocations), new Type[] { typeof(warehouseLocation) }).Serialize(myMemoryStream, locations);
             return TransportEntities.GZipTest.GZipCompress(myMemoryStream.ToArray());
         }
