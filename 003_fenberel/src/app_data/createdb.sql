@@ -197,6 +197,7 @@ INSERT INTO app_data (app_dataId, app_value_name, app_value) VALUES
     ('6f1c3a52-0d7e-4a44-9b0e-1a2b3c4d5e02', 'app_key', 'test-app-key'),
     ('6f1c3a52-0d7e-4a44-9b0e-1a2b3c4d5e03', 'job_reference', '1'),
     ('6f1c3a52-0d7e-4a44-9b0e-1a2b3c4d5e04', 'JobPreFix', 'JOB');
+GO
 -- jobs_db.sql: jobs and their legs, job notes, routes, stock actions, stock items and their history,
 -- expected stock per action, and driver locations. Column names are those the loaders read.
 -- Decimals have a declared scale, so that every value of a column goes out with the same scale.
