@@ -74,7 +74,8 @@ namespace fenberel
             {
                 users addedUsers = new users();
                 user newUser = (user)(ViewState["client"] as client).Copy(new user());
-                newUser.Username = TextBox1.Text; newUser.Password = TextBox2.Text;
+                newUser.Username = TextBox1.Text;
+                newUser.Password = TextBox2.Text;
                 addedUsers.Add(newUser);
                 TransportProcesses.LoginManager login = new TransportProcesses.LoginManager(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
 

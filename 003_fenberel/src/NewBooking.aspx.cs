@@ -34,7 +34,8 @@ namespace fenberel
             else if (!IsPostBack)
             {
                 client me = new ClientManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).LoadClient(CurrentUser.Login.User.Id);
-                CurrentUser.Login.User.ChargeTypes = me.ChargeTypes; CurrentUser.Login.User.Addresses = me.Addresses;
+                CurrentUser.Login.User.ChargeTypes = me.ChargeTypes;
+                CurrentUser.Login.User.Addresses = me.Addresses;
                 if (CurrentUser.BookedJob == null || Request.QueryString["New"] == "1")
                 {
                     CurrentUser.BookedJob = new job();
