@@ -20,54 +20,10 @@ namespace TransportTests
         static readonly Random Rnd = new Random();
         static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
 
-        /// <summary>Every field a browser posts: inputs with values, ticked boxes and radios, selected options, text areas.</summary>
-        static Dictionary<string, string> Form(string html)
-        {
-            var f = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(html, "<input[^>]*>"))
-            {
-                string name = Attr(m.Value, "name"), type = (Attr(m.Value, "type") ?? "text").ToLower();
-                if (name == null || type == "submit" || type == "image" || type == "button") continue;
-                if ((type == "checkbox" || type == "radio") && !m.Value.Contains("checked")) continue;
-                f[name] = Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : "");
-            }
-            foreach (Match m in Regex.Matches(html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
-            {
-                Match o = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>");
-                if (!o.Success) o = Regex.Match(m.Groups[2].Value, "<option[^>]*>");
-                if (o.Success) f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = Attr(o.Value, "value") ?? "";
-            }
-            foreach (Match m in Regex.Matches(html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline))
-                f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = HttpUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
-            return f;
-        }
-
-        static string Attr(string tag, string name)
-        {
-            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
-            return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
-        }
-
-        /// <summary>Posts the whole form with the given fields changed (a button's name, or __EVENTTARGET for an auto-postback list).</summary>
-        static string Submit(Site s, Dictionary<string, string> changes)
-        {
-            var f = Form(s.Html);
-            foreach (var c in changes) f[c.Key] = c.Value;
-            return s.Post(f);
-        }
-
         static string Field(string html, string name)
         {
             Match m = Regex.Match(html, "<input[^>]*name=\"" + name + "\"[^>]*value=\"([^\"]*)\"");
             return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
-        }
-
-        static Site LogIn(string name, string password, string returnUrl)
-        {
-            Site s = new Site();
-            s.Get("login.aspx?ReturnUrl=" + HttpUtility.UrlEncode("/" + returnUrl));
-            s.Post(new Dictionary<string, string> { { s.Name("txtUsername"), name }, { s.Name("txtPassword"), password }, { s.Name("btnLogin"), "Log in" } });
-            return s;
         }
 
         static applicationInfo Setting(string name, string def)
@@ -82,9 +38,9 @@ namespace TransportTests
             user u = new user { Username = name, Password = "pw-" + name, Administrator = true, PersonType = PersonType.Client };
             u.Firstname = "Admin"; u.Surname = name;
             new LoginManager(Db.Cached()).SaveUsers(new users { u });
-            Site admin = LogIn(name, "pw-" + name, "admin.aspx");
+            Site admin = Site.LogIn(name, "pw-" + name, "admin.aspx");
             admin.Get("admin.aspx");
-            Submit(admin, new Dictionary<string, string> { { P + "Button3", "Reload settings" } });
+            admin.Submit(new Dictionary<string, string> { { P + "Button3", "Reload settings" } });
         }
 
         /// <summary>A client with a home address and a mileage rate for a van of its own on a delivery service of its own, and its login.</summary>
@@ -134,11 +90,11 @@ namespace TransportTests
             Fill(f, s, "TextBoxForename", "Rita", "TextBoxSurname", "Reg " + tag, "TextBoxEmail", email, "TextBoxPhone", "0113 496 0000",
                 "TextBoxMobile", "07700 900123", "TextBoxStreet", "2 New Road", "TextBoxCity", "York", "TextBoxPostcode", "YO1 7HH",
                 "$TextBox1", name, "$TextBox2", "pw-" + tag);
-            Submit(s, f);
+            s.Submit(f);
             Assert.Contains("Registration Complete", s.Html);
             Assert.Contains("Thanks for registering.", Assert.Single(Mail.Holding(email)));
 
-            Site client = LogIn(name, "pw-" + tag, "bookings.aspx");
+            Site client = Site.LogIn(name, "pw-" + tag, "bookings.aspx");
             Assert.EndsWith("bookings.aspx", client.Url.AbsolutePath);
             Assert.Contains("My bookings", client.Html);
             person saved = new LoginManager(Db.Cached()).LoadUser(name);
@@ -146,7 +102,7 @@ namespace TransportTests
             Assert.Equal(PersonType.Client, saved.PersonType);
             client.Get("NewBooking.aspx?New=1"); // the registered address is the one "My address" puts on a leg
             string home = Regex.Matches(client.Html, "name=\"([^\"]*btnMyAddress)\"").Cast<Match>().Last().Groups[1].Value;
-            Submit(client, new Dictionary<string, string> { { home, "My address" } });
+            client.Submit(new Dictionary<string, string> { { home, "My address" } });
             Assert.Contains("Dropoff Details: 2 New Road", client.Html);
 
             Site again = new Site();
@@ -154,7 +110,7 @@ namespace TransportTests
             f = new Dictionary<string, string> { { P + "Button1", "Register" } };
             Fill(f, again, "TextBoxForename", "Other", "TextBoxSurname", "Person", "TextBoxEmail", "other" + email, "TextBoxPhone", "1",
                 "$TextBox1", name.ToUpper(), "$TextBox2", "other-pw");
-            Submit(again, f);
+            again.Submit(f);
             Assert.Contains("Username taken, please try a different username.", again.Html);
             Assert.Equal("pw-" + tag, new LoginManager(Db.Cached()).LoadUser(name).Password);
         }
@@ -172,7 +128,7 @@ namespace TransportTests
             }
             new JobManager(Db.Cached()).Save(j);
 
-            Site s = LogIn(c.Name, c.Password, "bookings.aspx");
+            Site s = Site.LogIn(c.Name, c.Password, "bookings.aspx");
             Assert.Contains("NewBooking.aspx?id=" + j.Id, s.Html);
             Assert.Contains("PO " + c.Tag, s.Html);
             Assert.Contains("Pickup Lane " + c.Tag, s.Html);
@@ -184,13 +140,13 @@ namespace TransportTests
         /// returns the page's answer to Complete.</summary>
         static Site Book(Customer c, out job booked)
         {
-            Site s = LogIn(c.Name, c.Password, "NewBooking.aspx?New=1");
+            Site s = Site.LogIn(c.Name, c.Password, "NewBooking.aspx?New=1");
             Assert.Contains("Van " + c.Tag, s.Html);
             string vehicles = s.Name("ASPxRadioButtonListVehicles"), services = s.Name("ASPxRadioButtonListService");
             string van = Regex.Match(s.Html, "name=\"" + Regex.Escape(vehicles) + "\" value=\"(\\d+)\"[^>]*>\\s*<label[^>]*>Van " + c.Tag).Groups[1].Value;
-            Submit(s, new Dictionary<string, string> { { vehicles, van }, { "__EVENTTARGET", vehicles } });
+            s.Submit(new Dictionary<string, string> { { vehicles, van }, { "__EVENTTARGET", vehicles } });
             string service = Regex.Match(s.Html, "name=\"" + Regex.Escape(services) + "\" value=\"(\\d+)\"[^>]*>\\s*<label[^>]*>Same day " + c.Tag).Groups[1].Value;
-            Submit(s, new Dictionary<string, string> { { services, service }, { "__EVENTTARGET", services } });
+            s.Submit(new Dictionary<string, string> { { services, service }, { "__EVENTTARGET", services } });
             Assert.Contains("Van mile " + c.Tag, s.Html); // the rate
 
             string[] legs = Regex.Matches(s.Html, "data-leg=['\"]([0-9a-f-]+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
@@ -203,16 +159,16 @@ namespace TransportTests
             Assert.Contains("LS1 4AP", s.Html);
             Assert.Contains("Cost: £50.00", s.Html); // 25 miles at £2
 
-            Submit(s, new Dictionary<string, string> { { s.Name("notesEditor"), "Ring the bell " + c.Tag }, { s.Name("btnSaveNote"), "Save note" } });
+            s.Submit(new Dictionary<string, string> { { s.Name("notesEditor"), "Ring the bell " + c.Tag }, { s.Name("btnSaveNote"), "Save note" } });
             Assert.Contains("Ring the bell " + c.Tag, s.Html);
 
-            Submit(s, new Dictionary<string, string> { { s.Name("btnAddStock"), "Add stock" } }); // on the first leg
+            s.Submit(new Dictionary<string, string> { { s.Name("btnAddStock"), "Add stock" } }); // on the first leg
             Assert.DoesNotMatch("id=\"[^\"]*ASPxPopupControlAddStock\"[^>]*display:none", s.Html);
-            Submit(s, new Dictionary<string, string> { { s.Name("txtDescription"), "Boxes " + c.Tag }, { s.Name("txtClientNumber"), "CN" + c.Tag },
+            s.Submit(new Dictionary<string, string> { { s.Name("txtDescription"), "Boxes " + c.Tag }, { s.Name("txtClientNumber"), "CN" + c.Tag },
                 { s.Name("txtNumberOfItems"), "2" }, { s.Name("ASPxButton5"), "Save" } });
             Assert.Contains("Boxes " + c.Tag, s.Html); // the item under its leg
 
-            Submit(s, new Dictionary<string, string> { { s.Name("ASPxTextBoxCREF"), "PO " + c.Tag }, { s.Name("ASPxButtonCompalte"), "Complete booking" } });
+            s.Submit(new Dictionary<string, string> { { s.Name("ASPxTextBoxCREF"), "PO " + c.Tag }, { s.Name("ASPxButtonCompalte"), "Complete booking" } });
             booked = null;
             string cart = Field(s.Html, "cartId");
             Guid id = cart != null ? new Guid(cart)

@@ -44,6 +44,45 @@ namespace TransportTests
             return Send(new Uri(Url, action), "application/x-www-form-urlencoded", body.ToString());
         }
 
+        /// <summary>Posts the whole form as a browser does (inputs with values, ticked boxes and radios, selected
+        /// options, text areas) with the given fields changed: a button's name, or __EVENTTARGET for an auto-postback list.</summary>
+        public string Submit(IDictionary<string, string> changes)
+        {
+            Dictionary<string, string> f = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Html, "<input[^>]*>"))
+            {
+                string name = Attr(m.Value, "name"), type = (Attr(m.Value, "type") ?? "text").ToLower();
+                if (name == null || type == "submit" || type == "image" || type == "button" || type == "hidden") continue;
+                if ((type == "checkbox" || type == "radio") && !m.Value.Contains("checked")) continue;
+                f[name] = Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : "");
+            }
+            foreach (Match m in Regex.Matches(Html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+            {
+                Match o = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>");
+                if (!o.Success) o = Regex.Match(m.Groups[2].Value, "<option[^>]*>");
+                if (o.Success) f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = Attr(o.Value, "value") ?? "";
+            }
+            foreach (Match m in Regex.Matches(Html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline))
+                f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = HttpUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
+            foreach (KeyValuePair<string, string> c in changes) f[c.Key] = c.Value;
+            return Post(f);
+        }
+
+        static string Attr(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+            return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+
+        /// <summary>A browser that has logged in on login.aspx (sent there from returnUrl, when given).</summary>
+        public static Site LogIn(string username, string password, string returnUrl = null)
+        {
+            Site s = new Site();
+            s.Get(returnUrl == null ? "login.aspx" : "login.aspx?ReturnUrl=" + HttpUtility.UrlEncode("/" + returnUrl));
+            s.Post(new Dictionary<string, string> { { s.Name("txtUsername"), username }, { s.Name("txtPassword"), password }, { s.Name("btnLogin"), "Log in" } });
+            return s;
+        }
+
         /// <summary>The name attribute of the input whose id ends with the given server ID.</summary>
         public string Name(string id)
         {

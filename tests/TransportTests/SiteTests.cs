@@ -22,14 +22,6 @@ namespace TransportTests
             return u.Username;
         }
 
-        static Site LoggedIn(string username, string password)
-        {
-            Site s = new Site();
-            s.Get("login.aspx");
-            s.Post(new Dictionary<string, string> { { s.Name("txtUsername"), username }, { s.Name("txtPassword"), password }, { s.Name("btnLogin"), "Log in" } });
-            return s;
-        }
-
         [Fact]
         public void HomeShowsContentMenuAndTitle()
         {
@@ -87,10 +79,10 @@ namespace TransportTests
         public void LoginIsRefusedWithAReason()
         {
             string client = NewUser(PersonType.Client, false, "secret1"), driver = NewUser(PersonType.Driver, false, "secret1");
-            Site s = LoggedIn(client, "wrong1");
+            Site s = Site.LogIn(client, "wrong1");
             Assert.EndsWith("/login.aspx", s.Url.AbsolutePath);
             Assert.Contains("Invalid user name or password.", s.Html);
-            s = LoggedIn(driver, "secret1");
+            s = Site.LogIn(driver, "secret1");
             Assert.EndsWith("/login.aspx", s.Url.AbsolutePath);
             Assert.Contains("Only clients can login.", s.Html);
             s.Get("MyAccount.aspx");
@@ -107,7 +99,7 @@ namespace TransportTests
             new ConfigManager(Db.Cached()).SaveVehicleTypes(vts);
             // The site reads its cache: an administrator reloads it (admin.aspx "Reload settings").
             string admin = NewUser(PersonType.Staff, true, "secret1");
-            Site s = LoggedIn(admin, "secret1");
+            Site s = Site.LogIn(admin, "secret1");
             s.Get("admin.aspx");
             s.Post(new Dictionary<string, string> { { s.Name("$Button3"), "Reload settings" } });
             byte[] got = new WebClient().DownloadData(new Uri(new Uri(Site.Root), "signature.aspx?type=2&id=" + vt.Id));
@@ -118,7 +110,7 @@ namespace TransportTests
         public void AdministratorEditsAContentBlock()
         {
             string admin = NewUser(PersonType.Staff, true, "secret1"), name = Fresh();
-            Site s = LoggedIn(admin, "secret1");
+            Site s = Site.LogIn(admin, "secret1");
             s.Get("Info.aspx?cid=" + name);
             s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditor1"), Uri.EscapeDataString("<p>Edited " + name + "</p>") },
                 { s.Name("Paragraph1$ASPxButton1"), "Save" } });

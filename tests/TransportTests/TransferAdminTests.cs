@@ -18,42 +18,6 @@ namespace TransportTests
     {
         const string Wiz = "ctl00$ContentPlaceHolder1$wiz$";
 
-        /// <summary>Every field a browser would post: inputs with their values, ticked boxes, selected options, text areas.</summary>
-        static Dictionary<string, string> Form(string html)
-        {
-            var f = new Dictionary<string, string>();
-            foreach (Match m in Regex.Matches(html, "<input[^>]*>"))
-            {
-                string name = Attr(m.Value, "name"), type = (Attr(m.Value, "type") ?? "text").ToLower();
-                if (name == null || type == "submit" || type == "image" || type == "hidden") continue;
-                if ((type == "checkbox" || type == "radio") && !m.Value.Contains("checked")) continue;
-                f[name] = Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : "");
-            }
-            foreach (Match m in Regex.Matches(html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
-            {
-                Match o = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*>");
-                if (!o.Success) o = Regex.Match(m.Groups[2].Value, "<option[^>]*>");
-                if (o.Success) f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = Attr(o.Value, "value") ?? "";
-            }
-            foreach (Match m in Regex.Matches(html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline))
-                f[HttpUtility.HtmlDecode(m.Groups[1].Value)] = HttpUtility.HtmlDecode(m.Groups[2].Value.TrimStart('\r', '\n'));
-            return f;
-        }
-
-        static string Attr(string tag, string name)
-        {
-            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
-            return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
-        }
-
-        /// <summary>Posts the page's whole form with the given fields changed.</summary>
-        static string Submit(Site s, Dictionary<string, string> changes)
-        {
-            var f = Form(s.Html);
-            foreach (var c in changes) f[c.Key] = c.Value;
-            return s.Post(f);
-        }
-
         static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
 
         /// <summary>A client user (WebLogin takes clients only), saved through LoginManager, logged in through login.aspx.</summary>
@@ -63,9 +27,7 @@ namespace TransportTests
             user u = new user { Username = name, Password = "pw-" + name, Administrator = administrator, PersonType = PersonType.Client };
             u.Firstname = "Test"; u.Surname = name;
             new LoginManager(cs).SaveUsers(new users { u });
-            Site s = new Site();
-            s.Get("login.aspx?ReturnUrl=%2fDefault.aspx");
-            s.Post(new Dictionary<string, string> { { s.Name("txtUsername"), name }, { s.Name("txtPassword"), "pw-" + name }, { s.Name("btnLogin"), "Log in" } });
+            Site s = Site.LogIn(name, "pw-" + name, "Default.aspx");
             Assert.DoesNotContain("login.aspx", s.Url.ToString()); // logged in: sent on to the ReturnUrl
             return s;
         }
@@ -76,7 +38,7 @@ namespace TransportTests
             Assert.Contains("ASPxButton1", admin.Html);
             var f = changes ?? new Dictionary<string, string>();
             f["ctl00$ContentPlaceHolder1$" + button] = "x";
-            Submit(admin, f);
+            admin.Submit(f);
         }
 
         static applicationInfo Setting(string name, string def)
@@ -116,12 +78,12 @@ namespace TransportTests
 
                 Site tile = new Site(); // a tile's Book Now button leads to the second step
                 tile.Get("BookingTransfers.aspx");
-                Submit(tile, new Dictionary<string, string> { { Wiz + ((chargeType)cts[0]).Id, "Book Now" } });
+                tile.Submit(new Dictionary<string, string> { { Wiz + ((chargeType)cts[0]).Id, "Book Now" } });
                 Assert.Contains(vt.Id.ToString(), tile.Html);
 
                 Site s = new Site();
                 s.Get("BookingTransfers.aspx");
-                Submit(s, new Dictionary<string, string> { { Wiz + "txtZip", zip + " 1AB" }, { Wiz + "DropDownListTransfers", airport.Id.ToString() },
+                s.Submit(new Dictionary<string, string> { { Wiz + "txtZip", zip + " 1AB" }, { Wiz + "DropDownListTransfers", airport.Id.ToString() },
                     { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
                 Assert.Contains(vt.Id.ToString(), s.Html);
                 Assert.EndsWith("20.00", Regex.Match(s.Html, "Total: [^<]*").Value); // the price for the choice
@@ -129,19 +91,19 @@ namespace TransportTests
                 var step2 = new Dictionary<string, string> { { Wiz + "rblTransferType", "To Airport" }, { Wiz + "rblVehicles", vt.Id.ToString() },
                     { Wiz + "txtLegDate", "31/02/2030" }, { Wiz + "DropDownList3", "10" }, { Wiz + "DropDownList4", "30" },
                     { Wiz + "txtFlightNumber", "BA123" }, { Wiz + "txtDepartCity", "Malaga" }, { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } };
-                Submit(s, step2); // a date that can't be read is refused
+                s.Submit(step2); // a date that can't be read is refused
                 Assert.Contains("Bookings must be ", s.Html); // cvDate's message
                 Assert.Contains("txtFlightNumber", s.Html);
                 step2[Wiz + "txtLegDate"] = DateTime.Today.AddDays(7).ToString("dd/MM/yyyy");
-                Submit(s, step2);
+                s.Submit(step2);
                 Assert.Contains("txtEmail", s.Html);
 
-                Submit(s, new Dictionary<string, string> { { Wiz + "txtName", "Ann Visitor " + tag }, { Wiz + "ucAddress$txtStreet", "1 High Street" }, { Wiz + "ucAddress$txtZip", "SW1A 1AA" },
+                s.Submit(new Dictionary<string, string> { { Wiz + "txtName", "Ann Visitor " + tag }, { Wiz + "ucAddress$txtStreet", "1 High Street" }, { Wiz + "ucAddress$txtZip", "SW1A 1AA" },
                     { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" }, { Wiz + "txtSpecial", "Child seat " + tag },
                     { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } });
                 Assert.Contains("BA123", s.Html); // the legs on the last step
 
-                Submit(s, new Dictionary<string, string> { { Wiz + "FinishNavigationTemplateContainerID$FinishButton", "Finish" } });
+                s.Submit(new Dictionary<string, string> { { Wiz + "FinishNavigationTemplateContainerID$FinishButton", "Finish" } });
                 Assert.Matches("<form[^>]*action=\"" + Regex.Escape(payUrl) + "\"", s.Html);
                 Assert.Contains("value=\"ann@example.com\"", s.Html);
                 Assert.Contains("name=\"amount\" type=\"hidden\" value=\"20.00\"", s.Html);
