@@ -26,11 +26,6 @@ namespace TransportTests
             return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
         }
 
-        static applicationInfo Setting(string name, string def)
-        {
-            return new ConfigManager(Db.Cached()).GetAppData(null, name).GetByValueName(name, def);
-        }
-
         /// <summary>An administrator presses admin.aspx's reload button, so the site reads settings, lookups and vehicle types again.</summary>
         static void Reload()
         {
@@ -187,7 +182,7 @@ namespace TransportTests
             ConfigManager cm = new ConfigManager(Db.Cached());
             foreach (var v in values)
             {
-                applicationInfo a = Setting(v.Key, Defaults[v.Key]);
+                applicationInfo a = Db.Setting(v.Key, Defaults[v.Key]);
                 old[a] = a.AppValue;
                 a.AppValue = v.Value;
                 cm.SaveAppData(a);

@@ -26,5 +26,11 @@ namespace TransportTests
             }
             return ConnectionString;
         }
+
+        /// <summary>A setting as the database holds it (the default when it has none).</summary>
+        public static applicationInfo Setting(string name, string def)
+        {
+            return new ConfigManager(Cached()).GetAppData(null, name).GetByValueName(name, def);
+        }
     }
 }

@@ -41,11 +41,6 @@ namespace TransportTests
             admin.Submit(f);
         }
 
-        static applicationInfo Setting(string name, string def)
-        {
-            return new ConfigManager(Db.Cached()).GetAppData(null, name).GetByValueName(name, def);
-        }
-
         [Fact]
         public void VisitorBooksTransferAndIsSentToPayment()
         {
@@ -64,13 +59,13 @@ namespace TransportTests
             foreach (var p in new[] { Tuple.Create("CollectAtSite", 20m), Tuple.Create("CollectAtAirport", 25m) })
                 cts.Add(new chargeType { Action = p.Item1, Cost = p.Item2, Description = "Saloon to " + tag, OwnerId = airport.Id, Region = region, VehicleTypeId = vt, CostType = fare });
             new JobManager(cs).SaveTransfers(new List<transfer> { new transfer(airport, cts) });
-            applicationInfo serves = Setting(applicaionInfos.TRANSFER + "_" + tag, airport.Id.ToString());
+            applicationInfo serves = Db.Setting(applicaionInfos.TRANSFER + "_" + tag, airport.Id.ToString());
             cm.SaveAppData(serves);
-            applicationInfo url = Setting(applicaionInfos.PAYMENT_PROVIDER_URL, "");
+            applicationInfo url = Db.Setting(applicaionInfos.PAYMENT_PROVIDER_URL, "");
             string oldUrl = url.AppValue, payUrl = new Uri(new Uri(Site.Root), "paytest.aspx").ToString();
             url.AppValue = payUrl;
             cm.SaveAppData(url);
-            int reference = int.Parse(Setting(applicaionInfos.JOB_REF, "1").AppValue);
+            int reference = int.Parse(Db.Setting(applicaionInfos.JOB_REF, "1").AppValue);
             Site admin = LogIn(true);
             try
             {
@@ -112,7 +107,7 @@ namespace TransportTests
                 job j = new JobManager(cs).Load(jobId);
                 Assert.Matches("^WEB\\d+$", j.Ref);
                 Assert.True(int.Parse(j.Ref.Substring(3)) >= reference);
-                Assert.True(int.Parse(Setting(applicaionInfos.JOB_REF, "1").AppValue) > int.Parse(j.Ref.Substring(3)));
+                Assert.True(int.Parse(Db.Setting(applicaionInfos.JOB_REF, "1").AppValue) > int.Parse(j.Ref.Substring(3)));
                 Assert.Equal(2, j.JobLegs.Count);
                 Assert.Equal(1, j.JobLegs.FirstLeg.Charges.Count);
                 Assert.Equal(20m, ((charge)j.JobLegs.FirstLeg.Charges[0]).Cost);
@@ -140,11 +135,11 @@ namespace TransportTests
         public void AdministratorSavesSetting()
         {
             Site admin = LogIn(true);
-            string old = Setting(applicaionInfos.AVERAGE_SPEED, "50").AppValue;
+            string old = Db.Setting(applicaionInfos.AVERAGE_SPEED, "50").AppValue;
             try
             {
                 AdminClick(admin, "ASPxButton1", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtSpeed", "61" } });
-                Assert.Equal("61", Setting(applicaionInfos.AVERAGE_SPEED, "50").AppValue);
+                Assert.Equal("61", Db.Setting(applicaionInfos.AVERAGE_SPEED, "50").AppValue);
                 admin.Get("admin.aspx");
                 Assert.Contains("value=\"61\"", admin.Html);
                 Assert.Matches("id=\"ctl00_ContentPlaceHolder1_lblDbError\"[^>]*></span>", admin.Html); // loadSettings ran to the end
