@@ -20,7 +20,7 @@ wait_for() { for i in $(seq 150); do listening $1 && return 0; sleep 0.2; done; 
 
 pg_ctlcluster 15 main start 2>/dev/null || true
 wait_for 5432
-su postgres -c "psql -qX -c \"ALTER USER postgres PASSWORD 'postgres'\"" >/dev/null
+su postgres -c "env -u PGHOST -u PGPASSWORD psql -qX -c \"ALTER USER postgres PASSWORD 'postgres'\"" >/dev/null
 APP_DATA=003_fenberel/src/app_data
 if [ "${FRESH_DB:-}" = 1 ]; then dropdb --force --if-exists transport_db; fi
 if [ -z "$(psql -XtA -d postgres -c "select 1 from pg_database where datname = 'transport_db'")" ]; then
