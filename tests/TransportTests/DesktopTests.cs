@@ -115,10 +115,11 @@ namespace TransportTests
         }
 
         [Fact]
-        public void AttachDBMakesADatabaseFromADumpAndCleansIt()
+        public void AttachDBMakesADatabaseFromADumpAndEndsItsLogins()
         {
             string name = "attached_" + Guid.NewGuid().ToString("N").Substring(0, 10);
             string dump = Path.GetTempFileName();
+            Assert.NotNull(new LoginManager(Cs).Login(SavedUser(PersonType.Operator).Username, Password)); // a login still active in the file
             var pgDump = new ProcessStartInfo("pg_dump", string.Format("--no-owner --no-privileges -f {0} {1}", dump, Server.InitialCatalog)) { UseShellExecute = false };
             foreach (var v in new[] { "PGHOST=127.0.0.1", "PGPORT=5432", "PGUSER=postgres", "PGPASSWORD=postgres" })
                 if (Environment.GetEnvironmentVariable(v.Split('=')[0]) == null) pgDump.EnvironmentVariables[v.Split('=')[0]] = v.Split('=')[1];
@@ -132,6 +133,7 @@ namespace TransportTests
 
                 Assert.Equal(Path.Combine(Path.GetDirectoryName(HelpDb("master").Tables[1].Rows[0]["filename"].ToString()), name + ".mdf"),
                              HelpDb(name).Tables[1].Rows[0]["filename"].ToString());
+                Assert.Empty(lm.LoadLogins());
                 Assert.True(lm.RefreshCache());
                 Assert.True(cache.AppInfo.Count > 0);
             }

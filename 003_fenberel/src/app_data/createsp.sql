@@ -480,9 +480,12 @@ BEGIN
 END
 $$;
 GO
--- Run after a database file is attached; nothing to clean here.
+-- Run after a database file is attached: the logins still active where the file came from end here,
+-- so that they hold no licence seats on this machine.
 CREATE OR REPLACE FUNCTION sp_clean_db() RETURNS void
-LANGUAGE plpgsql AS $$ BEGIN NULL; END $$;
+LANGUAGE sql AS $$
+    UPDATE logins SET login_deleted = localtimestamp(0) WHERE login_deleted IS NULL;
+$$;
 GO
 
 ------------------------------------------------------------------------------------------------
