@@ -121,6 +121,8 @@ namespace fenberel
                 rootWebConfig.AppSettings.Settings["stylename"].Value = txtStyleName.Text;
                 rootWebConfig.ConnectionStrings.ConnectionStrings["ConnectionString"].ConnectionString = txtDb.Text;
                 rootWebConfig.Save();
+                // Mono does not restart the site on its own save, as IIS does: restart once this answer has gone.
+                System.Threading.Tasks.Task.Delay(1000).ContinueWith(t => HttpRuntime.UnloadAppDomain());
 
                 lblDbError.Text = "web.config saved";
             }

@@ -174,24 +174,31 @@ namespace TransportTests
         }
 
         [Fact]
-        public void WebConfigSaveWritesStyleName()
+        public void WebConfigSaveWritesStyleNameAndTheSiteUsesIt()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "003_fenberel/src/web.config"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
             string path = Path.Combine(dir, "003_fenberel/src/web.config");
             byte[] original = File.ReadAllBytes(path);
+            string style = "style" + Tag();
+            new ConfigManager(Db.Cached()).SaveWebtext(style + "home", "Home text of " + style);
             Site admin = LogIn(true);
             try
             {
-                AdminClick(admin, "Button2", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtStyleName", "teststyle" } });
+                AdminClick(admin, "Button2", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtStyleName", style } });
                 Assert.Contains("web.config saved", admin.Html);
                 string saved = File.ReadAllText(path);
-                Assert.Contains("value=\"teststyle\"", saved);
+                Assert.Contains("value=\"" + style + "\"", saved);
                 Assert.Contains("pickupDirectoryLocation=", saved); // the mail settings are kept
+                System.Threading.Thread.Sleep(2000);   // the site restarts a second after its answer
+                admin.Get("Default.aspx");
+                Assert.Contains("Home text of " + style, admin.Html);
             }
             finally
             {
                 File.WriteAllBytes(path, original);
+                System.Threading.Thread.Sleep(1000);   // and on the file put back, before the next test
+                admin.Get("Default.aspx");
             }
         }
     }
