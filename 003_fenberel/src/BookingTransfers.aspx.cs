@@ -278,6 +278,7 @@ namespace fenberel
                 stockAction sa1 = new stockAction();
                 l1.PhoneNumber = txtMobile.Text;
                 l1.Email = txtEmail.Text;
+                l1.Address.Copy(ucAddress.GetAddress(), true);
                 // The date is parsed from the date text plus the hour and minute lists, as "date
                 // hh:mm", using the page culture. Text that cannot be parsed throws.
                 l1.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text));
@@ -320,6 +321,7 @@ namespace fenberel
                     jobLeg l3 = j.AddNewLeg();
                     l3.LegReference = txtReturnFlightNumber.Text;
                     l3.SiteReference = txtDepartCityReturn.Text;
+                    l3.Address.Copy(selectedTransfer.Address, true);
                     l3.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text));
                     l3.Date = DateTime.Parse(TextBox1.Text);
 
@@ -331,6 +333,7 @@ namespace fenberel
                     l3.StockActions.Add(sa3);
 
                     jobLeg l4 = j.AddNewLeg();
+                    l4.Address.Copy(ucAddress.GetAddress(), true);
                     l4.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text));
 
                     stockAction sa4 = new stockAction();
@@ -378,6 +381,7 @@ namespace fenberel
 
 
                 jobLeg l2 = j.AddNewLeg();
+                l2.Address.Copy(ucAddress.GetAddress(), true);
                 l2.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text));
 
                 stockAction sa5 = new stockAction();
@@ -392,6 +396,7 @@ namespace fenberel
 
 
                     jobLeg l3 = j.AddNewLeg();
+                    l3.Address.Copy(ucAddress.GetAddress(), true);
                     l3.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text));
 
 
@@ -405,6 +410,7 @@ namespace fenberel
                     jobLeg l4 = j.AddNewLeg();
                     l4.LegReference = txtReturnFlightNumber.Text;
                     l4.SiteReference = txtDepartCityReturn.Text;
+                    l4.Address.Copy(selectedTransfer.Address, true);
 
                     l4.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text));
                     l4.Date = DateTime.Parse(TextBox1.Text);
@@ -554,13 +560,13 @@ namespace fenberel
         }
 
         /// <summary>
-        /// Fails when the chosen time plus the advance hours falls before now, and when the date is
-        /// empty or cannot be parsed (btnBook_Click parses it later without a check).
+        /// Fails when the chosen time is earlier than now plus the advance hours, and when the date
+        /// is empty or cannot be parsed (btnBook_Click parses it later without a check).
         /// </summary>
         protected void cvDate_ServerValidate(object source, ServerValidateEventArgs args)
         {
             DateTime d;
-            if (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d) || d.AddHours(cache.AppInfo.GetByValueName(applicaionInfos.ADV_BK_HRS, "0").AppIntValue) < DateTime.Now)
+            if (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d) || d < DateTime.Now.AddHours(cache.AppInfo.GetByValueName(applicaionInfos.ADV_BK_HRS, "0").AppIntValue))
                 args.IsValid = false;
         }
 

@@ -39,7 +39,7 @@ namespace TransportTests
         }
 
         /// <summary>A client with a home address and a mileage rate for a van of its own on a delivery service of its own, and its login.</summary>
-        class Customer
+        internal class Customer
         {
             public string Tag = ClientPageTests.Tag(), Name, Password = "pw-secret";
             public client Client;

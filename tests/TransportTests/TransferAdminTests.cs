@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using TransportEntities;
@@ -41,83 +42,137 @@ namespace TransportTests
             admin.Submit(f);
         }
 
+        /// <summary>
+        /// A transfer of its own: an airport serving a region whose postcode prefix is Zip, a saloon at 20.00 to the airport and
+        /// 25.00 from it. While it is in use the payment page is one of this machine and bookings must be 3 hours in advance.
+        /// </summary>
+        class Transfer : IDisposable
+        {
+            public string Tag = TransferAdminTests.Tag(), Zip = "Q" + new Random().Next(1000, 9999), PayUrl = new Uri(new Uri(Site.Root), "paytest.aspx").ToString();
+            public vehicleType Saloon;
+            public address Airport;
+            public chargeTypes Charges = new chargeTypes();
+            readonly Dictionary<applicationInfo, string> old = new Dictionary<applicationInfo, string>();
+            readonly Site admin = LogIn(true);
+
+            public Transfer()
+            {
+                string cs = Db.Cached();
+                ConfigManager cm = new ConfigManager(cs);
+                Saloon = new vehicleType { Description = "Saloon " + Tag };
+                cm.SaveVehicleTypes(new vehicleTypes { Saloon });
+                lookup region = new lookup(lookupTypes.Regions) { Name = "Region " + Tag };
+                region.Items.Add(new lookupItem { Description = Zip, LookupId = region.Id });
+                cm.SaveLookUp(region);
+                lookup fare = new lookup(lookupTypes.Client_Charges) { Name = "Fare " + Tag };
+                cm.SaveLookUp(fare);
+                Airport = new address { Name = "Airport " + Tag, Street = "Terminal 1", Town = "Stansted", Postcode = "CM24 1QW" };
+                foreach (var p in new[] { Tuple.Create("CollectAtSite", 20m), Tuple.Create("CollectAtAirport", 25m) })
+                    Charges.Add(new chargeType { Action = p.Item1, Cost = p.Item2, Description = "Saloon to " + Tag, OwnerId = Airport.Id, Region = region, VehicleTypeId = Saloon, CostType = fare });
+                new JobManager(cs).SaveTransfers(new List<transfer> { new transfer(Airport, Charges) });
+                cm.SaveAppData(Db.Setting(applicaionInfos.TRANSFER + "_" + Tag, Airport.Id.ToString()));
+                foreach (var v in new[] { Tuple.Create(applicaionInfos.PAYMENT_PROVIDER_URL, "", PayUrl), Tuple.Create(applicaionInfos.ADV_BK_HRS, "0", "3") })
+                {
+                    applicationInfo a = Db.Setting(v.Item1, v.Item2);
+                    old[a] = a.AppValue;
+                    a.AppValue = v.Item3;
+                    cm.SaveAppData(a);
+                }
+                AdminClick(admin, "Button3"); // reload the site's cache
+            }
+
+            public void Dispose()
+            {
+                foreach (var o in old) { o.Key.AppValue = o.Value; new ConfigManager(Db.Cached()).SaveAppData(o.Key); }
+                AdminClick(admin, "Button3");
+            }
+
+            /// <summary>Steps 1 and 2 of the wizard on s: the postcode, then the journey (with the return trip's fields, if any); returns step 2's fields.</summary>
+            public Dictionary<string, string> Journey(Site s, string direction, DateTime when, Dictionary<string, string> returnTrip = null)
+            {
+                s.Get("BookingTransfers.aspx");
+                s.Submit(new Dictionary<string, string> { { Wiz + "txtZip", Zip + " 1AB" }, { Wiz + "DropDownListTransfers", Airport.Id.ToString() },
+                    { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
+                Assert.Contains(Saloon.Id.ToString(), s.Html);
+                var step2 = new Dictionary<string, string> { { Wiz + "rblTransferType", direction }, { Wiz + "rblVehicles", Saloon.Id.ToString() },
+                    { Wiz + "txtLegDate", when.ToString("dd/MM/yyyy") }, { Wiz + "DropDownList3", when.ToString("HH") }, { Wiz + "DropDownList4", (when.Minute / 5 * 5).ToString("00") },
+                    { Wiz + "txtFlightNumber", "BA123" }, { Wiz + "txtDepartCity", "Malaga" }, { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } };
+                foreach (var f in returnTrip ?? new Dictionary<string, string>()) step2[f.Key] = f.Value;
+                s.Submit(step2);
+                return step2;
+            }
+
+            /// <summary>Finish: the job sent to the payment page, as saved.</summary>
+            public job Finish(Site s)
+            {
+                s.Submit(new Dictionary<string, string> { { Wiz + "FinishNavigationTemplateContainerID$FinishButton", "Finish" } });
+                Assert.Matches("<form[^>]*action=\"" + Regex.Escape(PayUrl) + "\"", s.Html);
+                return new JobManager(Db.Cached()).Load(new Guid(Regex.Match(s.Html, "name=\"cartId\" type=\"hidden\" value=\"([^\"]*)\"").Groups[1].Value));
+            }
+        }
+
         [Fact]
         public void VisitorBooksTransferAndIsSentToPayment()
         {
-            string cs = Db.Cached(), tag = Tag(), zip = "Q" + new Random().Next(1000, 9999);
-            ConfigManager cm = new ConfigManager(cs);
-            // A vehicle, a region whose postcode prefix is zip, a cost type; a transfer address owning two charges.
-            vehicleType vt = new vehicleType { Description = "Saloon " + tag };
-            cm.SaveVehicleTypes(new vehicleTypes { vt });
-            lookup region = new lookup(lookupTypes.Regions) { Name = "Region " + tag };
-            region.Items.Add(new lookupItem { Description = zip, LookupId = region.Id });
-            cm.SaveLookUp(region);
-            lookup fare = new lookup(lookupTypes.Client_Charges) { Name = "Fare " + tag };
-            cm.SaveLookUp(fare);
-            address airport = new address { Name = "Airport " + tag, Street = "Terminal 1", Town = "Stansted", Postcode = "CM24 1QW" };
-            chargeTypes cts = new chargeTypes();
-            foreach (var p in new[] { Tuple.Create("CollectAtSite", 20m), Tuple.Create("CollectAtAirport", 25m) })
-                cts.Add(new chargeType { Action = p.Item1, Cost = p.Item2, Description = "Saloon to " + tag, OwnerId = airport.Id, Region = region, VehicleTypeId = vt, CostType = fare });
-            new JobManager(cs).SaveTransfers(new List<transfer> { new transfer(airport, cts) });
-            applicationInfo serves = Db.Setting(applicaionInfos.TRANSFER + "_" + tag, airport.Id.ToString());
-            cm.SaveAppData(serves);
-            applicationInfo url = Db.Setting(applicaionInfos.PAYMENT_PROVIDER_URL, "");
-            string oldUrl = url.AppValue, payUrl = new Uri(new Uri(Site.Root), "paytest.aspx").ToString();
-            url.AppValue = payUrl;
-            cm.SaveAppData(url);
             int reference = int.Parse(Db.Setting(applicaionInfos.JOB_REF, "1").AppValue);
-            Site admin = LogIn(true);
-            try
+            using (Transfer t = new Transfer())
             {
-                AdminClick(admin, "Button3"); // reload the site's cache
-
                 Site tile = new Site(); // a tile's Book Now button leads to the second step
                 tile.Get("BookingTransfers.aspx");
-                tile.Submit(new Dictionary<string, string> { { Wiz + ((chargeType)cts[0]).Id, "Book Now" } });
-                Assert.Contains(vt.Id.ToString(), tile.Html);
+                tile.Submit(new Dictionary<string, string> { { Wiz + ((chargeType)t.Charges[0]).Id, "Book Now" } });
+                Assert.Contains(t.Saloon.Id.ToString(), tile.Html);
 
                 Site s = new Site();
-                s.Get("BookingTransfers.aspx");
-                s.Submit(new Dictionary<string, string> { { Wiz + "txtZip", zip + " 1AB" }, { Wiz + "DropDownListTransfers", airport.Id.ToString() },
-                    { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
-                Assert.Contains(vt.Id.ToString(), s.Html);
+                var step2 = t.Journey(s, "To Airport", DateTime.Now.AddMinutes(65)); // inside the 3 hours
                 Assert.EndsWith("20.00", Regex.Match(s.Html, "Total: [^<]*").Value); // the price for the choice
-
-                var step2 = new Dictionary<string, string> { { Wiz + "rblTransferType", "To Airport" }, { Wiz + "rblVehicles", vt.Id.ToString() },
-                    { Wiz + "txtLegDate", "31/02/2030" }, { Wiz + "DropDownList3", "10" }, { Wiz + "DropDownList4", "30" },
-                    { Wiz + "txtFlightNumber", "BA123" }, { Wiz + "txtDepartCity", "Malaga" }, { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } };
-                s.Submit(step2); // a date that can't be read is refused
-                Assert.Contains("Bookings must be ", s.Html); // cvDate's message
+                Assert.Contains("Bookings must be 3 hours in advance.", s.Html); // cvDate's message
                 Assert.Contains("txtFlightNumber", s.Html);
+                step2[Wiz + "txtLegDate"] = "31/02/2030"; // a date that can't be read is refused
+                s.Submit(step2);
+                Assert.Contains("Bookings must be ", s.Html);
                 step2[Wiz + "txtLegDate"] = DateTime.Today.AddDays(7).ToString("dd/MM/yyyy");
                 s.Submit(step2);
                 Assert.Contains("txtEmail", s.Html);
+                Assert.DoesNotContain("ImageButton2", s.Html); // no "Use my address" for a visitor
 
-                s.Submit(new Dictionary<string, string> { { Wiz + "txtName", "Ann Visitor " + tag }, { Wiz + "ucAddress$txtStreet", "1 High Street" }, { Wiz + "ucAddress$txtZip", "SW1A 1AA" },
-                    { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" }, { Wiz + "txtSpecial", "Child seat " + tag },
+                s.Submit(new Dictionary<string, string> { { Wiz + "txtName", "Ann Visitor " + t.Tag }, { Wiz + "ucAddress$txtStreet", "1 High Street" }, { Wiz + "ucAddress$txtZip", "SW1A 1AA" },
+                    { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" }, { Wiz + "txtSpecial", "Child seat " + t.Tag },
                     { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } });
                 Assert.Contains("BA123", s.Html); // the legs on the last step
 
-                s.Submit(new Dictionary<string, string> { { Wiz + "FinishNavigationTemplateContainerID$FinishButton", "Finish" } });
-                Assert.Matches("<form[^>]*action=\"" + Regex.Escape(payUrl) + "\"", s.Html);
+                job j = t.Finish(s);
                 Assert.Contains("value=\"ann@example.com\"", s.Html);
                 Assert.Contains("name=\"amount\" type=\"hidden\" value=\"20.00\"", s.Html);
-                Guid jobId = new Guid(Regex.Match(s.Html, "name=\"cartId\" type=\"hidden\" value=\"([^\"]*)\"").Groups[1].Value);
-
-                job j = new JobManager(cs).Load(jobId);
                 Assert.Matches("^WEB\\d+$", j.Ref);
                 Assert.True(int.Parse(j.Ref.Substring(3)) >= reference);
                 Assert.True(int.Parse(Db.Setting(applicaionInfos.JOB_REF, "1").AppValue) > int.Parse(j.Ref.Substring(3)));
                 Assert.Equal(2, j.JobLegs.Count);
                 Assert.Equal(1, j.JobLegs.FirstLeg.Charges.Count);
                 Assert.Equal(20m, ((charge)j.JobLegs.FirstLeg.Charges[0]).Cost);
-                Assert.Contains("***SPECIAL INSTRUCTION*** Child seat " + tag, ((note)j.Notes[0]).NoteText);
+                Assert.Equal(new[] { "1 High Street SW1A 1AA", "Terminal 1 CM24 1QW" }, j.JobLegs.Cast<jobLeg>().Select(l => l.Address.Street + " " + l.Address.Postcode));
+                Assert.Contains("***SPECIAL INSTRUCTION*** Child seat " + t.Tag, ((note)j.Notes[0]).NoteText);
             }
-            finally
+        }
+
+        [Fact]
+        public void ClientBooksReturnFromAirportWithMyAddress()
+        {
+            using (Transfer t = new Transfer())
             {
-                url.AppValue = oldUrl;
-                cm.SaveAppData(url);
-                AdminClick(admin, "Button3");
+                var c = new ClientPageTests.Customer();
+                Site s = Site.LogIn(c.Name, c.Password, "Default.aspx");
+                t.Journey(s, "From Airport", DateTime.Today.AddDays(7).AddHours(10), new Dictionary<string, string> { { Wiz + "cbReturn", "on" },
+                    { Wiz + "TextBox1", DateTime.Today.AddDays(14).ToString("dd/MM/yyyy") }, { Wiz + "txtReturnFlightNumber", "BA456" }, { Wiz + "txtDepartCityReturn", "Malaga" } });
+                s.Submit(new Dictionary<string, string> { { Wiz + "ucAddress$ImageButton2.x", "1" }, { Wiz + "ucAddress$ImageButton2.y", "1" } });
+
+
+                Assert.Contains("1 Home Street " + c.Tag, s.Html); // the Home address in the boxes
+                s.Submit(new Dictionary<string, string> { { Wiz + "txtName", "Ann " + c.Tag }, { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" },
+                    { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } });
+
+                job j = t.Finish(s); // Mono starts a multi-line box's text with the tabs of its indent, and a browser sends them back
+                Assert.Equal(new[] { "BA123 Terminal 1", " 1 Home Street " + c.Tag, " 1 Home Street " + c.Tag, "BA456 Terminal 1" },
+                    j.JobLegs.Cast<jobLeg>().Select(l => l.LegReference + " " + l.Address.Street.Trim()));
             }
         }
 

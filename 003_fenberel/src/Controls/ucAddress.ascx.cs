@@ -11,6 +11,7 @@ namespace fenberel.Controls
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            ImageButton2.Visible = fenberel.Classes.CurrentUser.Login != null; // "Use my address" for a logged-in client only
         }
 
         /// <summary>
@@ -43,7 +44,8 @@ namespace fenberel.Controls
         }
         
         /// <summary>
-        /// When nothing is stored, a new empty address is returned instead of null.
+        /// The stored address, or a new empty one when nothing is stored, with the street and
+        /// postcode shown in the control.
         /// </summary>
         public TransportEntities.address GetAddress()
         {
@@ -56,15 +58,23 @@ namespace fenberel.Controls
             {
                 address = new TransportEntities.address();
             }
+            address.Street = txtStreet.Text;
+            address.Postcode = txtZip.Text;
             return address;
         }
 
         protected void Button2_Click(object sender, EventArgs e)
         {
             // A null result from the lookup clears the stored address, so GetAddress then falls
-            // back to an empty one.
+            // back to an empty one. The user that WebLogin returns carries no addresses.
+            fenberel.Classes.CurrentUser.Login.User.Addresses = new TransportProcesses.ClientManager(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).LoadClient(fenberel.Classes.CurrentUser.Login.User.Id).Addresses;
             TransportEntities.address a = fenberel.Classes.CurrentUser.Login.User.Addresses.GetAddressType(TransportEntities.AddressType.Home.ToString());
             ViewState["address"] = a;
+            if (a != null)
+            {
+                txtStreet.Text = a.Street;
+                txtZip.Text = a.Postcode;
+            }
         }
 
     }
