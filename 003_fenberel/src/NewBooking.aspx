@@ -38,7 +38,7 @@
                 <Columns>
                     <dx:GridViewDataColumn Name="Search" Caption="Address">
                         <DataItemTemplate>
-                            <div class="jobleg" data-leg='<%# Eval("Id") %>'>
+                            <div class="jobleg" data-leg='<%# Eval("Id") %>' data-latlong='<%# Eval("Address.LatLong") %>'>
                                 <dx:ASPxTextBox ID="tbFindZip" runat="server" Columns="10" />
                                 <dx:ASPxButton ID="btnFindAddress" runat="server" Text="Find" UseSubmitBehavior="false" OnClientClick="return false;" />
                                 <dx:ASPxButton ID="btnMyAddress" runat="server" Text="My address" CommandArgument='<%# Eval("Id") %>' OnClick="btnMyAddress_Click" />
@@ -98,6 +98,8 @@
                     </DetailRow>
                 </Templates>
             </dx:ASPxGridView>
+            <%-- The map script clicks it once a leg has its place, so the grid shows the leg's distance and cost. --%>
+            <asp:Button ID="btnAddRoute" runat="server" OnClick="btnAddRoute_Click" style="display:none" />
 
     <%-- The grid's buttons open these popups, so they are re-rendered with the grid on a partial postback. --%>
 

@@ -1,6 +1,7 @@
 // A small stand-in for the DevExpress ASPx editors (DevExpress.Web.ASPxEditors), built on System.Web's
 // own controls, with only the members this project uses. Plain HTML and ordinary postbacks; no client
-// script library: ClientInstanceName and ClientSideEvents are stored only and render nothing.
+// script library: a ClientInstanceName (of the text box) and the ClientSideEvents handlers are rendered as
+// small plain script (ClientScripts, in Other.cs).
 // The combo and radio list derive from ListEditBase (a WebControl) instead of DropDownList /
 // RadioButtonList: their Items must be a ListEditItemCollection, and a "new Items" property makes the
 // markup parser's property lookup ambiguous under Mono.
@@ -29,6 +30,18 @@ namespace DevExpress.Web.ASPxEditors
     public class ASPxTextBox : TextBox
     {
         public string ClientInstanceName { get; set; }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ClientScripts.Register(this);
+        }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            ClientScripts.AddName(writer, ClientInstanceName);
+            base.AddAttributesToRender(writer);
+        }
     }
 
     public class ASPxLabel : Label { }
@@ -38,6 +51,21 @@ namespace DevExpress.Web.ASPxEditors
         readonly ButtonClientSideEvents clientSideEvents = new ButtonClientSideEvents();
         [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public ButtonClientSideEvents ClientSideEvents { get { return clientSideEvents; } }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ClientScripts.Register(this);
+        }
+
+        /// <summary>The Click handler runs before the button's own script (OnClientClick, then the postback).</summary>
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            string own = OnClientClick;
+            OnClientClick = ClientScripts.Call(clientSideEvents.Click) + own;
+            base.AddAttributesToRender(writer);
+            OnClientClick = own;
+        }
     }
 
     public class ASPxCheckBox : CheckBox
@@ -45,6 +73,18 @@ namespace DevExpress.Web.ASPxEditors
         readonly CheckBoxClientSideEvents clientSideEvents = new CheckBoxClientSideEvents();
         [PersistenceMode(PersistenceMode.InnerProperty), DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public CheckBoxClientSideEvents ClientSideEvents { get { return clientSideEvents; } }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ClientScripts.Register(this);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(clientSideEvents.CheckedChanged)) InputAttributes["onclick"] = ClientScripts.Call(clientSideEvents.CheckedChanged);
+            base.Render(writer);
+        }
     }
 
     public class ASPxMemo : TextBox

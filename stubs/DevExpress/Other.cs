@@ -1,6 +1,7 @@
 // A small stand-in for the other DevExpress ASP.NET controls this project names (popup, callback, HTML
 // editor, page control, nav bar, menu, site map data source), built on System.Web, with only the members
-// this project uses. Plain HTML, no client script library: ClientInstanceName is stored only.
+// this project uses. Plain HTML; what the page code sets for the browser is rendered as small plain script
+// (ClientScripts below): no client script library.
 //
 // Markup shapes:
 //   <dx:ASPxPopupControl ID="p" runat="server" HeaderText="..." ClientInstanceName="...">
@@ -33,8 +34,60 @@ namespace DevExpress.Web
 
 namespace DevExpress.Web.ASPxClasses
 {
-    /// <summary>Base of the editors' ClientSideEvents: handlers are stored only, nothing is rendered.</summary>
+    /// <summary>Base of the editors' ClientSideEvents: each handler ("function(s, e){...}") is rendered on its element.</summary>
     public abstract class ClientSideEvents { }
+
+    /// <summary>
+    /// The client side of the stand-in, one small script a page. Each element marked data-dx-name (a control's
+    /// ClientInstanceName) becomes a global object, at load and after each partial update, with only the members
+    /// the site's scripts call: Show/Hide of a popup, PerformCallback of a callback, GetChecked of a check box,
+    /// GetText of a text box. A ClientSideEvents handler is called with (s, e): s made the same way, e empty.
+    /// </summary>
+    static class ClientScripts
+    {
+        const string Script = @"var dx = {
+    client: function (el) {
+        var c = {};
+        if (el.type == 'checkbox') c.GetChecked = function () { return el.checked; };
+        else if (el.type == 'text') c.GetText = function () { return el.value; };
+        if (el.getAttribute('data-dx-popup') != null) {
+            c.Show = function () { dx.show(el, true); };
+            c.Hide = function () { dx.show(el, false); };
+        }
+        if (el.getAttribute('data-dx-callback') != null)
+            c.PerformCallback = function (arg) { WebForm_DoCallback(el.getAttribute('data-dx-callback'), arg, function () { }, null, null, true); };
+        return c;
+    },
+    show: function (el, shown) {
+        el.style.display = shown ? 'block' : 'none';
+        document.getElementById(el.id + '_shown').value = shown ? '1' : '0';
+    },
+    bind: function () {
+        var els = document.querySelectorAll('[data-dx-name]');
+        for (var i = 0; i < els.length; i++) window[els[i].getAttribute('data-dx-name')] = dx.client(els[i]);
+    }
+};
+window.addEventListener('load', function () {
+    dx.bind();
+    if (window.Sys && Sys.WebForms) Sys.WebForms.PageRequestManager.getInstance().add_endRequest(dx.bind);
+});";
+
+        public static void Register(Control control)
+        {
+            if (control.Page != null) control.Page.ClientScript.RegisterClientScriptBlock(typeof(ClientScripts), "dx", Script, true);
+        }
+
+        /// <summary>The call of a handler, as the element's own event script; empty when there is none.</summary>
+        public static string Call(string handler)
+        {
+            return string.IsNullOrEmpty(handler) ? "" : "(" + handler + ")(dx.client(this), {});";
+        }
+
+        public static void AddName(HtmlTextWriter writer, string clientInstanceName)
+        {
+            if (!string.IsNullOrEmpty(clientInstanceName)) writer.AddAttribute("data-dx-name", clientInstanceName);
+        }
+    }
 
     /// <summary>A container for markup content (in a popup's or tab page's ContentCollection).</summary>
     [ParseChildren(false), PersistChildren(true)]
@@ -103,8 +156,10 @@ namespace DevExpress.Web.ASPxPopupControl
 {
     public class PopupControlContentControl : ContentControl { }
 
+    /// <summary>A div, hidden unless ShowOnPageLoad. The client's Show/Hide post back as ShowOnPageLoad (a hidden
+    /// field), as the popup's state does.</summary>
     [ParseChildren(true), PersistChildren(false)]
-    public class ASPxPopupControl : WebControl
+    public class ASPxPopupControl : WebControl, IPostBackDataHandler
     {
         readonly ContentControlCollection content;
         public ASPxPopupControl() : base(HtmlTextWriterTag.Div) { content = new ContentControlCollection(this); }
@@ -115,14 +170,23 @@ namespace DevExpress.Web.ASPxPopupControl
         public string HeaderText { get; set; }
         public string ClientInstanceName { get; set; }
 
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ClientScripts.Register(this);
+        }
+
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             if (!ShowOnPageLoad) writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+            writer.AddAttribute("data-dx-popup", "");
+            ClientScripts.AddName(writer, ClientInstanceName);
             base.AddAttributesToRender(writer);
         }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
+            writer.Write("<input type=\"hidden\" id=\"" + ClientID + "_shown\" name=\"" + UniqueID + "\" value=\"" + (ShowOnPageLoad ? "1" : "0") + "\" />");
             if (!string.IsNullOrEmpty(HeaderText))
             {
                 writer.RenderBeginTag(HtmlTextWriterTag.H3);
@@ -131,6 +195,14 @@ namespace DevExpress.Web.ASPxPopupControl
             }
             base.RenderContents(writer);
         }
+
+        bool IPostBackDataHandler.LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
+        {
+            ShowOnPageLoad = postCollection[postDataKey] == "1";
+            return false;
+        }
+
+        void IPostBackDataHandler.RaisePostDataChangedEvent() { }
     }
 }
 
@@ -144,12 +216,29 @@ namespace DevExpress.Web.ASPxCallback
     }
     public delegate void CallbackEventHandler(object source, CallbackEventArgs e);
 
-    /// <summary>Raises Callback for an ASP.NET client callback (__CALLBACKID = its UniqueID, __CALLBACKPARAM = the parameter); renders nothing.</summary>
+    /// <summary>Raises Callback for an ASP.NET client callback (__CALLBACKID = its UniqueID, __CALLBACKPARAM = the
+    /// parameter), which the client's PerformCallback(arg) sends; renders a hidden span for its client object.</summary>
     public class ASPxCallback : Control, ICallbackEventHandler
     {
         string parameter;
         public string ClientInstanceName { get; set; }
         public event CallbackEventHandler Callback;
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            Page.ClientScript.GetCallbackEventReference(this, "arg", "null", "null"); // registers the callback script
+            ClientScripts.Register(this);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.AddAttribute("data-dx-callback", UniqueID);
+            ClientScripts.AddName(writer, ClientInstanceName);
+            writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+            writer.RenderBeginTag(HtmlTextWriterTag.Span);
+            writer.RenderEndTag();
+        }
 
         void ICallbackEventHandler.RaiseCallbackEvent(string eventArgument) { parameter = eventArgument; }
 

@@ -131,9 +131,8 @@ namespace TransportTests
             Assert.Contains("images/blank.gif", s.Html); // not yet delivered
         }
 
-        /// <summary>A client books two places with a van on its own service, a note and a stock item, and completes;
-        /// returns the page's answer to Complete.</summary>
-        static Site Book(Customer c, out job booked)
+        /// <summary>A client starts a new booking with a van on its own service; returns the page and its two legs' ids.</summary>
+        static Site StartBooking(Customer c, out string[] legs)
         {
             Site s = Site.LogIn(c.Name, c.Password, "NewBooking.aspx?New=1");
             Assert.Contains("Van " + c.Tag, s.Html);
@@ -143,13 +142,27 @@ namespace TransportTests
             string service = Regex.Match(s.Html, "name=\"" + Regex.Escape(services) + "\" value=\"(\\d+)\"[^>]*>\\s*<label[^>]*>Same day " + c.Tag).Groups[1].Value;
             s.Submit(new Dictionary<string, string> { { services, service }, { "__EVENTTARGET", services } });
             Assert.Contains("Van mile " + c.Tag, s.Html); // the rate
-
-            string[] legs = Regex.Matches(s.Html, "data-leg=['\"]([0-9a-f-]+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            legs = Regex.Matches(s.Html, "data-leg=['\"]([0-9a-f-]+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(2, legs.Length);
-            string[] places = { "-1.55\",\"y\":\"53.8\",\"postcode\":\"LS1 4AP", "-1.08\",\"y\":\"53.96\",\"postcode\":\"YO1 7HH" };
-            for (int i = 0; i < 2; i++)
-                s.Send(new Uri(new Uri(Site.Root), "NewBooking.aspx/AddLocation"), "application/json; charset=utf-8",
-                    "{\"x\":\"" + places[i] + "\",\"number\":\"" + legs[i] + "\",\"distance\":\"" + (i * 25) + "\"}");
+            return s;
+        }
+
+        /// <summary>The page method AddLocation, as the map script calls it once a leg's place and distance are found.</summary>
+        static void AddLocation(Site s, string x, string y, string text, string leg, string distance)
+        {
+            s.Send(new Uri(new Uri(Site.Root), "NewBooking.aspx/AddLocation"), "application/json; charset=utf-8", string.Format(
+                "{{\"x\":\"{0}\",\"y\":\"{1}\",\"postcode\":\"{2}\",\"number\":\"{3}\",\"distance\":\"{4}\"}}", x, y, text, leg, distance));
+        }
+
+        /// <summary>A client books two places with a van on its own service, a note and a stock item, and completes;
+        /// returns the page's answer to Complete.</summary>
+        static Site Book(Customer c, out job booked)
+        {
+            string[] legs;
+            Site s = StartBooking(c, out legs);
+            Assert.Contains("FindAddress('" + legs[1] + "', '1')", HttpUtility.HtmlDecode(s.Html)); // Find runs the map script for its leg and row
+            AddLocation(s, "-1.55", "53.8", "LS1 4AP", legs[0], "0");
+            AddLocation(s, "-1.08", "53.96", "YO1 7HH", legs[1], "25");
             s.Get("NewBooking.aspx");
             Assert.Contains("LS1 4AP", s.Html);
             Assert.Contains("Cost: £50.00", s.Html); // 25 miles at £2
@@ -170,6 +183,51 @@ namespace TransportTests
                 : (Guid)new JobManager(Db.Cached()).GetClientJobs(c.Client.Id, Guid.Empty).Cast<jobSummary>().Single().Id;
             booked = new JobManager(Db.Cached()).Load(id);
             return s;
+        }
+
+        [Fact]
+        public void AddressKeptForTheAddressBookIsOfferedInTheNextBooking()
+        {
+            Customer c = new Customer();
+            Reload(); // the site reads its van and service
+            string[] legs;
+            Site s = StartBooking(c, out legs);
+            s.Submit(new Dictionary<string, string> { { s.Name("ASPxButtonEdit"), "Edit" } }); // the first leg's details
+            var details = new Dictionary<string, string> { { s.Name("ASPxButtonSaveLeg"), "Save" } };
+            Fill(details, s, "ASPxMemoAddress", "4 Park Row " + c.Tag, "ASPxTextBoxPostcode", "LS1 5HD", "ASPxTextBoxTime", "10:30", "aspxcheckboxSave", "on");
+            s.Submit(details);
+            Assert.Contains("Pickup Details: 4 Park Row " + c.Tag, s.Html);
+
+            s = StartBooking(c, out legs);
+            s.Submit(new Dictionary<string, string> { { Regex.Matches(s.Html, "name=\"([^\"]*btnAddressBook)\"").Cast<Match>().Last().Groups[1].Value, "Address book" } });
+            string select = "AddCurrentAddress('4 Park Row " + c.Tag + ", LS1 5HD', '";
+            Assert.Contains(select, HttpUtility.HtmlDecode(s.Html)); // its Select button puts it on the leg that the map script holds
+            AddLocation(s, "-1.55", "53.8", "4 Park Row " + c.Tag + ", LS1 5HD", legs[1], "12");
+            s.Get("NewBooking.aspx");
+            Assert.Contains("Dropoff Details: 4 Park Row " + c.Tag + ", LS1 5HD", s.Html);
+            Assert.Contains("Cost: £24.00", s.Html); // 12 miles at £2
+        }
+
+        [Fact]
+        public void TickingACollectedItemReachesThePage()
+        {
+            Customer c = new Customer();
+            WithSettings(new Dictionary<string, string> { { "WEBSITE_MODE", "1" } }, () =>
+            {
+                string[] legs;
+                Site s = StartBooking(c, out legs);
+                s.Submit(new Dictionary<string, string> { { s.Name("btnAddStock"), "Add stock" } });
+                s.Submit(new Dictionary<string, string> { { s.Name("rblAction"), "2" }, { s.Name("txtDescription"), "Boxes " + c.Tag }, { s.Name("ASPxButton5"), "Save" } }); // collected, not yet delivered
+                s.Submit(new Dictionary<string, string> { { s.Name("btnAddStock"), "Add stock" } });
+                string item = Regex.Match(HttpUtility.HtmlDecode(s.Html), "callback1.PerformCallback\\('([0-9a-f-]+)'").Groups[1].Value;
+                Assert.DoesNotMatch("<input[^>]*ChkAdd[^>]*checked", s.Html);
+
+                // s.GetChecked() of the ticked box, through the client callback that callback1.PerformCallback sends
+                s.Post(new Dictionary<string, string> { { "__CALLBACKID", Regex.Match(s.Html, "data-dx-callback=\"([^\"]*)\"").Groups[1].Value }, { "__CALLBACKPARAM", item + ";true" } });
+                s.Get("NewBooking.aspx");
+                s.Submit(new Dictionary<string, string> { { s.Name("btnAddStock"), "Add stock" } });
+                Assert.Matches("<input[^>]*ChkAdd[^>]*checked", s.Html);
+            });
         }
 
         /// <summary>The defaults the code gives these settings when they are missing (what a missing one is put back as).</summary>

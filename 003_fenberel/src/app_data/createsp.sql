@@ -1130,6 +1130,11 @@ BEGIN
         delivery_service_id = EXCLUDED.delivery_service_id;
 
     PERFORM jobs_save_addresses(p_jobleg, '/legs/leg');
+    -- A leg address kept for the address book belongs to the job's client.
+    UPDATE address SET person_id = (SELECT client_id FROM job WHERE job_id = p_job_id)
+    WHERE addressbook AND person_id IS NULL
+      AND address_id IN (SELECT jobs_guid(x.address_id) FROM XMLTABLE('/legs/leg' PASSING (p_jobleg::xml)
+                         COLUMNS address_id text PATH '@address_id') AS x);
 
     INSERT INTO job_leg (job_leg_id, job_id, address_id, driver_id, client_id, vehicle_id, "order",
                          time, distance, site_reference, leg_reference, job_leg_deleted,
