@@ -418,7 +418,6 @@ namespace TransportProcesses
                 SqlDataAdapter sqlDA = new SqlDataAdapter();
                 sqlDA.SelectCommand = new SqlCommand("sp_clean_db", conn);
                 sqlDA.SelectCommand.CommandType = CommandType.StoredProcedure;
-                sqlDA.Fill(new DataSet());
                 DataSet ds = new DataSet();
                 sqlDA.Fill(ds);
             }
