@@ -232,9 +232,10 @@ namespace TransportTests
 
         /// <summary>The defaults the code gives these settings when they are missing (what a missing one is put back as).</summary>
         static readonly Dictionary<string, string> Defaults = new Dictionary<string, string> { { "ALLOW_PAYMENT", "true" }, { "WEBSITE_MODE", "0" },
-            { "BOOKING_COMPLETE_PAGE", "bookings.aspx" }, { applicaionInfos.PAYMENT_PROVIDER_URL, "" }, { applicaionInfos.PAYMENT_PROVIDER_CUR, "GBP" } };
+            { "BOOKING_COMPLETE_PAGE", "bookings.aspx" }, { applicaionInfos.PAYMENT_PROVIDER_URL, "" }, { applicaionInfos.PAYMENT_PROVIDER_CUR, "GBP" },
+            { applicaionInfos.ADV_BK_HRS, "0" } };
 
-        static void WithSettings(Dictionary<string, string> values, Action act)
+        internal static void WithSettings(Dictionary<string, string> values, Action act)
         {
             var old = new Dictionary<applicationInfo, string>();
             ConfigManager cm = new ConfigManager(Db.Cached());

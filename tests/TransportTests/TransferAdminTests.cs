@@ -44,16 +44,14 @@ namespace TransportTests
 
         /// <summary>
         /// A transfer of its own: an airport serving a region whose postcode prefix is Zip, a saloon at 20.00 to the airport and
-        /// 25.00 from it. While it is in use the payment page is one of this machine and bookings must be 3 hours in advance.
+        /// 25.00 from it. While it is in use (Use) the payment page is one of this machine and bookings must be 3 hours in advance.
         /// </summary>
-        class Transfer : IDisposable
+        class Transfer
         {
             public string Tag = TransferAdminTests.Tag(), Zip = "Q" + new Random().Next(1000, 9999), PayUrl = new Uri(new Uri(Site.Root), "paytest.aspx").ToString();
             public vehicleType Saloon;
             public address Airport;
             public chargeTypes Charges = new chargeTypes();
-            readonly Dictionary<applicationInfo, string> old = new Dictionary<applicationInfo, string>();
-            readonly Site admin = LogIn(true);
 
             public Transfer()
             {
@@ -71,20 +69,12 @@ namespace TransportTests
                     Charges.Add(new chargeType { Action = p.Item1, Cost = p.Item2, Description = "Saloon to " + Tag, OwnerId = Airport.Id, Region = region, VehicleTypeId = Saloon, CostType = fare });
                 new JobManager(cs).SaveTransfers(new List<transfer> { new transfer(Airport, Charges) });
                 cm.SaveAppData(Db.Setting(applicaionInfos.TRANSFER + "_" + Tag, Airport.Id.ToString()));
-                foreach (var v in new[] { Tuple.Create(applicaionInfos.PAYMENT_PROVIDER_URL, "", PayUrl), Tuple.Create(applicaionInfos.ADV_BK_HRS, "0", "3") })
-                {
-                    applicationInfo a = Db.Setting(v.Item1, v.Item2);
-                    old[a] = a.AppValue;
-                    a.AppValue = v.Item3;
-                    cm.SaveAppData(a);
-                }
-                AdminClick(admin, "Button3"); // reload the site's cache
             }
 
-            public void Dispose()
+            /// <summary>Runs act on the site with the transfer and its settings read (settings put back after).</summary>
+            public void Use(Action act)
             {
-                foreach (var o in old) { o.Key.AppValue = o.Value; new ConfigManager(Db.Cached()).SaveAppData(o.Key); }
-                AdminClick(admin, "Button3");
+                ClientPageTests.WithSettings(new Dictionary<string, string> { { applicaionInfos.PAYMENT_PROVIDER_URL, PayUrl }, { applicaionInfos.ADV_BK_HRS, "3" } }, act);
             }
 
             /// <summary>Steps 1 and 2 of the wizard on s: the postcode, then the journey (with the return trip's fields, if any); returns step 2's fields.</summary>
@@ -115,7 +105,8 @@ namespace TransportTests
         public void VisitorBooksTransferAndIsSentToPayment()
         {
             int reference = int.Parse(Db.Setting(applicaionInfos.JOB_REF, "1").AppValue);
-            using (Transfer t = new Transfer())
+            Transfer t = new Transfer();
+            t.Use(() =>
             {
                 Site tile = new Site(); // a tile's Book Now button leads to the second step
                 tile.Get("BookingTransfers.aspx");
@@ -151,21 +142,20 @@ namespace TransportTests
                 Assert.Equal(20m, ((charge)j.JobLegs.FirstLeg.Charges[0]).Cost);
                 Assert.Equal(new[] { "1 High Street SW1A 1AA", "Terminal 1 CM24 1QW" }, j.JobLegs.Cast<jobLeg>().Select(l => l.Address.Street + " " + l.Address.Postcode));
                 Assert.Contains("***SPECIAL INSTRUCTION*** Child seat " + t.Tag, ((note)j.Notes[0]).NoteText);
-            }
+            });
         }
 
         [Fact]
         public void ClientBooksReturnFromAirportWithMyAddress()
         {
-            using (Transfer t = new Transfer())
+            Transfer t = new Transfer();
+            t.Use(() =>
             {
                 var c = new ClientPageTests.Customer();
                 Site s = Site.LogIn(c.Name, c.Password, "Default.aspx");
                 t.Journey(s, "From Airport", DateTime.Today.AddDays(7).AddHours(10), new Dictionary<string, string> { { Wiz + "cbReturn", "on" },
                     { Wiz + "TextBox1", DateTime.Today.AddDays(14).ToString("dd/MM/yyyy") }, { Wiz + "txtReturnFlightNumber", "BA456" }, { Wiz + "txtDepartCityReturn", "Malaga" } });
                 s.Submit(new Dictionary<string, string> { { Wiz + "ucAddress$ImageButton2.x", "1" }, { Wiz + "ucAddress$ImageButton2.y", "1" } });
-
-
                 Assert.Contains("1 Home Street " + c.Tag, s.Html); // the Home address in the boxes
                 s.Submit(new Dictionary<string, string> { { Wiz + "txtName", "Ann " + c.Tag }, { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" },
                     { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } });
@@ -173,7 +163,7 @@ namespace TransportTests
                 job j = t.Finish(s); // Mono starts a multi-line box's text with the tabs of its indent, and a browser sends them back
                 Assert.Equal(new[] { "BA123 Terminal 1", " 1 Home Street " + c.Tag, " 1 Home Street " + c.Tag, "BA456 Terminal 1" },
                     j.JobLegs.Cast<jobLeg>().Select(l => l.LegReference + " " + l.Address.Street.Trim()));
-            }
+            });
         }
 
         [Fact]
