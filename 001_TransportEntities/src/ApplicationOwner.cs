@@ -45,12 +45,13 @@ namespace TransportEntities
             xmlDoc.InsertBefore(xmldecl, root);
             return xmlDoc.OuterXml;
         }
+        private static XmlSerializer serialiser;
         public byte[] Serialise()
         {
             byte[] b = null;
             using (MemoryStream ms = new MemoryStream())
             {
-                XmlSerializer s = new XmlSerializer(typeof(applicationOwner), new Type[] { typeof(charge), typeof(bill), typeof(address), typeof(phone), typeof(jobLeg),typeof(lookup),typeof (jobSummary)});
+                XmlSerializer s = serialiser ?? (serialiser = new XmlSerializer(typeof(applicationOwner), new Type[] { typeof(charge), typeof(bill), typeof(address), typeof(phone), typeof(jobLeg),typeof(lookup),typeof (jobSummary)}));
                 s.Serialize(ms, this);
                 b = ms.ToArray();
             }

@@ -171,6 +171,7 @@ namespace TransportEntities
             ret.savedState = savedState;
             ret.sortCode = sortCode;
             ret.vatNumber = vatNumber;
+            ret.id = id;
             return ret;
         }
 

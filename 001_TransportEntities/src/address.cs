@@ -50,6 +50,7 @@ namespace TransportEntities
         /// country "UK".
         /// </summary>
         public address(string stringAddress)
+            : this()
         {
             string[] addressarray = stringAddress.Split(new char[] { ',' });
             if (addressarray.Length > 0)

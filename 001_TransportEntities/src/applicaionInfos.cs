@@ -71,11 +71,12 @@ namespace TransportEntities
             return saveData;
         }
 
+        private static XmlSerializer serialiser;
         public static XmlSerializer Serialiser
         {
             get
             {
-                return new XmlSerializer(typeof(applicaionInfos), new Type[] { typeof(applicationInfo) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(applicaionInfos), new Type[] { typeof(applicationInfo) }));
             }
         }
 

@@ -183,7 +183,7 @@ namespace TransportEntities
             id = this.id,
             billingNumber = this.billingNumber,
             created = this.created,
-            owner = this.owner.Copy(),
+            owner = this.owner == null ? null : this.owner.Copy(),
             ownerID = this.ownerID,
             savedState = this.savedState,
              payment_date = this.payment_date

@@ -157,15 +157,16 @@ namespace TransportEntities
             return saveData;
         }
 
+        private static XmlSerializer serialiser;
         /// <summary>
-        /// A new serialiser is built on every access; only bill is registered as an extra type.
+        /// Built once and kept; only bill is registered as an extra type.
         /// </summary>
         [XmlIgnore]
         public static XmlSerializer Serialiser
         {
             get
             {
-                return new XmlSerializer(typeof(bills), new Type[] { typeof(bill) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(bills), new Type[] { typeof(bill) }));
             }
         }
 

@@ -142,7 +142,7 @@ namespace TransportEntities {
               Lookups.populate(ds.Tables[8]); // 8 - lookups
           if (ds.Tables.Count > 9)
               PaymentProviders = new paymentProviders(ds.Tables[9]); // 9 payment types
-          if (ds.Tables.Count > 11)
+          if (ds.Tables.Count > 12)
               VehicleTypes = new vehicleTypes(ds.Tables[11], ds.Tables[12]); // 11 - vehicle types & 12 - vehicle type mileage codes
           // Returns true only when at least 14 tables arrived. Everything loaded above stays
           // applied even when it returns false.

@@ -47,6 +47,7 @@ namespace TransportEntities
 				vehicletypeID = (Guid)drCharge["vehicle_type_id"];
 			else
 				vehicletypeID = Guid.Empty;
+			vehicleID = (drCharge.Table.Columns["vehicle_id"] != null && drCharge["vehicle_id"] != System.DBNull.Value) ? (Guid)drCharge["vehicle_id"] : Guid.Empty;
 
 			this.savedState = EntitySavedState.Clean;
 
@@ -234,6 +235,7 @@ namespace TransportEntities
 			charge.type = this.type;
 			charge.vatPercent = this.vatPercent;
 			charge.vehicleID= this.vehicleID;
+			charge.vehicletypeID = this.vehicletypeID;
 
 			return charge;
 			

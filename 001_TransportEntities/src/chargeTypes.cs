@@ -143,8 +143,9 @@ namespace TransportEntities
 
             return b;
         }
+        private static XmlSerializer serialiser;
         [XmlIgnore]
-        public static XmlSerializer Serialiser { get { return new XmlSerializer(typeof(chargeTypes), new Type[] { typeof(chargeType), typeof(charge) }); } }
+        public static XmlSerializer Serialiser { get { return serialiser ?? (serialiser = new XmlSerializer(typeof(chargeTypes), new Type[] { typeof(chargeType), typeof(charge) })); } }
 
     }
     public class NameOrder : System.Collections.IComparer

@@ -635,14 +635,15 @@ namespace TransportEntities
             return b;
         }
 
+        private static XmlSerializer serialiser;
         [XmlIgnore()]
         public static XmlSerializer Serialiser
         {
             get
             {
-                // A new serializer is built on each call; charge and lookup are listed as extra
+                // Built once and kept; charge and lookup are listed as extra
                 // types because the list is untyped.
-                return new XmlSerializer(typeof(charges), new Type[] { typeof(charge), typeof(lookup) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(charges), new Type[] { typeof(charge), typeof(lookup) }));
             }
         }
 

@@ -72,12 +72,13 @@ namespace TransportEntities
 
 		#region Networking
 
+        private static XmlSerializer serialiser;
         [XmlIgnore]
         public static XmlSerializer Serialiser
         {
             get
             {
-                return new XmlSerializer(typeof(client), new Type[] { 
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(client), new Type[] { 
                     typeof(charge), 
                     typeof(bill), 
                     typeof(address), 
@@ -86,7 +87,7 @@ namespace TransportEntities
                     typeof(jobSummary), 
                     typeof(chargeType), 
                     typeof(person)
-                });
+                }));
             }
         }
 

@@ -149,13 +149,14 @@ namespace TransportEntities
 			return null;
 		}
 
+		private static XmlSerializer serialiser;
 		[XmlIgnore()]
 		public static XmlSerializer Serialiser
 		{
 			get
 			{
-				return new XmlSerializer(typeof(contacts), 
-                    new Type[] { typeof(contact), typeof(person), typeof(user), typeof(charge), typeof(bill), typeof(address), typeof(phone), typeof(jobLeg), typeof(jobSummary) });
+				return serialiser ?? (serialiser = new XmlSerializer(typeof(contacts), 
+                    new Type[] { typeof(contact), typeof(person), typeof(user), typeof(charge), typeof(bill), typeof(address), typeof(phone), typeof(jobLeg), typeof(jobSummary) }));
 			}
 		}
 

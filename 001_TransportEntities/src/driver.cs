@@ -144,12 +144,13 @@ namespace TransportEntities {
           return retBuf;
       }
 
+      private static XmlSerializer serialiser;
       [XmlIgnore]
       public static XmlSerializer Serialiser
       {
-          // A new serializer is built on every access. The extra types let the collections'
+          // Built once and kept. The extra types let the collections'
           // contents serialise by their concrete type.
-          get { return new XmlSerializer(typeof(driver), new Type[] { typeof(charge), typeof(bill), typeof(address), typeof(phone), typeof(jobLeg), typeof(lookup), typeof(jobSummary), typeof(chargeType), typeof(stockItem) }); }
+          get { return serialiser ?? (serialiser = new XmlSerializer(typeof(driver), new Type[] { typeof(charge), typeof(bill), typeof(address), typeof(phone), typeof(jobLeg), typeof(lookup), typeof(jobSummary), typeof(chargeType), typeof(stockItem) })); }
       }
    }
 }

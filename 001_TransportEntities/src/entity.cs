@@ -105,16 +105,15 @@ namespace TransportEntities
 				isDirty = true;
 
 		  
-				// A null original value is indistinguishable from no entry here, so a later change
-				// re-adds the key and Hashtable.Add throws on the duplicate.
-				if(changes[attribute] == null)
+				// The first change adds the entry, a null original value included.
+				if(!changes.ContainsKey(attribute))
 				{
 					changes.Add(attribute,oldval);
 					changes.Add(attribute+":new",newval);
 				}
 				else
 				{
-					if(changes[attribute].Equals(newval))
+					if(Equals(changes[attribute], newval))
 					{
 						changes.Remove(attribute);
 						changes.Remove(attribute+":new");

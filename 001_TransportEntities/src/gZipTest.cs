@@ -14,9 +14,9 @@ namespace TransportEntities
             int totalCount = 0;
             while (true)
             {
-                // Reads 100 bytes at a time until Read returns 0. The buffer must have room for
-                // the whole stream.
-                int bytesRead = stream.Read(buffer, offset, 100);
+                // Reads 100 bytes at a time, fewer where the buffer has less room left, until
+                // Read returns 0; it reads no more than the buffer holds.
+                int bytesRead = stream.Read(buffer, offset, System.Math.Min(100, buffer.Length - offset));
                 if (bytesRead == 0)
                 {
                     break;
@@ -50,15 +50,16 @@ namespace TransportEntities
 
         public static byte[] GZipDecompress(byte[] buffer)
         {
-            // The output buffer is 50 times the compressed length. The full buffer is returned,
-            // and any bytes past the decompressed data stay zero.
-            byte[] uncompressDataBuffer = new byte[buffer.Length * 50];
+            // The decompressed bytes are returned, however many there are.
+            byte[] uncompressDataBuffer;
 
             using (MemoryStream inStream = new MemoryStream(buffer))
             {
                 using (GZipStream GZipStream = new GZipStream(inStream, CompressionMode.Decompress))
                 {
-                    ReadAllBytesFromStream(GZipStream, uncompressDataBuffer);
+                    MemoryStream outStream = new MemoryStream();
+                    GZipStream.CopyTo(outStream);
+                    uncompressDataBuffer = outStream.ToArray();
                     GZipStream.Close();
                 }
                 inStream.Close();

@@ -463,8 +463,9 @@ namespace TransportEntities
 			return latLong;
 		}
 
+		private static XmlSerializer serialiser;
 		/// <summary>
-		/// A new serializer is built on every access. The extra types let derived instances such as
+		/// Built once and kept. The extra types let derived instances such as
 		/// driver or contact stored in person fields serialise.
 		/// </summary>
 		[XmlIgnore]
@@ -472,7 +473,7 @@ namespace TransportEntities
 		{
 			get
 			{
-				return new XmlSerializer
+				return serialiser ?? (serialiser = new XmlSerializer
 					(	typeof ( job ),
 					    new System.Type[] 
 						{
@@ -488,7 +489,7 @@ namespace TransportEntities
 							typeof( note ),
 							typeof( warehouseLocations ),
 							typeof( warehouseLocation )
-						} );
+						} ));
 			}
 		}
 

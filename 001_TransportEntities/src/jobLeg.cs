@@ -318,9 +318,9 @@ namespace TransportEntities
         {
             // DateTime.MinValue means the driver has not completed the leg.
             get { return driverCompleted == DateTime.MinValue ? false : true; }
-            // Setting false is ignored and never clears a completion; setting true stamps the
-            // local time now.
-            set { if (value) { if (this.updated("driverCompleted", DateTime.Now, value)) driverCompleted = DateTime.Now; } }
+            // Setting false is ignored and never clears a completion; setting true on a leg not yet
+            // completed stamps the local time now.
+            set { if (value && !IsDriverCompleted) DriverCompleted = DateTime.Now; }
         }
 
         public string SiteReference
@@ -762,13 +762,13 @@ namespace TransportEntities
             return b;
         }
 
+        private static XmlSerializer serialiser;
         [XmlIgnore]
         public static XmlSerializer Serialiser
         {
             get
             {
-                // A new serializer is built on every access.
-                return new XmlSerializer(typeof(jobLeg), new Type[] { typeof(pod), typeof(stockItem) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(jobLeg), new Type[] { typeof(pod), typeof(stockItem) }));
             }
 
         }

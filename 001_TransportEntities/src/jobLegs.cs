@@ -198,9 +198,9 @@ namespace TransportEntities
 
         public void MoveDown(int order)
         {
-            // Moving the leg at order Count down is refused. Swaps orders with the next undeleted
+            // Moving the last undeleted leg down is refused. Swaps orders with the next undeleted
             // leg and re-sorts.
-            if (order < this.Count)
+            if (order < this.InUseCount)
             {
                 jobLeg nextleg = NextLeg(GetByOrder(order));
                 jobLeg myleg = this.GetByOrder(order);
@@ -220,7 +220,7 @@ namespace TransportEntities
         {
             // One pass finds the leg and closes the order gap by lowering each later leg by one,
             // e.g. deleting order 2 of 4 turns 3 and 4 into 2 and 3.
-            IEnumerator en = this.GetEnumerator();
+            IEnumerator en = new ArrayList(this).GetEnumerator();
 
             while (en.MoveNext())
             {
@@ -231,8 +231,8 @@ namespace TransportEntities
                     if (djl.Charges.JobLegContainsPayments(djl.Id))
                         throw new Exception("Cannot delete job leg as it contains charges that have been paid.");
 
-                    // Legs with an Id are only flagged deleted so the store can remove them;
-                    // removing from the list during enumeration would invalidate the enumerator.
+                    // Legs with an Id are only flagged deleted so the store can remove them; the
+                    // loop runs over a copy, so a leg removed from the list does not end it.
                     if (djl.Id != Guid.Empty)
                         djl.Delete();
                     else

@@ -38,7 +38,7 @@ namespace TransportEntities
                 {
                     if (!jb.Deleted)
                     {
-                        this.ByID(jb.Id).Legs.Add(new jobLeg(r, jb));
+                        this.ByID(jb.Id).Legs.Add(new jobLeg(r, this.ByID(jb.Id)));
                     }
                 }
             }
@@ -225,12 +225,13 @@ namespace TransportEntities
             if (compressed) b = GZipTest.GZipCompress(b);
             return b;
         }
+        private static XmlSerializer serialiser;
         [XmlIgnore]
         public static XmlSerializer Serialiser
         {
             get
             {
-                return new XmlSerializer(typeof(jobSummaries), new Type[] { typeof(jobSummary), typeof(jobLeg), typeof(address), typeof(stockAction), typeof(stockItem) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(jobSummaries), new Type[] { typeof(jobSummary), typeof(jobLeg), typeof(address), typeof(stockAction), typeof(stockItem) }));
             }
         }
 

@@ -32,6 +32,7 @@ namespace TransportEntities
             this.user = user;
         }
         public login(byte[] blogin)
+            : this(new user())
         {
             XmlSerializer xs = new XmlSerializer(typeof(login));
 
@@ -65,8 +66,9 @@ namespace TransportEntities
             this.user.Id = l.user.Id;
 
         }
+        private static XmlSerializer serialiser;
         [XmlIgnore]
-        public static XmlSerializer Serialiser { get { return new XmlSerializer(typeof(login), new Type[] { typeof(user) }); } }
+        public static XmlSerializer Serialiser { get { return serialiser ?? (serialiser = new XmlSerializer(typeof(login), new Type[] { typeof(user) })); } }
         
 
         public static login Deserialise(byte[] buser, Boolean compressed)

@@ -225,10 +225,11 @@ namespace TransportEntities
             return toSave;
         }
         #region Serialisation
+        private static XmlSerializer serialiser;
         [XmlIgnore]
         public static XmlSerializer Serialiser
         {
-            get { return new XmlSerializer(typeof(lookups), new Type[] { typeof(lookup), typeof(lookupItem) }); }
+            get { return serialiser ?? (serialiser = new XmlSerializer(typeof(lookups), new Type[] { typeof(lookup), typeof(lookupItem) })); }
         }
         public static lookups Deserialise(byte[] b, bool compressed)
         {
@@ -238,6 +239,8 @@ namespace TransportEntities
             using(MemoryStream ms = new MemoryStream(b))
             {
                 lookups lookups = (lookups)Serialiser.Deserialize(ms);
+                // The constructor's own "Any" entry goes when the bytes held one too.
+                if (lookups.Count > 1 && ((lookup)lookups[1]).Id == Guid.Empty) lookups.RemoveAt(0);
                     return lookups;
             }
         }

@@ -13,7 +13,7 @@ namespace TransportEntities
     {
         #region Private Variables
         /// <summary>
-        /// Not read from the row, so it stays 0 unless set, yet UpdateXml writes it out as
+        /// Not read from the row, so it stays 0 unless set; UpdateXml writes the entity id as
         /// payment_provider_id.
         /// </summary>
         private int paymentProviderID;
@@ -116,7 +116,7 @@ namespace TransportEntities
         public void UpdateXml(XmlNode xmlNode, XmlDocument xmlDoc)
         {
             XmlAttribute paymentProviderID = xmlDoc.CreateAttribute("payment_provider_id");
-            paymentProviderID.Value = this.paymentProviderID.ToString();
+            paymentProviderID.Value = this.id.ToString();
             xmlNode.Attributes.Append(paymentProviderID);
 
             XmlAttribute personID = xmlDoc.CreateAttribute("person_id");

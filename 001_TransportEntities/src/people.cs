@@ -120,12 +120,13 @@ namespace TransportEntities
             return b;
         }
 
+        private static XmlSerializer serialiser;
         [XmlIgnore()]
         public static XmlSerializer Serialiser
         {
             get
             {
-                return new XmlSerializer(typeof(people), new Type[] { typeof(person) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(people), new Type[] { typeof(person) }));
             }
         }
 

@@ -77,10 +77,11 @@ namespace TransportEntities
         const int ACCOUNT = 3;
         /// <summary>
         /// Tables are read by position: 0 person, 1 addresses, 2 phones, 3 account and 4 contacts.
-        /// The contacts table may be absent. This constructor does not chain to person(), so it
-        /// relies on populate and the assignments below.
+        /// The contacts table may be absent. The collections person() makes that are not loaded
+        /// here stay empty.
         /// </summary>
         public person(DataTableCollection dtcPerson)
+            : this()
         {
             populate(dtcPerson[PERSON].Rows[0]);
             Phones = new phones(dtcPerson[PHONE], this);
@@ -583,13 +584,14 @@ namespace TransportEntities
             xmlNode.Attributes.Append(dept_attr);
         }
 
+        private static XmlSerializer serialiser;
         [XmlIgnore]
         public static XmlSerializer Serialiser
         {
             get
             {
-                return new XmlSerializer(typeof(person),
-                    new Type[] { typeof(charge), typeof(bill), typeof(address), typeof(phone), typeof(jobLeg), typeof(jobSummary), typeof(chargeType), typeof(contact) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(person),
+                    new Type[] { typeof(charge), typeof(bill), typeof(address), typeof(phone), typeof(jobLeg), typeof(jobSummary), typeof(chargeType), typeof(contact) }));
             }
         }
 

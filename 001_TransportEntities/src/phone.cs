@@ -122,7 +122,7 @@ namespace TransportEntities
 		public PhoneType PhoneType
 		{
 			get { return phoneType; }
-			set { phoneType = value; }
+			set { phoneType = value; updated (); }
 		}
 		public int PhoneNetwork
 		{

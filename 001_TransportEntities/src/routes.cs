@@ -154,11 +154,12 @@ namespace TransportEntities
 			return b;
 		}
 
+		private static XmlSerializer serialiser;
 		[XmlIgnore()]
 		public static XmlSerializer Serialiser {
-			// A new serializer per call; the extra types let derived legs, summaries and addresses
+			// Built once and kept; the extra types let derived legs, summaries and addresses
 			// round-trip.
-			get { return new XmlSerializer(typeof(routes), new Type[] { typeof(jobSummary), typeof(jobLeg), typeof(address) }); }
+			get { return serialiser ?? (serialiser = new XmlSerializer(typeof(routes), new Type[] { typeof(jobSummary), typeof(jobLeg), typeof(address) })); }
 		}
 		#endregion
 

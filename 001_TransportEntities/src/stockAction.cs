@@ -39,9 +39,8 @@ namespace TransportEntities
             jobID = Guid.Empty;
             jobLegID = Guid.Empty;
             warehouseLocationID = Guid.Empty;
-            // The default consignment joins date and time parts without padding, so values made at
-            // different moments can be identical strings.
-            consignmentNumber = string.Format("{0}{1}{2}{3}{4}{5}{6}",DateTime.Now.Year.ToString(), DateTime.Now.Month.ToString(), DateTime.Now.Day.ToString(), DateTime.Now.Hour.ToString(), DateTime.Now.Minute.ToString(), DateTime.Now.Second.ToString(),DateTime.Now.Millisecond.ToString());
+            // The default consignment is the date and time, each part at its full width.
+            consignmentNumber = DateTime.Now.ToString("yyyyMMddHHmmssfff", System.Globalization.CultureInfo.InvariantCulture);
             action = StockActionType.Collection;
             time = DateTime.Now;
             savedState = EntitySavedState.New;
@@ -189,6 +188,7 @@ namespace TransportEntities
             }
             set
             {
+                jobLeg = value;
                 if (value.Id != jobLegID) { jobLegID = value.Id; updated(); }
             }
         }

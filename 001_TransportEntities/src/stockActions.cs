@@ -200,7 +200,7 @@ namespace TransportEntities
 				}
 
 			}
-			return xmlDoc.InnerText;
+			return xmlDoc.OuterXml;
 		}
 
         /// <summary>
@@ -651,15 +651,16 @@ namespace TransportEntities
 			return binsource;					
 		}
 
+		private static XmlSerializer serialiser;
 		[XmlIgnore()]
 		public static XmlSerializer Serialiser
 		{
 			get
 			{
-				// A new serializer is built on each access. The extra types let the collection's
+				// Built once and kept. The extra types let the collection's
 				// object elements be read back as stockAction and stockItem.
-				return new XmlSerializer(typeof(stockActions), 
-					new Type[] { typeof(stockAction), typeof(stockItem) });
+				return serialiser ?? (serialiser = new XmlSerializer(typeof(stockActions), 
+					new Type[] { typeof(stockAction), typeof(stockItem) }));
 			}
 		}
 

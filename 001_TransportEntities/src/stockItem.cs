@@ -534,6 +534,9 @@ namespace TransportEntities
             this.action = upDatedStockItem.action;
             this.stockType = upDatedStockItem.stockType;
             this.deliveryCategory = upDatedStockItem.deliveryCategory;
+            this.special = upDatedStockItem.special;
+            this.masterPartId = upDatedStockItem.masterPartId;
+            this.owner_id = upDatedStockItem.owner_id;
 
             this.savedState = EntitySavedState.Dirty;
 

@@ -397,9 +397,10 @@ namespace TransportEntities
             return xml.OuterXml;
         }
 
+        private static XmlSerializer serialiser;
         public static System.Xml.Serialization.XmlSerializer Serialiser
         {
-            get { return new XmlSerializer(typeof(stockItems), new Type[] { typeof(stockItem) }); }
+            get { return serialiser ?? (serialiser = new XmlSerializer(typeof(stockItems), new Type[] { typeof(stockItem) })); }
         }
 
         /// <summary>

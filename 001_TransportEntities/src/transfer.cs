@@ -138,14 +138,15 @@ namespace TransportEntities
             return b;
         }
 
+        private static XmlSerializer listSerialiser;
         public static XmlSerializer ListSerialiser
         {
             get
             {
                 // The extra types tell the serializer which contained types may appear in the
                 // list.
-                return new XmlSerializer(typeof(List<transfer>), new Type[] 
-                    { typeof(address), typeof(chargeTypes), typeof(charge), typeof(chargeType) });
+                return listSerialiser ?? (listSerialiser = new XmlSerializer(typeof(List<transfer>), new Type[] 
+                    { typeof(address), typeof(chargeTypes), typeof(charge), typeof(chargeType) }));
             }
         }
 

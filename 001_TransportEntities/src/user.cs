@@ -57,11 +57,12 @@ namespace TransportEntities
         /// </summary>
         /// <param name="p"></param>
         public user(person p)
+            : this()
         {
-            // Copies the person id before Copy(p) so the user keeps the same person_id as the
-            // person it was built from.
+            // Copies the person id, then the person's fields, so the user keeps the same
+            // person_id as the person it was built from.
             id = p.Id;
-            Copy(p);
+            p.Copy(this);
         }
 
         /// <summary>
@@ -239,7 +240,7 @@ namespace TransportEntities
             u.username = username;
             u.inRoster = inRoster;
             u.onlineState = onlineState;
-            base.Copy();
+            base.Copy(u);
             return u;
         }
 
@@ -301,12 +302,13 @@ namespace TransportEntities
             base.UpdateXml(xmlNode, xmlDoc);
         }
         #region Serialisation
+        private static XmlSerializer serialiser;
         [XmlIgnore]
         public static XmlSerializer Serialiser
         {
-            // A new serializer is built on every access; the extra types let derived and related
+            // Built once and kept; the extra types let derived and related
             // objects inside the user graph round-trip.
-            get { return new XmlSerializer(typeof(user), new Type[]{
+            get { return serialiser ?? (serialiser = new XmlSerializer(typeof(user), new Type[]{
                                                                             typeof(client),
                                                                             typeof(driver),
                                                                             typeof(contact),
@@ -317,7 +319,7 @@ namespace TransportEntities
                                                                             typeof(jobLeg),
                                                                             typeof(jobSummary),
                                                                             typeof(chargeType)
-                                                                    }); }
+                                                                    })); }
         }
 
         /// <summary>

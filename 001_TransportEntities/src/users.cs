@@ -147,8 +147,9 @@ namespace TransportEntities
             return usersRet;
         }
 
+        private static XmlSerializer serialiser;
         /// <summary>
-        /// A new serialiser is built on every access, and the extra types listed must include every
+        /// Built once and kept, and the extra types listed must include every
         /// type that can appear inside the list or serialisation fails.
         /// </summary>
         [XmlIgnore]
@@ -156,8 +157,8 @@ namespace TransportEntities
         {
             get
             {
-                return new XmlSerializer(typeof(users), new Type[] { typeof(user), typeof(client), typeof(driver), typeof(contact), typeof(charge), typeof(bill),
-                    typeof(address), typeof(phone),typeof(jobLeg),typeof(jobSummary),typeof(chargeType)});
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(users), new Type[] { typeof(user), typeof(client), typeof(driver), typeof(contact), typeof(charge), typeof(bill),
+                    typeof(address), typeof(phone),typeof(jobLeg),typeof(jobSummary),typeof(chargeType)}));
             }
         }
 

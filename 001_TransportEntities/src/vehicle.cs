@@ -248,13 +248,14 @@ namespace TransportEntities
 			return binsource;					
 		}
 
+		private static XmlSerializer serialiser;
 		[XmlIgnore()]
 		public static XmlSerializer Serialiser
 		{
 			get
 			{
-				return new XmlSerializer(typeof(vehicle), 
-					new Type[] { typeof(charges), typeof(charge), typeof(warehouseLocations), typeof(warehouseLocation) });
+				return serialiser ?? (serialiser = new XmlSerializer(typeof(vehicle), 
+					new Type[] { typeof(charges), typeof(charge), typeof(warehouseLocations), typeof(warehouseLocation) }));
 			}
 		}
 		#endregion		

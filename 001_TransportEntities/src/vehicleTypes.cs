@@ -154,13 +154,14 @@ namespace TransportEntities
             return b;
         }
 
+        private static XmlSerializer serialiser;
         [XmlIgnore()]
         public static XmlSerializer Serialiser
         {
             get
             {
-                return new XmlSerializer(typeof(vehicleTypes),
-                    new Type[] { typeof(vehicleType), typeof(charges), typeof(charge) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(vehicleTypes),
+                    new Type[] { typeof(vehicleType), typeof(charges), typeof(charge) }));
             }
         }
     }

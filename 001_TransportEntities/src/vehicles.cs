@@ -46,7 +46,8 @@ namespace TransportEntities
 
             return b;
         }
+        private static XmlSerializer serialiser;
         [XmlIgnore]
-        public static XmlSerializer Serialiser { get { return new XmlSerializer(typeof(vehicles), new Type[] { typeof(vehicle), typeof(charges), typeof(charge) }); } }
+        public static XmlSerializer Serialiser { get { return serialiser ?? (serialiser = new XmlSerializer(typeof(vehicles), new Type[] { typeof(vehicle), typeof(charges), typeof(charge) })); } }
     }
 }

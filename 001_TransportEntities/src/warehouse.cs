@@ -52,12 +52,13 @@ namespace TransportEntities
             savedState = EntitySavedState.Clean;
 		}
 
+        private static XmlSerializer serialiser;
         [XmlIgnore]
         public static XmlSerializer Serialiser
         {
             get
             {
-                return new XmlSerializer(typeof(warehouse), new Type[] { typeof(warehouseLocations), typeof(warehouseLocation), typeof(jobSummaries), typeof(jobSummary), typeof(jobLeg), typeof(address), typeof(person), typeof(chargeType) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(warehouse), new Type[] { typeof(warehouseLocations), typeof(warehouseLocation), typeof(jobSummaries), typeof(jobSummary), typeof(jobLeg), typeof(address), typeof(person), typeof(chargeType) }));
             }
         }
         public static warehouse Deserialise(byte[] b,bool compressed)
@@ -136,7 +137,7 @@ namespace TransportEntities
         public TransportEntities.WarehouseType WarehouseType
         {
             get { return warehouseType; }
-            set { warehouseType = value; }
+            set { warehouseType = value; updated(); }
         }
 
     

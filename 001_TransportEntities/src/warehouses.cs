@@ -37,12 +37,13 @@ namespace TransportEntities
                     return w;
             throw new Exception("Warehouse by id not found.");
         }
+        private static XmlSerializer serialiser;
         [XmlIgnore]
         public static XmlSerializer Serialiser
         {
             get
             {
-                return new XmlSerializer(typeof(warehouses), new Type[] { typeof(warehouse) });
+                return serialiser ?? (serialiser = new XmlSerializer(typeof(warehouses), new Type[] { typeof(warehouse) }));
             }
         }
         public static warehouses Deserialise(byte[] b, bool compressed)

@@ -110,6 +110,8 @@ namespace TransportProcesses
             {
                 sqlDataAdapter.SelectCommand.Parameters.Add("@TYPE", SqlDbType.Int).Value = findType;
                 sqlDataAdapter.SelectCommand.Parameters.Add("@OWNER_ID", SqlDbType.UniqueIdentifier).Value = ownerID;
+                if (!string.IsNullOrEmpty(phonenumber))
+                    sqlDataAdapter.SelectCommand.Parameters.Add("@phone_number", SqlDbType.NVarChar).Value = phonenumber;
                 sqlDataAdapter.Fill(peopleDS);
             }
 

@@ -292,7 +292,7 @@ namespace fenberel
                 {
                     if (c.Region.Id == selectedCharge.Region.Id &&
                         (c.Action == selectedCharge.Action || cbReturn.Checked) &&
-                        c.VehicleTypeId.Id.ToString() == rblVehicles.SelectedValue)
+                        c.VehicleTypeId.Id.ToString() == rblVehicles.SelectedValue && !c.Deleted)
                     {
 
                         charge chg = new charge();
@@ -326,7 +326,7 @@ namespace fenberel
                     l3.Date = DateTime.Parse(TextBox1.Text);
 
                     stockAction sa3 = new stockAction();
-                    sa3.Action = StockActionType.CollectAtSite;
+                    sa3.Action = StockActionType.CollectAtAirport;
                     sa3.Job = l3.Job;
                     sa3.JobLegID = l3.Id;
 
@@ -337,7 +337,7 @@ namespace fenberel
                     l4.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text));
 
                     stockAction sa4 = new stockAction();
-                    sa4.Action = StockActionType.CollectAtAirport;
+                    sa4.Action = StockActionType.CollectAtSite;
                     sa4.Job = l4.Job;
                     sa4.JobLegID = l4.Id;
 
@@ -366,7 +366,7 @@ namespace fenberel
                 {
                     if (c.Region.Id == selectedCharge.Region.Id &&
                         (c.Action == selectedCharge.Action || cbReturn.Checked) &&
-                        c.VehicleTypeId.Id.ToString() == rblVehicles.SelectedValue)
+                        c.VehicleTypeId.Id.ToString() == rblVehicles.SelectedValue && !c.Deleted)
                     {
 
                         charge chg = new charge();
@@ -401,7 +401,7 @@ namespace fenberel
 
 
                     stockAction sa6 = new stockAction();
-                    sa6.Action = StockActionType.CollectAtAirport;
+                    sa6.Action = StockActionType.CollectAtSite;
                     sa6.Job = l3.Job;
                     sa6.JobLegID = l3.Id;
 
@@ -416,7 +416,7 @@ namespace fenberel
                     l4.Date = DateTime.Parse(TextBox1.Text);
 
                     stockAction sa = new stockAction();
-                    sa.Action = StockActionType.CollectAtSite;
+                    sa.Action = StockActionType.CollectAtAirport;
                     sa.Job = l4.Job;
                     sa.JobLegID = l4.Id;
 
@@ -519,7 +519,8 @@ namespace fenberel
         }
 
         /// <summary>
-        /// The postcode is accepted when a region item, with its underscores removed, is a
+        /// The postcode is accepted when a region item that is not deleted, of a charge type that is
+        /// not deleted, with its underscores removed, is a
         /// case-insensitive prefix of the text entered. For example, "SW_1" becomes "SW1" and
         /// matches "SW1A 2AA". The charge type that matched is stored as the selection. The break
         /// leaves only the charge type loop, so a later transfer with the same address Id can still
@@ -538,8 +539,8 @@ namespace fenberel
                         List<lookupItem> items = c.Region.Items;
                         // The length test comes first so that Substring cannot run past the end of
                         // a shorter postcode.
-                        lookupItem li = items.Find(lupItem => lupItem.Description.Replace("_", "").Length <= txtZip.Text.Length && txtZip.Text.Substring(0, lupItem.Description.Replace("_", "").Length).ToUpper() == lupItem.Description.ToUpper().Replace("_", ""));
-                        if (li != null)
+                        lookupItem li = items.Find(lupItem => !lupItem.Deleted && lupItem.Description.Replace("_", "").Length <= txtZip.Text.Length && txtZip.Text.Substring(0, lupItem.Description.Replace("_", "").Length).ToUpper() == lupItem.Description.ToUpper().Replace("_", ""));
+                        if (li != null && !c.Deleted)
                         {
                             ViewState["selectedChargeType"] = c;
                             IComparer myComparer = new CostOrder();

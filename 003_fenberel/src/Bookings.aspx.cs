@@ -20,6 +20,7 @@ namespace fenberel
             if(Classes.CurrentUser.Login == null)
             {
                 FormsAuthentication.RedirectToLoginPage();
+                Response.End();
             }
             else
             {

@@ -13,11 +13,11 @@ namespace fenberel
 	{
 		protected void Page_Load(object sender, EventArgs e)
 		{
-			// RedirectToLoginPage does not end the request, so the nav visibility line still runs.
 			if (CurrentUser.Login == null)
 			{
-				// Not logged in, send to the login page
+				// Not logged in, send to the login page; RedirectToLoginPage does not end the request.
 				FormsAuthentication.RedirectToLoginPage();
+				Response.End();
 			}
 
 			(Master as home).SetClientNavVisibility(true);

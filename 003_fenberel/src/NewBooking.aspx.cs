@@ -30,6 +30,7 @@ namespace fenberel
             if (CurrentUser.Login == null)
             {
                 FormsAuthentication.RedirectToLoginPage();
+                Response.End();
             }
             else if (!IsPostBack)
             {
@@ -49,7 +50,11 @@ namespace fenberel
 
                 if (Request.QueryString["id"] != null)
                 {
-                    CurrentUser.BookedJob = new JobManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).Load(new Guid(Request.QueryString["id"]));
+                    job j = new JobManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).Load(new Guid(Request.QueryString["id"]));
+                    // A client opens only his own jobs, those that his bookings list shows.
+                    user u = CurrentUser.Login.User;
+                    if ((u.PersonType != PersonType.Client || j.Client.Id == u.Id) && (u.PersonType != PersonType.AgencyClient || j.Contact.Id == u.Id))
+                        CurrentUser.BookedJob = j;
                 }
 
                 ((home)Master).SetClientNavVisibility(true);

@@ -18,6 +18,11 @@ namespace fenberel
     public class WebSiteServices : System.Web.Services.WebService
     {
         string constr = WebConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
+        // Serialisers built once: one with extra types makes a new assembly each time it is built.
+        static readonly XmlSerializer stockCountSerialiser = new XmlSerializer(typeof(stockCountCollection), new Type[] { typeof(stockCount), typeof(stockItems), typeof(stockItem) });
+        static readonly XmlSerializer contactsSerialiser = new XmlSerializer(typeof(contacts), new Type[] { typeof(contact) });
+        static readonly XmlSerializer loginsSerialiser = new XmlSerializer(typeof(logins), new Type[] { typeof(login) });
+        static readonly XmlSerializer locationsSerialiser = new XmlSerializer(typeof(warehouseLocations), new Type[] { typeof(warehouseLocation) });
 
         [WebMethod]
         public bool SaveUser(byte[] buser, string secKey)
@@ -85,7 +90,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(stockItems), new Type[] { typeof(stockItem) });
+                XmlSerializer xmlSerializer = stockItems.Serialiser;
                 DriverManager dm = new DriverManager(constr);
                 stockItems st = dm.LoadStockItems(heldby, stocktype, locationid, warehouseid, itemNumber, clientnum, ownerid);
                 xmlSerializer.Serialize(myMemoryStream, st);
@@ -414,7 +419,7 @@ namespace fenberel
             {
                 WarehouseManager wm = new WarehouseManager(constr);
                 TransportEntities.stockCountCollection stockCounts = wm.GetStockBetweenDates(start, end, clientid, (StockCountType)stc, warehouseid);
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(stockCountCollection), new Type[] { typeof(stockCount), typeof(stockItems), typeof(stockItem) });
+                XmlSerializer xmlSerializer = stockCountSerialiser;
                 MemoryStream myMemoryStream = new MemoryStream();
                 myMemoryStream = new MemoryStream();
                 xmlSerializer.Serialize(myMemoryStream, stockCounts);
@@ -460,7 +465,7 @@ namespace fenberel
             {
                 WarehouseManager wm = new WarehouseManager(constr);
                 stockItems items = wm.GetWareHouseLocationsItems(locationID);
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(stockItems), new Type[] { typeof(stockItem) });
+                XmlSerializer xmlSerializer = stockItems.Serialiser;
                 MemoryStream myMemoryStream = new MemoryStream();
                 myMemoryStream = new MemoryStream();
                 xmlSerializer.Serialize(myMemoryStream, items);
@@ -495,7 +500,7 @@ namespace fenberel
                 wm.Load(w.Id);
                 locations.AddRange(wm.CurrentWarehouse.Locations);
             }
-            new XmlSerializer(typeof(warehouseLocations), new Type[] { typeof(warehouseLocation) }).Serialize(myMemoryStream, locations);
+            locationsSerialiser.Serialize(myMemoryStream, locations);
             return TransportEntities.GZipTest.GZipCompress(myMemoryStream.ToArray());
         }
 
@@ -507,7 +512,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(contacts), new Type[] { typeof(contact) });
+                XmlSerializer xmlSerializer = contactsSerialiser;
                 contacts contacts = new ContactManager(constr).GetContacts(ownerID);
                 xmlSerializer.Serialize(myMemoryStream, contacts);
             }
@@ -597,7 +602,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(stockItems), new Type[] { typeof(stockItem) });
+                XmlSerializer xmlSerializer = stockItems.Serialiser;
                 WarehouseManager wm = new WarehouseManager(constr);
                 stockItems items = wm.LoadStockItemHistory(itemid);
                 xmlSerializer.Serialize(myMemoryStream, items);
@@ -640,7 +645,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(warehouses), new Type[] { typeof(warehouse) });
+                XmlSerializer xmlSerializer = TransportEntities.warehouses.Serialiser;
                 warehouses warehouses = new WarehouseManager(constr).Load();
                 xmlSerializer.Serialize(myMemoryStream, warehouses);
             }
@@ -670,7 +675,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = new XmlSerializer(typeof(logins), new Type[] { typeof(login) });
+                XmlSerializer xmlSerializer = loginsSerialiser;
                 logins licences = new LoginManager(constr).LoadLogins();
                 xmlSerializer.Serialize(myMemoryStream, licences);
             }

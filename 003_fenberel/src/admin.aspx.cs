@@ -75,7 +75,10 @@ namespace fenberel
         {
             // check login
             if (Classes.CurrentUser.Login == null || Classes.CurrentUser.Login.User.Administrator == false)
+            {
                 System.Web.Security.FormsAuthentication.RedirectToLoginPage();
+                Response.End();
+            }
             else if (!Page.IsPostBack)
             {
                 try

@@ -129,6 +129,9 @@ namespace TransportTests
             Assert.Contains("Pickup Lane " + c.Tag, s.Html);
             Assert.Contains("Drop Road " + c.Tag, s.Html);
             Assert.Contains("images/blank.gif", s.Html); // not yet delivered
+            Assert.Contains("PO " + c.Tag, s.Get("NewBooking.aspx?id=" + j.Id));
+            Customer other = new Customer(); // another client does not get the job
+            Assert.DoesNotContain("PO " + c.Tag, Site.LogIn(other.Name, other.Password, "NewBooking.aspx?id=" + j.Id).Html);
         }
 
         /// <summary>A client starts a new booking with a van on its own service; returns the page and its two legs' ids.</summary>
@@ -233,7 +236,7 @@ namespace TransportTests
         /// <summary>The defaults the code gives these settings when they are missing (what a missing one is put back as).</summary>
         static readonly Dictionary<string, string> Defaults = new Dictionary<string, string> { { "ALLOW_PAYMENT", "true" }, { "WEBSITE_MODE", "0" },
             { "BOOKING_COMPLETE_PAGE", "bookings.aspx" }, { applicaionInfos.PAYMENT_PROVIDER_URL, "" }, { applicaionInfos.PAYMENT_PROVIDER_CUR, "GBP" },
-            { applicaionInfos.ADV_BK_HRS, "0" } };
+            { applicaionInfos.ADV_BK_HRS, "0" }, { "SECURE_HTML", "false" } };
 
         internal static void WithSettings(Dictionary<string, string> values, Action act)
         {

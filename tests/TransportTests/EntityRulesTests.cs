@@ -1,6 +1,9 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Xml;
+using System.Xml.Serialization;
 using TransportEntities;
 using Xunit;
 
@@ -47,6 +50,30 @@ namespace TransportTests
             Assert.Equal(string.Empty, p.GetAudit());
         }
 
+        [Fact]
+        public void Audit_NullFirstValueChangedTwice_KeepsOneEntry()
+        {
+            Probe p = new Probe();
+
+            p.Change("name", null, "a");
+            p.Change("name", "a", "b");
+
+            Assert.Equal("name changed from  to b", p.GetAudit());
+        }
+
+        [Fact]
+        public void TypeChange_MarksLoadedPhoneAndWarehouseDirty()
+        {
+            phone ph = new phone(PhoneType.Home) { SavedState = EntitySavedState.Clean };
+            warehouse w = new warehouse { SavedState = EntitySavedState.Clean };
+
+            ph.PhoneType = PhoneType.Mobile;
+            w.WarehouseType = WarehouseType.Box;
+
+            Assert.Equal(EntitySavedState.Dirty, ph.SavedState);
+            Assert.Equal(EntitySavedState.Dirty, w.SavedState);
+        }
+
         [Theory]
         [InlineData(EntitySavedState.New, EntitySavedState.New)]
         [InlineData(EntitySavedState.Clean, EntitySavedState.Dirty)]
@@ -74,6 +101,29 @@ namespace TransportTests
             Assert.True(legs[1].Deleted);
             Assert.Equal(new[] { 1, 2, 3 }, new[] { legs[0], legs[2], legs[3] }.Select(l => l.Order));
             Assert.Equal(3, j.JobLegs.InUseCount);
+        }
+
+        [Fact]
+        public void DeleteNeverSavedLeg_RemovesItAndMovesLaterLegsUpOne()
+        {
+            job j = new job();
+            jobLeg[] legs = Enumerable.Range(0, 3).Select(i => j.JobLegs.AddNewLeg(j)).ToArray();
+            legs[0].Id = Guid.Empty;
+
+            j.JobLegs.Delete(legs[0]);
+
+            Assert.Equal(new[] { legs[1], legs[2] }, j.JobLegs.Cast<jobLeg>());
+            Assert.Equal(new[] { 1, 2 }, new[] { legs[1].Order, legs[2].Order });
+        }
+
+        [Fact]
+        public void MoveDown_LastLegAfterADeletedOne_IsOutOfRange()
+        {
+            job j = new job();
+            jobLeg[] legs = Enumerable.Range(0, 3).Select(i => j.JobLegs.AddNewLeg(j)).ToArray();
+            j.JobLegs.Delete(legs[2]);
+
+            Assert.Equal("Cannot move job leg, out of range.", Assert.Throws<Exception>(() => j.JobLegs.MoveDown(2)).Message);
         }
 
         [Fact]
@@ -147,6 +197,120 @@ namespace TransportTests
 
             Assert.ThrowsAny<Exception>(() => new licence(string.Empty));
             Assert.ThrowsAny<Exception>(() => new licence(row));
+        }
+
+        [Fact]
+        public void Copies_CarryEveryField()
+        {
+            person p = new person { Firstname = "Ann", Surname = "Smith" };
+            user fromPerson = new user(p);
+            Assert.Equal(new[] { "Ann", "Smith", "Ann" }, new[] { fromPerson.Firstname, fromPerson.Surname, p.Firstname });
+            Assert.Equal(p.Id, fromPerson.Id);
+            Assert.Equal("@", fromPerson.MsgAddress);
+
+            user u = new user { Username = "annuser", Firstname = "Ann" };
+            user copy = u.Copy();
+            Assert.Equal(new[] { "annuser", "Ann" }, new[] { copy.Username, copy.Firstname });
+
+            account a = new account();
+            Assert.Equal(a.Id, a.Copy().Id);
+
+            charge c = new charge { VehicletypeID = Guid.NewGuid() };
+            Assert.Equal(c.VehicletypeID, c.Copy().VehicletypeID);
+
+            stockItem changed = new stockItem { SpecialInstructions = "Fragile", MasterPartId = Guid.NewGuid(), OwnerId = Guid.NewGuid() };
+            stockItem item = new stockItem();
+            item.Copy(changed);
+            Assert.Equal(Tuple.Create("Fragile", changed.MasterPartId, changed.OwnerId), Tuple.Create(item.SpecialInstructions, item.MasterPartId, item.OwnerId));
+
+            login l = new login(new user());
+            MemoryStream ms = new MemoryStream();
+            new XmlSerializer(typeof(login)).Serialize(ms, l);
+            login back = new login(ms.ToArray());
+            Assert.Equal(Tuple.Create(l.Id, l.User.Id), Tuple.Create(back.Id, back.User.Id));
+        }
+
+        [Fact]
+        public void PersonLoadedFromTables_CanBeCopied()
+        {
+            DataSet ds = new DataSet();
+            DataTable t = ds.Tables.Add();
+            foreach (string column in new[] { "firstname", "middlename", "suffix", "lastname", "title", "email", "company", "image" })
+                t.Columns.Add(column, typeof(string));
+            t.Columns.Add("person_id", typeof(Guid));
+            t.Columns.Add("type", typeof(int));
+            t.Columns.Add("person_deleted", typeof(bool));
+            t.Rows.Add("Dan", "", "", "Driver", "", "", "", DBNull.Value, Guid.NewGuid(), (int)PersonType.Driver, false);
+            for (int i = 0; i < 3; i++) ds.Tables.Add();
+
+            person copy = new person(ds.Tables).Copy();
+
+            Assert.Equal("Driver", copy.Surname);
+        }
+
+        [Fact]
+        public void Xml_KeepsLoadedIdsAndMarkup()
+        {
+            Guid vehicle = Guid.NewGuid(), provider = Guid.NewGuid();
+            DataTable charges = new DataTable();
+            charges.Columns.Add("cost", typeof(decimal));
+            charges.Columns.Add("description", typeof(string));
+            charges.Columns.Add("charge_id", typeof(Guid));
+            charges.Columns.Add("type", typeof(Guid));
+            charges.Columns.Add("vehicle_id", typeof(Guid));
+            charges.Rows.Add(5m, "fuel", Guid.NewGuid(), Guid.Empty, vehicle);
+            DataTable providers = new DataTable();
+            providers.Columns.Add("payment_provider_id", typeof(Guid));
+            providers.Columns.Add("currency", typeof(int));
+            providers.Columns.Add("provider", typeof(int));
+            providers.Columns.Add("person_id", typeof(int));
+            providers.Columns.Add("business_email", typeof(string));
+            foreach (string column in new[] { "payment_provider_deleted", "payment_provider_created", "payment_provider_edited" })
+                providers.Columns.Add(column, typeof(DateTime));
+            providers.Columns.Add("key", typeof(string));
+            providers.Rows.Add(provider, 0, 0, 1, "pay@example.com", DateTime.Now, DateTime.Now, DateTime.Now, "k");
+
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<actions/>");
+            XmlNode chargeNode = doc.CreateElement("charge"), providerNode = doc.CreateElement("provider");
+            new charge(charges.Rows[0]).UpdateXml(chargeNode, doc);
+            new paymentProvider(providers.Rows[0]).UpdateXml(providerNode, doc);
+            Assert.Equal(vehicle.ToString(), chargeNode.Attributes["vehicle_id"].Value);
+            Assert.Equal(provider.ToString(), providerNode.Attributes["payment_provider_id"].Value);
+
+            stockActions actions = new stockActions();
+            actions.Add(new stockAction());
+            Assert.StartsWith("<actions><action ", actions.ToXMLParent(doc, Guid.Empty));
+
+            lookups ls = new lookups();
+            ls.Add(new lookup(lookupTypes.Regions) { Name = "North" });
+            Assert.Equal(new[] { "Any", "North" }, lookups.Deserialise(lookups.Serialise(ls, true), true).Cast<lookup>().Select(x => x.Name));
+
+            Assert.Equal("1 High St, Leeds", new address("1 High St, Leeds").LongAddress);
+        }
+
+        [Fact]
+        public void GZip_GivesBackExactlyTheBytesHoweverWellTheyCompress()
+        {
+            byte[] data = Enumerable.Repeat((byte)'a', 100000).ToArray();
+
+            Assert.Equal(data, GZipTest.GZipDecompress(GZipTest.GZipCompress(data)));
+            Assert.Equal(120, GZipTest.ReadAllBytesFromStream(new MemoryStream(new byte[120]), new byte[150]));
+        }
+
+        [Fact]
+        public void Serialisers_AreBuiltOnceAndKept()
+        {
+            Type[] types = { typeof(applicaionInfos), typeof(bills), typeof(charges), typeof(chargeTypes), typeof(client), typeof(contacts), typeof(driver),
+                typeof(job), typeof(jobLeg), typeof(jobSummaries), typeof(login), typeof(lookups), typeof(people), typeof(person), typeof(routes),
+                typeof(stockActions), typeof(stockItems), typeof(user), typeof(users), typeof(vehicle), typeof(vehicles), typeof(vehicleTypes),
+                typeof(warehouse), typeof(warehouses) };
+            foreach (Type t in types)
+            {
+                System.Reflection.PropertyInfo p = t.GetProperty("Serialiser", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.DeclaredOnly);
+                Assert.Same(p.GetValue(null), p.GetValue(null));
+            }
+            Assert.Same(transfer.ListSerialiser, transfer.ListSerialiser);
         }
     }
 }

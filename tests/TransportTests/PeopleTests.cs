@@ -157,6 +157,7 @@ namespace TransportTests
             cm.Contact.Firstname = "Cath";
             cm.Contact.Surname = "Contact";
             cm.Contact.JobTitle = "Buyer";
+            cm.Contact.Phones.Add(new phone(PhoneType.Business, cm.Contact.Id) { Number = "5550" });
             Assert.True(cm.Save());
             Assert.Equal("Buyer", cm.Contact.JobTitle);
 
@@ -164,6 +165,13 @@ namespace TransportTests
             Assert.Equal(cm.Contact.Id, listed.Id);
             Assert.Equal(owner, listed.ContactOwner);
             Assert.Equal("Contact", listed.Surname);
+
+            ContactManager other = new ContactManager(cs); // listed first, without the phone number
+            other.NewContact();
+            other.Contact.ContactOwner = owner;
+            other.Contact.Surname = "Another";
+            Assert.True(other.Save());
+            Assert.Equal(cm.Contact.Id, new PersonManager(cs).GetPeople(FindType.Contact, owner, "5550").Id);
         }
 
         [Fact]

@@ -114,7 +114,22 @@ namespace TransportTests
             s.Get("Info.aspx?cid=" + name);
             s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditor1"), Uri.EscapeDataString("<p>Edited " + name + "</p>") },
                 { s.Name("Paragraph1$ASPxButton1"), "Save" } });
+            Assert.Contains("<p>Edited " + name + "</p>", s.Html);
             Assert.Contains("<p>Edited " + name + "</p>", s.Get("Info.aspx?cid=" + name));
+        }
+
+        [Fact]
+        public void VisitorDoesNotSaveAContentBlockWhenHtmlIsSecured()
+        {
+            string name = Fresh();
+            new ConfigManager(Db.Cached()).SaveWebtext("fenberel" + name, "Block " + name);
+            ClientPageTests.WithSettings(new Dictionary<string, string> { { "SECURE_HTML", "1" } }, () =>
+            {
+                Site s = new Site();
+                s.Get("Info.aspx?cid=" + name);
+                s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditor1"), "Changed " + name }, { s.Name("Paragraph1$ASPxButton1"), "Save" } });
+            });
+            Assert.Contains("Block " + name, new Site().Get("Info.aspx?cid=" + name));
         }
     }
 }

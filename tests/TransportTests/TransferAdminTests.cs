@@ -61,6 +61,7 @@ namespace TransportTests
                 cm.SaveVehicleTypes(new vehicleTypes { Saloon });
                 lookup region = new lookup(lookupTypes.Regions) { Name = "Region " + Tag };
                 region.Items.Add(new lookupItem { Description = Zip, LookupId = region.Id });
+                region.Items.Add(new lookupItem { Description = "D" + Zip, LookupId = region.Id, Deleted = true });
                 cm.SaveLookUp(region);
                 lookup fare = new lookup(lookupTypes.Client_Charges) { Name = "Fare " + Tag };
                 cm.SaveLookUp(fare);
@@ -114,6 +115,10 @@ namespace TransportTests
                 Assert.Contains(t.Saloon.Id.ToString(), tile.Html);
 
                 Site s = new Site();
+                s.Get("BookingTransfers.aspx"); // a deleted postcode of the region
+                s.Submit(new Dictionary<string, string> { { Wiz + "txtZip", "D" + t.Zip + " 1AB" }, { Wiz + "DropDownListTransfers", t.Airport.Id.ToString() },
+                    { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
+                Assert.Contains("Sorry, we have no transfer for that postcode.", s.Html);
                 var step2 = t.Journey(s, "To Airport", DateTime.Now.AddMinutes(65)); // inside the 3 hours
                 Assert.EndsWith("20.00", Regex.Match(s.Html, "Total: [^<]*").Value); // the price for the choice
                 Assert.Contains("Bookings must be 3 hours in advance.", s.Html); // cvDate's message
@@ -163,6 +168,8 @@ namespace TransportTests
                 job j = t.Finish(s); // Mono starts a multi-line box's text with the tabs of its indent, and a browser sends them back
                 Assert.Equal(new[] { "BA123 Terminal 1", " 1 Home Street " + c.Tag, " 1 Home Street " + c.Tag, "BA456 Terminal 1" },
                     j.JobLegs.Cast<jobLeg>().Select(l => l.LegReference + " " + l.Address.Street.Trim()));
+                Assert.Equal(new[] { "CollectAtAirport", "CollectAtSite", "CollectAtSite", "CollectAtAirport" },
+                    j.JobLegs.Cast<jobLeg>().Select(l => ((stockAction)Assert.Single(l.StockActions)).Action.ToString()));
             });
         }
 

@@ -51,8 +51,8 @@ namespace fenberel.Controls
 			// Needs at least one leg; the first leg is preselected.
 			cboPick.SelectedIndex = cboPick.Items[0].Index;
 
-			rblAction.Items.Add("Collection", StockActionType.Collection);
-			rblAction.Items.Add("Delivery", StockActionType.Delivery);
+			rblAction.Items.Add("Collection", (int)StockActionType.Collection);
+			rblAction.Items.Add("Delivery", (int)StockActionType.Delivery);
 			// Item 0 is "Collection + Delivery" when it was added above, otherwise "Collection".
 			rblAction.SelectedIndex = rblAction.Items[0].Index;
 

@@ -66,8 +66,10 @@ namespace fenberel.Controls
 
         protected void ASPxButton1_Click(object sender, EventArgs e)
         {
+            if (!CanEdit) return;
             ConfigManager cm = new ConfigManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
             cm.SaveWebtext(WebConfigurationManager.AppSettings["stylename"] + this.ContentName, ASPxHtmlEditor1.Html);
+            Literal1.Text = ASPxHtmlEditor1.Html;
         }
     }
 }
