@@ -8,8 +8,6 @@ namespace TransportEntities
 {
     public class dbConnection
     {
-        private string username = "transport_user";
-        private string password = "YOUR_PASSWORD";
         private dbConnectionTypes securityType = dbConnectionTypes.Intergrated;
         private string appPath = string.Empty;
 
@@ -35,7 +33,7 @@ namespace TransportEntities
                 s.Append("Persist Security Info=False;");
 
                 if (cache.Databases.Default.Authentication == dbConnectionTypes.SQL)
-                    s.Append(String.Format("User id={0};pwd={1};", username, password));
+                    s.Append(String.Format("User id={0};pwd={1};", cache.Databases.Default.Username, cache.Databases.Default.Password));
 
                 s.Append(String.Format("Initial Catalog={0};Data Source={1};", Databasename, Servername));
 

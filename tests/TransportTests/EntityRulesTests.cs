@@ -299,6 +299,21 @@ namespace TransportTests
         }
 
         [Fact]
+        public void DbConnection_SqlLogInTakesTheDatabasesCredentials()
+        {
+            database db = new database(true) { Authentication = dbConnectionTypes.SQL, Username = "sa", Password = "pw1" };
+            cache.Databases.Insert(0, db);
+            try
+            {
+                Assert.Contains("User id=sa;pwd=pw1;", new dbConnection().ConnectionString);
+            }
+            finally
+            {
+                cache.Databases.Remove(db);
+            }
+        }
+
+        [Fact]
         public void Serialisers_AreBuiltOnceAndKept()
         {
             Type[] types = { typeof(applicaionInfos), typeof(bills), typeof(charges), typeof(chargeTypes), typeof(client), typeof(contacts), typeof(driver),
