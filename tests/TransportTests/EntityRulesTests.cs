@@ -19,6 +19,15 @@ namespace TransportTests
             }
         }
 
+        /// <summary>A table of one row; each column takes its value's type (text for DBNull).</summary>
+        private static DataRow Row(string[] columns, params object[] values)
+        {
+            DataTable t = new DataTable();
+            for (int i = 0; i < columns.Length; i++)
+                t.Columns.Add(columns[i], values[i] == DBNull.Value ? typeof(string) : values[i].GetType());
+            return t.Rows.Add(values);
+        }
+
         private static charge Charge(lookupTypes type, decimal cost, Guid bill, bool deleted = false)
         {
             charge c = new charge(new lookup(type));
@@ -234,13 +243,8 @@ namespace TransportTests
         public void PersonLoadedFromTables_CanBeCopied()
         {
             DataSet ds = new DataSet();
-            DataTable t = ds.Tables.Add();
-            foreach (string column in new[] { "firstname", "middlename", "suffix", "lastname", "title", "email", "company", "image" })
-                t.Columns.Add(column, typeof(string));
-            t.Columns.Add("person_id", typeof(Guid));
-            t.Columns.Add("type", typeof(int));
-            t.Columns.Add("person_deleted", typeof(bool));
-            t.Rows.Add("Dan", "", "", "Driver", "", "", "", DBNull.Value, Guid.NewGuid(), (int)PersonType.Driver, false);
+            ds.Tables.Add(Row(new[] { "firstname", "middlename", "suffix", "lastname", "title", "email", "company", "image", "person_id", "type", "person_deleted" },
+                "Dan", "", "", "Driver", "", "", "", DBNull.Value, Guid.NewGuid(), (int)PersonType.Driver, false).Table);
             for (int i = 0; i < 3; i++) ds.Tables.Add();
 
             person copy = new person(ds.Tables).Copy();
@@ -252,29 +256,15 @@ namespace TransportTests
         public void Xml_KeepsLoadedIdsAndMarkup()
         {
             Guid vehicle = Guid.NewGuid(), provider = Guid.NewGuid();
-            DataTable charges = new DataTable();
-            charges.Columns.Add("cost", typeof(decimal));
-            charges.Columns.Add("description", typeof(string));
-            charges.Columns.Add("charge_id", typeof(Guid));
-            charges.Columns.Add("type", typeof(Guid));
-            charges.Columns.Add("vehicle_id", typeof(Guid));
-            charges.Rows.Add(5m, "fuel", Guid.NewGuid(), Guid.Empty, vehicle);
-            DataTable providers = new DataTable();
-            providers.Columns.Add("payment_provider_id", typeof(Guid));
-            providers.Columns.Add("currency", typeof(int));
-            providers.Columns.Add("provider", typeof(int));
-            providers.Columns.Add("person_id", typeof(int));
-            providers.Columns.Add("business_email", typeof(string));
-            foreach (string column in new[] { "payment_provider_deleted", "payment_provider_created", "payment_provider_edited" })
-                providers.Columns.Add(column, typeof(DateTime));
-            providers.Columns.Add("key", typeof(string));
-            providers.Rows.Add(provider, 0, 0, 1, "pay@example.com", DateTime.Now, DateTime.Now, DateTime.Now, "k");
+            DataRow chargeRow = Row(new[] { "cost", "description", "charge_id", "type", "vehicle_id" }, 5m, "fuel", Guid.NewGuid(), Guid.Empty, vehicle);
+            DataRow providerRow = Row(new[] { "payment_provider_id", "currency", "provider", "person_id", "business_email", "payment_provider_deleted", "payment_provider_created", "payment_provider_edited", "key" },
+                provider, 0, 0, 1, "pay@example.com", DateTime.Now, DateTime.Now, DateTime.Now, "k");
 
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<actions/>");
             XmlNode chargeNode = doc.CreateElement("charge"), providerNode = doc.CreateElement("provider");
-            new charge(charges.Rows[0]).UpdateXml(chargeNode, doc);
-            new paymentProvider(providers.Rows[0]).UpdateXml(providerNode, doc);
+            new charge(chargeRow).UpdateXml(chargeNode, doc);
+            new paymentProvider(providerRow).UpdateXml(providerNode, doc);
             Assert.Equal(vehicle.ToString(), chargeNode.Attributes["vehicle_id"].Value);
             Assert.Equal(provider.ToString(), providerNode.Attributes["payment_provider_id"].Value);
 
