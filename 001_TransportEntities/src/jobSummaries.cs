@@ -38,7 +38,8 @@ namespace TransportEntities
                 {
                     if (!jb.Deleted)
                     {
-                        this.ByID(jb.Id).Legs.Add(new jobLeg(r, this.ByID(jb.Id)));
+                        jobSummary parent = this.ByID(jb.Id);
+                        parent.Legs.Add(new jobLeg(r, parent));
                     }
                 }
             }
