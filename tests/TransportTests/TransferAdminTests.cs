@@ -81,9 +81,7 @@ namespace TransportTests
             /// <summary>Steps 1 and 2 of the wizard on s: the postcode, then the journey (with the return trip's fields, if any); returns step 2's fields.</summary>
             public Dictionary<string, string> Journey(Site s, string direction, DateTime when, Dictionary<string, string> returnTrip = null)
             {
-                s.Get("BookingTransfers.aspx");
-                s.Submit(new Dictionary<string, string> { { Wiz + "txtZip", Zip + " 1AB" }, { Wiz + "DropDownListTransfers", Airport.Id.ToString() },
-                    { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
+                Postcode(s, Zip + " 1AB");
                 Assert.Contains(Saloon.Id.ToString(), s.Html);
                 var step2 = new Dictionary<string, string> { { Wiz + "rblTransferType", direction }, { Wiz + "rblVehicles", Saloon.Id.ToString() },
                     { Wiz + "txtLegDate", when.ToString("dd/MM/yyyy") }, { Wiz + "DropDownList3", when.ToString("HH") }, { Wiz + "DropDownList4", (when.Minute / 5 * 5).ToString("00") },
@@ -91,6 +89,14 @@ namespace TransportTests
                 foreach (var f in returnTrip ?? new Dictionary<string, string>()) step2[f.Key] = f.Value;
                 s.Submit(step2);
                 return step2;
+            }
+
+            /// <summary>Step 1 of the wizard on s: the postcode, for this transfer's airport.</summary>
+            public void Postcode(Site s, string postcode)
+            {
+                s.Get("BookingTransfers.aspx");
+                s.Submit(new Dictionary<string, string> { { Wiz + "txtZip", postcode }, { Wiz + "DropDownListTransfers", Airport.Id.ToString() },
+                    { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
             }
 
             /// <summary>Finish: the job sent to the payment page, as saved.</summary>
@@ -115,9 +121,7 @@ namespace TransportTests
                 Assert.Contains(t.Saloon.Id.ToString(), tile.Html);
 
                 Site s = new Site();
-                s.Get("BookingTransfers.aspx"); // a deleted postcode of the region
-                s.Submit(new Dictionary<string, string> { { Wiz + "txtZip", "D" + t.Zip + " 1AB" }, { Wiz + "DropDownListTransfers", t.Airport.Id.ToString() },
-                    { Wiz + "StartNavigationTemplateContainerID$StartNextButton", "Next" } });
+                t.Postcode(s, "D" + t.Zip + " 1AB"); // a deleted postcode of the region
                 Assert.Contains("Sorry, we have no transfer for that postcode.", s.Html);
                 var step2 = t.Journey(s, "To Airport", DateTime.Now.AddMinutes(65)); // inside the 3 hours
                 Assert.EndsWith("20.00", Regex.Match(s.Html, "Total: [^<]*").Value); // the price for the choice
