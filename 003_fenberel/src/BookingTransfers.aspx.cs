@@ -88,7 +88,7 @@ namespace fenberel
                         tsub.Attributes.Add("class", "charge");
                         this.divTotals.Controls.Add(tsub);
 
-                        totalCost = decimal.Add(totalCost, (decimal)c.Cost);
+                        totalCost = decimal.Add(totalCost, c.Cost);
                     }
                 }
 
@@ -163,7 +163,7 @@ namespace fenberel
                 // Charge types are sorted with CostOrder before the loop, so the first
                 // collect-at-site charge seen for each region is the one shown as "From".
                 IComparer myComparer = new CostOrder();
-                ((ArrayList)t.ChargeTypes).Sort(0, ((ArrayList)t.ChargeTypes).Count, myComparer);
+                t.ChargeTypes.Sort(0, t.ChargeTypes.Count, myComparer);
 
                 HtmlGenericControl divTransfer = new HtmlGenericControl("DIV");
                 HtmlGenericControl divTransferHeader = new HtmlGenericControl("DIV");
@@ -544,7 +544,7 @@ namespace fenberel
                         {
                             ViewState["selectedChargeType"] = c;
                             IComparer myComparer = new CostOrder();
-                            ((ArrayList)t.ChargeTypes).Sort(0, ((ArrayList)t.ChargeTypes).Count, myComparer);
+                            t.ChargeTypes.Sort(0, t.ChargeTypes.Count, myComparer);
                             ViewState["selectedTransfer"] = t;
                             args.IsValid = true;
                             break;

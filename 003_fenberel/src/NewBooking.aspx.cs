@@ -45,7 +45,7 @@ namespace fenberel
                     CurrentUser.BookedJob.JobLegs.AddNewLeg(CurrentUser.BookedJob);
                     CurrentUser.BookedJob.JobLegs.AddNewLeg(CurrentUser.BookedJob);
 
-                    CurrentUser.BookedJob.Client = (person)CurrentUser.Login.User;
+                    CurrentUser.BookedJob.Client = CurrentUser.Login.User;
                 }
 
                 if (Request.QueryString["id"] != null)
@@ -105,7 +105,7 @@ namespace fenberel
                 {
                     if (CurrentUser.Login != null)
                     {
-                        foreach (chargeType ct in ((person)CurrentUser.Login.User).ChargeTypes.NotDeleted.GetByVehicleType(vt.Id))
+                        foreach (chargeType ct in CurrentUser.Login.User.ChargeTypes.NotDeleted.GetByVehicleType(vt.Id))
                         {
                             chRates.Add(ct);
                         }
@@ -113,7 +113,7 @@ namespace fenberel
 
                     if (chRates.GetByVehicleType(vt.Id).Count == 0 && CurrentUser.CashUser != null)
                     {
-                        foreach (chargeType ct in ((person)CurrentUser.CashUser).ChargeTypes.GetByVehicleType(vt.Id).NotDeleted)
+                        foreach (chargeType ct in CurrentUser.CashUser.ChargeTypes.GetByVehicleType(vt.Id).NotDeleted)
                         {
                             chRates.Add(ct);
                         }
@@ -174,8 +174,7 @@ namespace fenberel
         {
             ASPxCheckBox chk = sender as ASPxCheckBox;
             GridViewDataItemTemplateContainer container = chk.NamingContainer as GridViewDataItemTemplateContainer;
-            bool yourBoundValue = Convert.ToBoolean(DataBinder.Eval(container.DataItem, "Selected"));
-            chk.Checked = yourBoundValue;
+            chk.Checked = Convert.ToBoolean(DataBinder.Eval(container.DataItem, "Selected"));
 
         }
 
@@ -260,7 +259,7 @@ namespace fenberel
                 
                    if (CurrentUser.Login != null)
                    {
-                       foreach (chargeType ct in ((person)CurrentUser.Login.User).ChargeTypes.NotDeleted.GetByVehicleType(CurrentUser.BookedJob.VehicleType.Id).GetByService(CurrentUser.BookedJob.DeliveryService.Id))
+                       foreach (chargeType ct in CurrentUser.Login.User.ChargeTypes.NotDeleted.GetByVehicleType(CurrentUser.BookedJob.VehicleType.Id).GetByService(CurrentUser.BookedJob.DeliveryService.Id))
                        {
                            chRates.Add(ct);
                        }
@@ -268,7 +267,7 @@ namespace fenberel
                    
                    if (CurrentUser.CashUser != null)
                    {
-                       foreach (chargeType ct in ((person)CurrentUser.CashUser).ChargeTypes.NotDeleted.GetByVehicleType(CurrentUser.BookedJob.VehicleType.Id).GetByService(CurrentUser.BookedJob.DeliveryService.Id))
+                       foreach (chargeType ct in CurrentUser.CashUser.ChargeTypes.NotDeleted.GetByVehicleType(CurrentUser.BookedJob.VehicleType.Id).GetByService(CurrentUser.BookedJob.DeliveryService.Id))
                        {
                            chRates.Add(ct);
                        }
@@ -319,7 +318,7 @@ namespace fenberel
                 
                 if (CurrentUser.Login != null)
                 {
-                    foreach (chargeType ct in ((person)CurrentUser.Login.User).ChargeTypes.NotDeleted.GetByVehicleType(CurrentUser.BookedJob.VehicleType.Id).GetByService(CurrentUser.BookedJob.DeliveryService.Id))
+                    foreach (chargeType ct in CurrentUser.Login.User.ChargeTypes.NotDeleted.GetByVehicleType(CurrentUser.BookedJob.VehicleType.Id).GetByService(CurrentUser.BookedJob.DeliveryService.Id))
                     {
                         chRates.Add(ct);
                     }
@@ -327,7 +326,7 @@ namespace fenberel
                 
                 if (CurrentUser.CashUser != null)
                 {
-                    foreach (chargeType ct in ((person)CurrentUser.CashUser).ChargeTypes.NotDeleted.GetByVehicleType(CurrentUser.BookedJob.VehicleType.Id).GetByService(CurrentUser.BookedJob.DeliveryService.Id))
+                    foreach (chargeType ct in CurrentUser.CashUser.ChargeTypes.NotDeleted.GetByVehicleType(CurrentUser.BookedJob.VehicleType.Id).GetByService(CurrentUser.BookedJob.DeliveryService.Id))
                     {
                         chRates.Add(ct);
                     }

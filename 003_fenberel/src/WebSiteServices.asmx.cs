@@ -101,7 +101,6 @@ namespace fenberel
         [WebMethod]
         public byte[] LoadClient(Guid Id, string secKey)
         {
-            MemoryStream myMemoryStream = new MemoryStream();
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
             else
@@ -113,7 +112,6 @@ namespace fenberel
         [WebMethod]
         public byte[] LoadPerson(Guid Id, string secKey)
         {
-            MemoryStream myMemoryStream = new MemoryStream();
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
             else
@@ -144,7 +142,6 @@ namespace fenberel
                 lookups l = cm.GetLookUps(lookupType);
                 XmlSerializer xmlSerializer = lookups.Serialiser;
                 MemoryStream myMemoryStream = new MemoryStream();
-                myMemoryStream = new MemoryStream();
                 xmlSerializer.Serialize(myMemoryStream, l);
                 return TransportEntities.GZipTest.GZipCompress(myMemoryStream.ToArray());
             }
@@ -377,7 +374,6 @@ namespace fenberel
         [WebMethod]
         public byte[] GetJobsByDate(DateTime start, DateTime end, string secKey)
         {
-            MemoryStream myMemoryStream = new MemoryStream();
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
             else
@@ -389,7 +385,6 @@ namespace fenberel
         [WebMethod]
         public byte[] GetStockInfo(DateTime start, DateTime end, string secKey)
         {
-            MemoryStream myMemoryStream = new MemoryStream();
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
             else
@@ -421,7 +416,6 @@ namespace fenberel
                 TransportEntities.stockCountCollection stockCounts = wm.GetStockBetweenDates(start, end, clientid, (StockCountType)stc, warehouseid);
                 XmlSerializer xmlSerializer = stockCountSerialiser;
                 MemoryStream myMemoryStream = new MemoryStream();
-                myMemoryStream = new MemoryStream();
                 xmlSerializer.Serialize(myMemoryStream, stockCounts);
                 return TransportEntities.GZipTest.GZipCompress(myMemoryStream.ToArray());
             }
@@ -467,7 +461,6 @@ namespace fenberel
                 stockItems items = wm.GetWareHouseLocationsItems(locationID);
                 XmlSerializer xmlSerializer = stockItems.Serialiser;
                 MemoryStream myMemoryStream = new MemoryStream();
-                myMemoryStream = new MemoryStream();
                 xmlSerializer.Serialize(myMemoryStream, items);
                 return TransportEntities.GZipTest.GZipCompress(myMemoryStream.ToArray());
             }
@@ -476,7 +469,6 @@ namespace fenberel
         [WebMethod]
         public DataSet GetCache(string secKey)
         {
-            MemoryStream myMemoryStream = new MemoryStream();
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
             else
@@ -536,7 +528,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                return TransportEntities.vehicle.Serialise(new TransportProcesses.VehicleManager(constr).Load(new Guid?(vehicleid)), true);
+                return TransportEntities.vehicle.Serialise(new TransportProcesses.VehicleManager(constr).Load(vehicleid), true);
             }
         }
 
@@ -625,7 +617,6 @@ namespace fenberel
         [WebMethod]
         public byte[] LoadWarehouse(Guid warehouseid, string secKey)
         {
-            MemoryStream myMemoryStream = new MemoryStream();
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
             else

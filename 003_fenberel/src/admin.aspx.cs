@@ -151,14 +151,12 @@ namespace fenberel
         public void RunScript(bool updateDb)
         {
             string[] arrStrSQLCmd;
-            string strCmd;
             if (updateDb == false)
             {
                 StreamReader sqlReader = System.IO.File.OpenText(Server.MapPath("app_data//createdb.sql"));
                 arrStrSQLCmd = ParseScriptToCommands(sqlReader.ReadToEnd());
-                foreach (string strCmd1 in arrStrSQLCmd)
+                foreach (string strCmd in arrStrSQLCmd)
                 {
-                    strCmd = strCmd1;
                     RunCommandScript(strCmd);
                 }
             }
@@ -167,9 +165,8 @@ namespace fenberel
             {
                 StreamReader sqlReader = System.IO.File.OpenText(Server.MapPath("app_data//alterdb.sql"));
                 arrStrSQLCmd = ParseScriptToCommands(sqlReader.ReadToEnd());
-                foreach (string strCmd1 in arrStrSQLCmd)
+                foreach (string strCmd in arrStrSQLCmd)
                 {
-                    strCmd = strCmd1;
                     RunCommandScript(strCmd);
                 }
             }
@@ -177,9 +174,8 @@ namespace fenberel
             {
                 StreamReader sqlReader = System.IO.File.OpenText(Server.MapPath("app_data//createsp.sql"));
                 arrStrSQLCmd = ParseScriptToCommands(sqlReader.ReadToEnd());
-                foreach (string strCmd1 in arrStrSQLCmd)
+                foreach (string strCmd in arrStrSQLCmd)
                 {
-                    strCmd = strCmd1;
                     RunCommandScript(strCmd);
                 }
             }
@@ -193,8 +189,7 @@ namespace fenberel
 
         public string[] ParseScriptToCommands(string strScript)
         {
-            string[] arrStrSQLCmd = System.Text.RegularExpressions.Regex.Split(strScript, @"GO" + "\r\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            return arrStrSQLCmd;
+            return System.Text.RegularExpressions.Regex.Split(strScript, @"GO" + "\r\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
 
         private System.Data.SqlClient.SqlConnection sqlCon = null;
@@ -238,7 +233,6 @@ namespace fenberel
         protected void btnCreateDb0_Click(object sender, EventArgs e)
         {
             cache.Refresh(new ClientManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).GetCache());
-            applicaionInfos appInfo = cache.AppInfo;
             if (cache.AppInfo.GetByValueName(applicaionInfos.WEBSITE_CASH, Guid.Empty.ToString()).AppValue != Guid.Empty.ToString())
             {
                 Application["CashUser"] = new ClientManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).LoadClient(new Guid(cache.AppInfo.GetByValueName(applicaionInfos.WEBSITE_CASH, Guid.Empty.ToString()).AppValue));
@@ -377,7 +371,7 @@ namespace fenberel
         protected void Page_Load(object sender, EventArgs e)
         {
             Guid id = new Guid(Request.QueryString["id"].ToString());
-            string type = Request.QueryString["type"] == null ? "" : Request.QueryString["type"].ToString();
+            string type = Request.QueryString["type"] == null ? "" : Request.QueryString["type"];
 
             if (type == string.Empty)
             {
@@ -410,13 +404,11 @@ namespace fenberel
                                     }
                                 }
                             }
-                            System.Drawing.Image img = image;
-
                             Response.Clear();
                             Response.ContentType = ".bmp";
                             Response.AddHeader("content-disposition", "filename=signature.bmp");
                             System.IO.MemoryStream stream = new System.IO.MemoryStream();
-                            Bitmap bmpImage = new Bitmap(img);
+                            Bitmap bmpImage = new Bitmap(image);
 
                             bmpImage.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
                             byte[] bmpPixels = stream.ToArray();

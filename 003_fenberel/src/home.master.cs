@@ -29,7 +29,7 @@ namespace fenberel
 				{
 					hm = new HtmlMeta();
 					hm.Name = "keywords";
-					hm.Content = SiteMap.CurrentNode["keywords"].ToString();
+					hm.Content = SiteMap.CurrentNode["keywords"];
 					// AddAt needs the header to already hold enough controls. Index 2 relies on
 					// keywords or existing header content filling index 1.
 					Page.Header.Controls.AddAt(1, hm);
@@ -40,7 +40,7 @@ namespace fenberel
 				{
 					hm = new HtmlMeta();
 					hm.Name = "Description";
-					hm.Content = SiteMap.CurrentNode.Description.ToString();
+					hm.Content = SiteMap.CurrentNode.Description;
 					Page.Header.Controls.AddAt(2, hm);
 				}
 			}

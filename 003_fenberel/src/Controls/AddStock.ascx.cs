@@ -61,10 +61,9 @@ namespace fenberel.Controls
 			sa.Action = StockActionType.Collection;
 
 			List<stockAction> sas = new List<stockAction>();
-			stockAction newsa;
 			// Keeps only the first action seen for each consignment.
 			foreach (stockAction s in CurrentUser.BookedJob.JobLegs.StockActions)
-				if ((newsa = sas.Find(p => p.Consignment == s.Consignment)) == null)
+				if (sas.Find(p => p.Consignment == s.Consignment) == null)
 					sas.Add(s);
 
 			// Appended after the distinct consignments, so an existing one is listed first
