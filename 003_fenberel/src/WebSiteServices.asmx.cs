@@ -32,8 +32,8 @@ namespace fenberel
             user user = user.Deserialise(buser, true);
             users us = new users();
             us.Add(user);
-            LoginManager im = new LoginManager(constr);
-            im.SaveUsers(us);
+            LoginManager lm = new LoginManager(constr);
+            lm.SaveUsers(us);
             return true;
         }
 
@@ -43,8 +43,8 @@ namespace fenberel
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
             users users = users.Deserialise(busers, true);
-            LoginManager im = new LoginManager(constr);
-            im.SaveUsers(users);
+            LoginManager lm = new LoginManager(constr);
+            lm.SaveUsers(users);
             return true;
         }
 
@@ -64,8 +64,8 @@ namespace fenberel
         {
             if (TransportEntities.cache.SecKey.Equals(secKey) == false)
                 throw new Exception("Invalid Security Key");
-            LoginManager im = new LoginManager(constr);
-            user user = im.LoadUser(username);
+            LoginManager lm = new LoginManager(constr);
+            user user = lm.LoadUser(username);
             if (user != null)
                 return user.Serialise(user, true);
             return null;
@@ -255,8 +255,8 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                DriverManager jm = new DriverManager(constr);
-                jm.SetCompleted(JobLegID, dt);
+                DriverManager dm = new DriverManager(constr);
+                dm.SetCompleted(JobLegID, dt);
             }
         }
 
@@ -579,7 +579,7 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                XmlSerializer xmlSerializer = jobSummaries.Serialiser; // its legs are jobLegs: the plain jobSummary serializer refused them
+                XmlSerializer xmlSerializer = jobSummaries.Serialiser; // knows jobLeg, the type of the summaries' legs
                 jobSummaries jb = new JobManager(constr).Get(null);
                 xmlSerializer.Serialize(myMemoryStream, jb);
             }
@@ -609,8 +609,8 @@ namespace fenberel
                 throw new Exception("Invalid Security Key");
             else
             {
-                vehicles vseh = new VehicleManager(constr).GetVehicles();
-                return vehicles.Serialise(vseh, true);
+                vehicles vs = new VehicleManager(constr).GetVehicles();
+                return vehicles.Serialise(vs, true);
             }
         }
 
@@ -667,8 +667,8 @@ namespace fenberel
             else
             {
                 XmlSerializer xmlSerializer = loginsSerialiser;
-                logins licences = new LoginManager(constr).LoadLogins();
-                xmlSerializer.Serialize(myMemoryStream, licences);
+                logins logins = new LoginManager(constr).LoadLogins();
+                xmlSerializer.Serialize(myMemoryStream, logins);
             }
             return TransportEntities.GZipTest.GZipCompress(myMemoryStream.ToArray());
         }
