@@ -14,8 +14,8 @@
             <asp:ListItem>Advertisement</asp:ListItem>
             <asp:ListItem>Other</asp:ListItem>
         </asp:DropDownList></td></tr>
-        <tr><td>Message</td><td><asp:TextBox ID="TextBox1" runat="server" TextMode="MultiLine" Rows="6" Columns="50" /></td></tr>
-        <tr><td></td><td><asp:Button ID="Button1" runat="server" Text="Send" OnClick="Button1_Click" />
+        <tr><td>Message</td><td><asp:TextBox ID="TextBoxMessage" runat="server" TextMode="MultiLine" Rows="6" Columns="50" /></td></tr>
+        <tr><td></td><td><asp:Button ID="ButtonSend" runat="server" Text="Send" OnClick="ButtonSend_Click" />
             <asp:Label ID="Labelmessage" runat="server" /></td></tr>
     </table>
     <uc:Content ID="Paragraph1" runat="server" ContentName="contactus" />

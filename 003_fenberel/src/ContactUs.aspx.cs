@@ -15,7 +15,7 @@ namespace fenberel
         /// body. Any failure, including a malformed sender address, is shown on the label, and the
         /// fields are kept so the user can retry.
         /// </summary>
-        protected void Button1_Click(object sender, EventArgs e)
+        protected void ButtonSend_Click(object sender, EventArgs e)
         {
             try
             {
@@ -24,7 +24,7 @@ namespace fenberel
                 // so the message is addressed to the configured sender.
                 Mailer.To.Add(Mailer.From.Address);
                 Mailer.Body = string.Format("{0}<br>Name: {1}<br>Company : {2}<br>Email : {3}<br>Phone : {4}<br>Source : {5}",
-                                HttpUtility.HtmlEncode(TextBox1.Text),
+                                HttpUtility.HtmlEncode(TextBoxMessage.Text),
                                 HttpUtility.HtmlEncode(this.TextBoxname.Text),
                                    HttpUtility.HtmlEncode(this.TextBoxCompany.Text),
                                      HttpUtility.HtmlEncode(this.TextBoxEmail.Text),
@@ -38,7 +38,7 @@ namespace fenberel
                 Mailer.From = new System.Net.Mail.MailAddress(this.TextBoxEmail.Text);
                 Mailer.ReplyTo = new System.Net.Mail.MailAddress(this.TextBoxEmail.Text);
                 emailclient.Send(Mailer);
-                this.TextBox1.Text = "";
+                this.TextBoxMessage.Text = "";
                 this.TextBoxCompany.Text = "";
                 this.TextBoxEmail.Text = "";
                 this.TextBoxname.Text = "";

@@ -11,8 +11,8 @@ namespace fenberel
         protected global::System.Web.UI.WebControls.TextBox TextBoxCompany;
         protected global::System.Web.UI.WebControls.TextBox TextBoxPhone;
         protected global::System.Web.UI.WebControls.DropDownList ddlhear;
-        protected global::System.Web.UI.WebControls.TextBox TextBox1;
-        protected global::System.Web.UI.WebControls.Button Button1;
+        protected global::System.Web.UI.WebControls.TextBox TextBoxMessage;
+        protected global::System.Web.UI.WebControls.Button ButtonSend;
         protected global::System.Web.UI.WebControls.Label Labelmessage;
     }
 }

@@ -2,7 +2,7 @@
 <asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <h2>Open an account</h2>
     <table>
-        <tr><td>Title</td><td><asp:DropDownList ID="DropDownList1" runat="server" /></td></tr>
+        <tr><td>Title</td><td><asp:DropDownList ID="DropDownListTitle" runat="server" /></td></tr>
         <tr><td>Forename</td><td><asp:TextBox ID="TextBoxForename" runat="server" />
             <asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="TextBoxForename" ErrorMessage="Please enter your forename." Text="*" /></td></tr>
         <tr><td>Surname</td><td><asp:TextBox ID="TextBoxSurname" runat="server" />
@@ -17,12 +17,12 @@
         <tr><td>Town / City</td><td><asp:TextBox ID="TextBoxCity" runat="server" /></td></tr>
         <tr><td>County</td><td><asp:TextBox ID="TextBoxCounty" runat="server" /></td></tr>
         <tr><td>Postcode</td><td><asp:TextBox ID="TextBoxPostcode" runat="server" /></td></tr>
-        <tr><td>User name</td><td><asp:TextBox ID="TextBox1" runat="server" />
-            <asp:RequiredFieldValidator ID="RequiredFieldValidator5" runat="server" ControlToValidate="TextBox1" ErrorMessage="Please choose a user name." Text="*" /></td></tr>
-        <tr><td>Password</td><td><asp:TextBox ID="TextBox2" runat="server" TextMode="Password" />
-            <asp:RequiredFieldValidator ID="RequiredFieldValidator6" runat="server" ControlToValidate="TextBox2" ErrorMessage="Please choose a password." Text="*" /></td></tr>
+        <tr><td>User name</td><td><asp:TextBox ID="TextBoxUsername" runat="server" />
+            <asp:RequiredFieldValidator ID="RequiredFieldValidator5" runat="server" ControlToValidate="TextBoxUsername" ErrorMessage="Please choose a user name." Text="*" /></td></tr>
+        <tr><td>Password</td><td><asp:TextBox ID="TextBoxPassword" runat="server" TextMode="Password" />
+            <asp:RequiredFieldValidator ID="RequiredFieldValidator6" runat="server" ControlToValidate="TextBoxPassword" ErrorMessage="Please choose a password." Text="*" /></td></tr>
     </table>
-    <asp:Button ID="Button1" runat="server" Text="Register" OnClick="Button1_Click" />
-    <asp:Button ID="Button2" runat="server" Text="Create login" OnClick="Button2_Click" />
-    <asp:Label ID="Label1" runat="server" />
+    <asp:Button ID="ButtonRegister" runat="server" Text="Register" OnClick="ButtonRegister_Click" />
+    <asp:Button ID="ButtonCreateLogin" runat="server" Text="Create login" OnClick="ButtonCreateLogin_Click" />
+    <asp:Label ID="LabelMessage" runat="server" />
 </asp:Content>

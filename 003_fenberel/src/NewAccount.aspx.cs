@@ -19,91 +19,91 @@ namespace fenberel
             // reset the selection to the first value.
             if (!IsPostBack)
             {
-                this.DropDownList1.DataSource = Enum.GetValues(typeof(TitleType));
-                this.DropDownList1.DataBind();
-                this.Button2.Visible = false;
+                this.DropDownListTitle.DataSource = Enum.GetValues(typeof(TitleType));
+                this.DropDownListTitle.DataBind();
+                this.ButtonCreateLogin.Visible = false;
             }
         }
 
-        protected void Button1_Click(object sender, EventArgs e)
+        protected void ButtonRegister_Click(object sender, EventArgs e)
         {
-            TransportProcesses.ClientManager client = new TransportProcesses.ClientManager(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
-            TransportEntities.client currentUser = new TransportEntities.client(TransportEntities.PersonType.Client);
-            currentUser.Company = TextBoxCompany.Text;
-            currentUser.Email = TextBoxEmail.Text;
-            currentUser.Firstname = TextBoxForename.Text;
-            currentUser.Title = DropDownList1.Text;
-            currentUser.Surname = this.TextBoxSurname.Text;
+            TransportProcesses.ClientManager cm = new TransportProcesses.ClientManager(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
+            TransportEntities.client newClient = new TransportEntities.client(TransportEntities.PersonType.Client);
+            newClient.Company = TextBoxCompany.Text;
+            newClient.Email = TextBoxEmail.Text;
+            newClient.Firstname = TextBoxForename.Text;
+            newClient.Title = DropDownListTitle.Text;
+            newClient.Surname = this.TextBoxSurname.Text;
             address adr = new address(AddressType.Home);
-            adr.PersonID = currentUser.Id;
+            adr.PersonID = newClient.Id;
             adr.Street = this.TextBoxStreet.Text;
             adr.Postcode = this.TextBoxPostcode.Text;
             adr.Town = this.TextBoxCity.Text;
             adr.County = this.TextBoxCounty.Text;
-            currentUser.Addresses.Add(adr);
+            newClient.Addresses.Add(adr);
             phone p = new phone(PhoneType.Home);
             p.FullNumber = TextBoxPhone.Text;
-            p.PersonID = currentUser.Id;
-            currentUser.Phones.Add(p);
+            p.PersonID = newClient.Id;
+            newClient.Phones.Add(p);
             phone pm = new phone(PhoneType.Mobile);
-            pm.PersonID = currentUser.Id;
+            pm.PersonID = newClient.Id;
             pm.FullNumber = TextBoxMobile.Text;
-            currentUser.Phones.Add(pm);
+            newClient.Phones.Add(pm);
 
-            currentUser.PersonState = ClientState.New;
+            newClient.PersonState = ClientState.New;
             // The saved client is rebuilt from the returned tables and kept in ViewState, so
-            // sendmail and later postbacks of Button2 can read its name and e-mail. This means the
+            // sendmail and later postbacks of ButtonCreateLogin can read its name and e-mail. This means the
             // client type has to be serializable.
-            ViewState["client"] = new TransportEntities.client(client.SaveClient(currentUser).Tables);
-            // Only a save reporting a state other than None hides Button1 and runs the login step
+            ViewState["client"] = new TransportEntities.client(cm.SaveClient(newClient).Tables);
+            // Only a save reporting a state other than None hides ButtonRegister and runs the login step
             // straight away.
             if ((ViewState["client"] as TransportEntities.client).SavedState != EntitySavedState.None)
             {
-                this.Button1.Visible = false;
-                this.Button2_Click(this, EventArgs.Empty);
+                this.ButtonRegister.Visible = false;
+                this.ButtonCreateLogin_Click(this, EventArgs.Empty);
             }
         }
 
         /// <summary>
-        /// On any failure Button2 is shown again, so the login step can be retried without saving
+        /// On any failure ButtonCreateLogin is shown again, so the login step can be retried without saving
         /// the client a second time.
         /// </summary>
-        protected void Button2_Click(object sender, EventArgs e)
+        protected void ButtonCreateLogin_Click(object sender, EventArgs e)
         {
             try
             {
                 users addedUsers = new users();
                 user newUser = (user)(ViewState["client"] as client).Copy(new user());
-                newUser.Username = TextBox1.Text;
-                newUser.Password = TextBox2.Text;
+                newUser.Username = TextBoxUsername.Text;
+                newUser.Password = TextBoxPassword.Text;
                 addedUsers.Add(newUser);
-                TransportProcesses.LoginManager login = new TransportProcesses.LoginManager(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
+                TransportProcesses.LoginManager lm = new TransportProcesses.LoginManager(System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
 
-                login.SaveUsers(addedUsers);
-                this.Button2.Visible = false;
-                this.Label1.Text = "Registration Complete";
+                lm.SaveUsers(addedUsers);
+                this.ButtonCreateLogin.Visible = false;
+                this.LabelMessage.Text = "Registration Complete";
                 sendmail();
             }
             catch (System.Data.SqlClient.SqlException sqlex)
             {
-                this.Button2.Visible = true;
+                this.ButtonCreateLogin.Visible = true;
                 // 2627 is SQL Server's unique-key violation, which is read here as a duplicate
                 // username.
                 if (sqlex.Number == 2627)
-                    Label1.Text = "Username taken, please try a different username.";
+                    LabelMessage.Text = "Username taken, please try a different username.";
                 else
-                    Label1.Text = sqlex.Message;
+                    LabelMessage.Text = sqlex.Message;
 
             }
             catch (Exception ex)
             {
-                this.Button2.Visible = true;
-                Label1.Text = ex.Message;
+                this.ButtonCreateLogin.Visible = true;
+                LabelMessage.Text = ex.Message;
             }
         }
 
         /// <summary>
-        /// Depends on ViewState["client"] having been set by Button1_Click. The SmtpClient built
+        /// Depends on ViewState["client"] having been set by ButtonRegister_Click. The SmtpClient built
         /// without arguments takes its host from configuration.
         /// </summary>
         void sendmail()

@@ -2,7 +2,7 @@ namespace fenberel
 {
     public partial class NewAccount
     {
-        protected global::System.Web.UI.WebControls.DropDownList DropDownList1;
+        protected global::System.Web.UI.WebControls.DropDownList DropDownListTitle;
         protected global::System.Web.UI.WebControls.TextBox TextBoxForename;
         protected global::System.Web.UI.WebControls.RequiredFieldValidator RequiredFieldValidator1;
         protected global::System.Web.UI.WebControls.TextBox TextBoxSurname;
@@ -17,12 +17,12 @@ namespace fenberel
         protected global::System.Web.UI.WebControls.TextBox TextBoxCity;
         protected global::System.Web.UI.WebControls.TextBox TextBoxCounty;
         protected global::System.Web.UI.WebControls.TextBox TextBoxPostcode;
-        protected global::System.Web.UI.WebControls.TextBox TextBox1;
+        protected global::System.Web.UI.WebControls.TextBox TextBoxUsername;
         protected global::System.Web.UI.WebControls.RequiredFieldValidator RequiredFieldValidator5;
-        protected global::System.Web.UI.WebControls.TextBox TextBox2;
+        protected global::System.Web.UI.WebControls.TextBox TextBoxPassword;
         protected global::System.Web.UI.WebControls.RequiredFieldValidator RequiredFieldValidator6;
-        protected global::System.Web.UI.WebControls.Button Button1;
-        protected global::System.Web.UI.WebControls.Button Button2;
-        protected global::System.Web.UI.WebControls.Label Label1;
+        protected global::System.Web.UI.WebControls.Button ButtonRegister;
+        protected global::System.Web.UI.WebControls.Button ButtonCreateLogin;
+        protected global::System.Web.UI.WebControls.Label LabelMessage;
     }
 }

@@ -81,10 +81,10 @@ namespace TransportTests
             string tag = Tag(), name = "reg" + tag, email = "reg" + tag + "@example.com";
             Site s = new Site();
             s.Get("NewAccount.aspx");
-            var f = new Dictionary<string, string> { { P + "Button1", "Register" } };
+            var f = new Dictionary<string, string> { { P + "ButtonRegister", "Register" } };
             Fill(f, s, "TextBoxForename", "Rita", "TextBoxSurname", "Reg " + tag, "TextBoxEmail", email, "TextBoxPhone", "0113 496 0000",
                 "TextBoxMobile", "07700 900123", "TextBoxStreet", "2 New Road", "TextBoxCity", "York", "TextBoxPostcode", "YO1 7HH",
-                "$TextBox1", name, "$TextBox2", "pw-" + tag);
+                "$TextBoxUsername", name, "$TextBoxPassword", "pw-" + tag);
             s.Submit(f);
             Assert.Contains("Registration Complete", s.Html);
             Assert.Contains("Thanks for registering.", Assert.Single(Mail.Holding(email)));
@@ -102,9 +102,9 @@ namespace TransportTests
 
             Site again = new Site();
             again.Get("NewAccount.aspx");
-            f = new Dictionary<string, string> { { P + "Button1", "Register" } };
+            f = new Dictionary<string, string> { { P + "ButtonRegister", "Register" } };
             Fill(f, again, "TextBoxForename", "Other", "TextBoxSurname", "Person", "TextBoxEmail", "other" + email, "TextBoxPhone", "1",
-                "$TextBox1", name.ToUpper(), "$TextBox2", "other-pw");
+                "$TextBoxUsername", name.ToUpper(), "$TextBoxPassword", "other-pw");
             again.Submit(f);
             Assert.Contains("Username taken, please try a different username.", again.Html);
             Assert.Equal("pw-" + tag, new LoginManager(Db.Cached()).LoadUser(name).Password);

@@ -48,7 +48,7 @@ namespace TransportTests
             s.Get("ContactUs.aspx");
             Dictionary<string, string> form = new Dictionary<string, string> {
                 { s.Name("TextBoxname"), "Ann " + token }, { s.Name("TextBoxEmail"), "ann@example.com" }, { s.Name("TextBoxCompany"), "Acme" },
-                { s.Name("TextBoxPhone"), "0123" }, { s.Name("$TextBox1"), "Message " + token }, { s.Name("$Button1"), "Send" } };
+                { s.Name("TextBoxPhone"), "0123" }, { s.Name("$TextBoxMessage"), "Message " + token }, { s.Name("$ButtonSend"), "Send" } };
             Assert.Contains("Email sent.", s.Post(form));
             string[] mails = Mail.Holding(token);
             Assert.Single(mails);
@@ -58,7 +58,7 @@ namespace TransportTests
 
             s.Get("ContactUs.aspx");
             s.Post(new Dictionary<string, string> { { s.Name("TextBoxname"), "Bob " + other }, { s.Name("TextBoxEmail"), "" },
-                { s.Name("$TextBox1"), "Message " + other }, { s.Name("$Button1"), "Send" } });
+                { s.Name("$TextBoxMessage"), "Message " + other }, { s.Name("$ButtonSend"), "Send" } });
             Assert.DoesNotContain("Email sent.", s.Html);
             Assert.Empty(Mail.Holding(other));
         }
