@@ -1,7 +1,7 @@
 <%@ Page Language="C#" MasterPageFile="~/home.master" AutoEventWireup="true" CodeBehind="BookingTransfers.aspx.cs" Inherits="fenberel.BookingTransfers" %>
 <asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <uc:Content ID="Paragraph2" runat="server" ContentName="transfers_top" />
-    <asp:Wizard ID="wiz" runat="server" DisplaySideBar="false" OnNextButtonClick="Unnamed1_NextButtonClick"
+    <asp:Wizard ID="wiz" runat="server" DisplaySideBar="false" OnNextButtonClick="wiz_NextButtonClick"
         OnFinishButtonClick="wiz_FinishButtonClick" OnPreviousButtonClick="wiz_PreviousButtonClick">
         <WizardSteps>
             <asp:WizardStep ID="Step1" runat="server" Title="Where from">
@@ -20,8 +20,8 @@
                     <asp:ListItem Text="From Airport" Value="From Airport" />
                 </asp:RadioButtonList>
                 <div id="divVehicle" runat="server">Vehicle:
-                    <asp:DropDownList ID="rblVehicles" runat="server" AutoPostBack="true" OnSelectedIndexChanged="rblVehicles_SelectedIndexChanged" />
-                    <asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="rblVehicles" Display="Dynamic"
+                    <asp:DropDownList ID="ddlVehicles" runat="server" AutoPostBack="true" OnSelectedIndexChanged="ddlVehicles_SelectedIndexChanged" />
+                    <asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="ddlVehicles" Display="Dynamic"
                         ErrorMessage="Please choose a vehicle." Text="*" />
                 </div>
                 <div id="divTimes" runat="server">
@@ -29,7 +29,7 @@
                     <ajax:CalendarExtender ID="cal" runat="server" TargetControlID="txtLegDate" Format="dd/MM/yyyy" />
                     <asp:CustomValidator ID="cvDate" runat="server" ControlToValidate="txtLegDate" ValidateEmptyText="true" Display="Dynamic" Text="*"
                         OnServerValidate="cvDate_ServerValidate" />
-                    Time: <asp:DropDownList ID="DropDownList3" runat="server">
+                    Time: <asp:DropDownList ID="ddlLegHour" runat="server">
                         <asp:ListItem>00</asp:ListItem>
                         <asp:ListItem>01</asp:ListItem>
                         <asp:ListItem>02</asp:ListItem>
@@ -55,7 +55,7 @@
                         <asp:ListItem>22</asp:ListItem>
                         <asp:ListItem>23</asp:ListItem>
                     </asp:DropDownList> :
-                    <asp:DropDownList ID="DropDownList4" runat="server">
+                    <asp:DropDownList ID="ddlLegMinute" runat="server">
                         <asp:ListItem>00</asp:ListItem>
                         <asp:ListItem>05</asp:ListItem>
                         <asp:ListItem>10</asp:ListItem>
@@ -78,11 +78,11 @@
                     <br /><asp:CheckBox ID="cbReturn" runat="server" Text="Return trip" />
                 </div>
                 <asp:Panel ID="divReturn" runat="server">
-                    Return date: <asp:TextBox ID="TextBox1" runat="server" />
-                    <ajax:CalendarExtender ID="CalendarExtender1" runat="server" TargetControlID="TextBox1" Format="dd/MM/yyyy" />
-                    <asp:CustomValidator ID="cvDateReturn" runat="server" ControlToValidate="TextBox1" Display="Dynamic" Text="*"
+                    Return date: <asp:TextBox ID="txtReturnDate" runat="server" />
+                    <ajax:CalendarExtender ID="CalendarExtender1" runat="server" TargetControlID="txtReturnDate" Format="dd/MM/yyyy" />
+                    <asp:CustomValidator ID="cvDateReturn" runat="server" ControlToValidate="txtReturnDate" Display="Dynamic" Text="*"
                         ErrorMessage="The return must be after the outward journey." OnServerValidate="cvDateReturn_ServerValidate" />
-                    Time: <asp:DropDownList ID="DropDownList1" runat="server">
+                    Time: <asp:DropDownList ID="ddlReturnHour" runat="server">
                         <asp:ListItem>00</asp:ListItem>
                         <asp:ListItem>01</asp:ListItem>
                         <asp:ListItem>02</asp:ListItem>
@@ -108,7 +108,7 @@
                         <asp:ListItem>22</asp:ListItem>
                         <asp:ListItem>23</asp:ListItem>
                     </asp:DropDownList> :
-                    <asp:DropDownList ID="DropDownList2" runat="server">
+                    <asp:DropDownList ID="ddlReturnMinute" runat="server">
                         <asp:ListItem>00</asp:ListItem>
                         <asp:ListItem>05</asp:ListItem>
                         <asp:ListItem>10</asp:ListItem>
@@ -123,13 +123,13 @@
                         <asp:ListItem>55</asp:ListItem>
                     </asp:DropDownList>
                     <br />Return flight number: <asp:TextBox ID="txtReturnFlightNumber" runat="server" />
-                    <asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="txtReturnFlightNumber" Display="Dynamic"
+                    <asp:RequiredFieldValidator ID="RequiredFieldValidatorReturnFlightNumber" runat="server" ControlToValidate="txtReturnFlightNumber" Display="Dynamic"
                         ErrorMessage="Please enter the return flight number." Text="*" Enabled="false" />
                     <br />Return city: <asp:TextBox ID="txtDepartCityReturn" runat="server" />
-                    <asp:RequiredFieldValidator ID="RequiredFieldValidator4" runat="server" ControlToValidate="txtDepartCityReturn" Display="Dynamic"
+                    <asp:RequiredFieldValidator ID="RequiredFieldValidatorReturnCity" runat="server" ControlToValidate="txtDepartCityReturn" Display="Dynamic"
                         ErrorMessage="Please enter the return city." Text="*" Enabled="false" />
                 </asp:Panel>
-                <ajax:CollapsiblePanelExtender ID="pnlStockItem_CollapsiblePanelExtender" runat="server" TargetControlID="divReturn"
+                <ajax:CollapsiblePanelExtender ID="divReturn_CollapsiblePanelExtender" runat="server" TargetControlID="divReturn"
                     ExpandControlID="cbReturn" CollapseControlID="cbReturn" />
             </asp:WizardStep>
             <asp:WizardStep ID="Step3" runat="server" Title="Your details">
@@ -146,7 +146,7 @@
                 <br />Special instructions: <asp:TextBox ID="txtSpecial" runat="server" TextMode="MultiLine" />
             </asp:WizardStep>
             <asp:WizardStep ID="Step4" runat="server" Title="Confirm and pay" StepType="Finish">
-                <asp:GridView ID="GridView2" runat="server" AutoGenerateColumns="false">
+                <asp:GridView ID="GridViewLegs" runat="server" AutoGenerateColumns="false">
                     <Columns>
                         <asp:BoundField DataField="DateTime" HeaderText="When" />
                         <asp:BoundField DataField="FullAddress" HeaderText="Address" />

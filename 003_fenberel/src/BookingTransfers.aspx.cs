@@ -27,7 +27,7 @@ namespace fenberel
         /// equals the button's CommandArgument, stores it and its transfer in ViewState, fills the
         /// vehicle list for that region, redraws totals and jumps to the second wizard step.
         /// </summary>
-        private void b_Click(object sender, EventArgs e)
+        private void btnBookNow_Click(object sender, EventArgs e)
         {
             // Page_Load refills this list on every request, so it is present before any postback
             // event fires.
@@ -48,14 +48,14 @@ namespace fenberel
             }
         }
 
-        protected void rblVehicles_SelectedIndexChanged(object sender, EventArgs e)
+        protected void ddlVehicles_SelectedIndexChanged(object sender, EventArgs e)
         {
             this.rblTransferType_SelectedIndexChanged(sender, e);
         }
 
         /// <summary>
         /// Recomputes the price breakdown for the stored charge type and transfer. It does nothing
-        /// until both have been chosen by b_Click or by the postcode validator.
+        /// until both have been chosen by btnBookNow_Click or by the postcode validator.
         /// </summary>
         protected void rblTransferType_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -81,7 +81,7 @@ namespace fenberel
                     if (
                         c.Region.Id == selectedCharge.Region.Id &&
                         (c.Action == selectedCharge.Action || cbReturn.Checked) &&
-                        c.VehicleTypeId.Id.ToString() == rblVehicles.SelectedValue && !c.Deleted)
+                        c.VehicleTypeId.Id.ToString() == ddlVehicles.SelectedValue && !c.Deleted)
                     {
                         HtmlGenericControl tsub = new HtmlGenericControl("DIV");
                         tsub.InnerText = c.CostType.Name + ": " + c.Cost.ToString("c", cache.MyCultureInfo);
@@ -93,8 +93,8 @@ namespace fenberel
                 }
 
                 // The return flight and city validators apply only when a return trip is ticked.
-                this.RequiredFieldValidator2.Enabled = cbReturn.Checked;
-                this.RequiredFieldValidator4.Enabled = cbReturn.Checked;
+                this.RequiredFieldValidatorReturnFlightNumber.Enabled = cbReturn.Checked;
+                this.RequiredFieldValidatorReturnCity.Enabled = cbReturn.Checked;
 
                 HtmlGenericControl t = new HtmlGenericControl("DIV");
                 t.InnerText = "Total: " + totalCost.ToString("c", cache.MyCultureInfo);
@@ -121,8 +121,8 @@ namespace fenberel
                      vts.ById(c.VehicleTypeId.Id).Id != c.VehicleTypeId.Id &&
                     !c.Deleted) vts.Add(cache.VehicleTypes.ById(c.VehicleTypeId.Id));
             }
-            rblVehicles.DataSource = vts;
-            rblVehicles.DataBind();
+            ddlVehicles.DataSource = vts;
+            ddlVehicles.DataBind();
         }
 
         /// <summary>
@@ -133,8 +133,8 @@ namespace fenberel
         {
             this.Page.Culture = cache.MyCultureInfo.Name;
             ViewState["transfers"] = jobManager.GetTransfers();
-            rblVehicles.DataValueField = "Id";
-            rblVehicles.DataTextField = "Description";
+            ddlVehicles.DataValueField = "Id";
+            ddlVehicles.DataTextField = "Description";
             // Binds the drop-down only once, because its items persist in view state after the
             // first request.
             if (DropDownListTransfers.Items.Count == 0)
@@ -147,8 +147,8 @@ namespace fenberel
 
             if (Classes.CurrentUser.BookedJob != null)
             {
-                GridView2.DataSource = Classes.CurrentUser.BookedJob.JobLegs;
-                GridView2.DataBind();
+                GridViewLegs.DataSource = Classes.CurrentUser.BookedJob.JobLegs;
+                GridViewLegs.DataBind();
             }
 
             // The default of "0" hours is used when the ADV_BK_HRS setting is absent.
@@ -198,9 +198,9 @@ namespace fenberel
 
                         Button mb = new Button();
                         // The button ID is the charge Id, which keeps it the same across postbacks
-                        // so the event is routed back to b_Click.
+                        // so the event is routed back to btnBookNow_Click.
                         mb.ID = c.Id.ToString();
-                        mb.Click += new EventHandler(b_Click);
+                        mb.Click += new EventHandler(btnBookNow_Click);
                         mb.Text = "Book Now";
                         mb.CommandArgument = c.Id.ToString();
 
@@ -281,7 +281,7 @@ namespace fenberel
                 l1.Address.Copy(ucAddress.GetAddress(), true);
                 // The date is parsed from the date text plus the hour and minute lists, as "date
                 // hh:mm", using the page culture. Text that cannot be parsed throws.
-                l1.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text));
+                l1.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, ddlLegHour.Text, ddlLegMinute.Text));
 
                 sa1.Action = StockActionType.CollectAtSite;
                 sa1.Job = l1.Job;
@@ -292,7 +292,7 @@ namespace fenberel
                 {
                     if (c.Region.Id == selectedCharge.Region.Id &&
                         (c.Action == selectedCharge.Action || cbReturn.Checked) &&
-                        c.VehicleTypeId.Id.ToString() == rblVehicles.SelectedValue && !c.Deleted)
+                        c.VehicleTypeId.Id.ToString() == ddlVehicles.SelectedValue && !c.Deleted)
                     {
 
                         charge chg = new charge();
@@ -309,7 +309,7 @@ namespace fenberel
                 l2.LegReference = txtFlightNumber.Text;
                 l2.SiteReference = txtDepartCity.Text;
                 l2.Address.Copy(selectedTransfer.Address, true);
-                l2.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text));
+                l2.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, ddlLegHour.Text, ddlLegMinute.Text));
                 stockAction sa2 = new stockAction();
                 sa2.Action = StockActionType.CollectAtAirport;
                 sa2.Job = l2.Job;
@@ -322,8 +322,8 @@ namespace fenberel
                     l3.LegReference = txtReturnFlightNumber.Text;
                     l3.SiteReference = txtDepartCityReturn.Text;
                     l3.Address.Copy(selectedTransfer.Address, true);
-                    l3.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text));
-                    l3.Date = DateTime.Parse(TextBox1.Text);
+                    l3.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtReturnDate.Text, ddlReturnHour.Text, ddlReturnMinute.Text));
+                    l3.Date = DateTime.Parse(txtReturnDate.Text);
 
                     stockAction sa3 = new stockAction();
                     sa3.Action = StockActionType.CollectAtAirport;
@@ -334,7 +334,7 @@ namespace fenberel
 
                     jobLeg l4 = j.AddNewLeg();
                     l4.Address.Copy(ucAddress.GetAddress(), true);
-                    l4.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text));
+                    l4.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtReturnDate.Text, ddlReturnHour.Text, ddlReturnMinute.Text));
 
                     stockAction sa4 = new stockAction();
                     sa4.Action = StockActionType.CollectAtSite;
@@ -353,7 +353,7 @@ namespace fenberel
                 l1b.Email = txtEmail.Text;
 
                 l1b.Address.Copy(selectedTransfer.Address, true);
-                l1b.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text));
+                l1b.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, ddlLegHour.Text, ddlLegMinute.Text));
 
                 stockAction sa2 = new stockAction();
                 sa2.Action = StockActionType.CollectAtAirport;
@@ -366,7 +366,7 @@ namespace fenberel
                 {
                     if (c.Region.Id == selectedCharge.Region.Id &&
                         (c.Action == selectedCharge.Action || cbReturn.Checked) &&
-                        c.VehicleTypeId.Id.ToString() == rblVehicles.SelectedValue && !c.Deleted)
+                        c.VehicleTypeId.Id.ToString() == ddlVehicles.SelectedValue && !c.Deleted)
                     {
 
                         charge chg = new charge();
@@ -382,7 +382,7 @@ namespace fenberel
 
                 jobLeg l2 = j.AddNewLeg();
                 l2.Address.Copy(ucAddress.GetAddress(), true);
-                l2.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text));
+                l2.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtLegDate.Text, ddlLegHour.Text, ddlLegMinute.Text));
 
                 stockAction sa5 = new stockAction();
                 sa5.Action = StockActionType.CollectAtSite;
@@ -397,7 +397,7 @@ namespace fenberel
 
                     jobLeg l3 = j.AddNewLeg();
                     l3.Address.Copy(ucAddress.GetAddress(), true);
-                    l3.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text));
+                    l3.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtReturnDate.Text, ddlReturnHour.Text, ddlReturnMinute.Text));
 
 
                     stockAction sa6 = new stockAction();
@@ -412,8 +412,8 @@ namespace fenberel
                     l4.SiteReference = txtDepartCityReturn.Text;
                     l4.Address.Copy(selectedTransfer.Address, true);
 
-                    l4.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text));
-                    l4.Date = DateTime.Parse(TextBox1.Text);
+                    l4.DateTime = DateTime.Parse(String.Format("{0} {1}:{2}", txtReturnDate.Text, ddlReturnHour.Text, ddlReturnMinute.Text));
+                    l4.Date = DateTime.Parse(txtReturnDate.Text);
 
                     stockAction sa = new stockAction();
                     sa.Action = StockActionType.CollectAtAirport;
@@ -424,7 +424,7 @@ namespace fenberel
                 }
             }
 
-            j.VehicleType = cache.VehicleTypes.ById(new Guid(rblVehicles.SelectedValue));
+            j.VehicleType = cache.VehicleTypes.ById(new Guid(ddlVehicles.SelectedValue));
             j.JobName = txtName.Text;
             j.JobState = JobState.WebBooking;
 
@@ -442,10 +442,10 @@ namespace fenberel
             // reference and saves the value plus one. Example: a stored value of 57 gives WEB57
             // and stores 58. The read and the save are separate steps, so two bookings made at the
             // same moment could get the same number.
-            applicationInfo refaI =  cm.GetAppData(null, applicaionInfos.JOB_REF).GetByValueName(applicaionInfos.JOB_REF,"1");
-            j.Ref = "WEB" + refaI.AppValue;
-            refaI.AppValue = (int.Parse(refaI.AppValue) + 1).ToString();
-            cm.SaveAppData(refaI);
+            applicationInfo jobRef =  cm.GetAppData(null, applicaionInfos.JOB_REF).GetByValueName(applicaionInfos.JOB_REF,"1");
+            j.Ref = "WEB" + jobRef.AppValue;
+            jobRef.AppValue = (int.Parse(jobRef.AppValue) + 1).ToString();
+            cm.SaveAppData(jobRef);
 
 
 
@@ -453,8 +453,8 @@ namespace fenberel
             // stored Id and ClientNet used at checkout.
             Classes.CurrentUser.BookedJob = new job(jobManager.Save(j).Tables);
              
-            GridView2.DataSource = Classes.CurrentUser.BookedJob.JobLegs;
-            GridView2.DataBind();
+            GridViewLegs.DataSource = Classes.CurrentUser.BookedJob.JobLegs;
+            GridViewLegs.DataBind();
 
         }
 
@@ -462,7 +462,7 @@ namespace fenberel
         /// Wizard Next handler. If validation fails, navigation is cancelled. Step index 2 saves
         /// the booking. The totals are redrawn in every case.
         /// </summary>
-        protected void Unnamed1_NextButtonClick(object sender, WizardNavigationEventArgs e)
+        protected void wiz_NextButtonClick(object sender, WizardNavigationEventArgs e)
         {
             Validate();
             if (Page.IsValid)
@@ -567,7 +567,7 @@ namespace fenberel
         protected void cvDate_ServerValidate(object source, ServerValidateEventArgs args)
         {
             DateTime d;
-            if (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d) || d < DateTime.Now.AddHours(cache.AppInfo.GetByValueName(applicaionInfos.ADV_BK_HRS, "0").AppIntValue))
+            if (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, ddlLegHour.Text, ddlLegMinute.Text), out d) || d < DateTime.Now.AddHours(cache.AppInfo.GetByValueName(applicaionInfos.ADV_BK_HRS, "0").AppIntValue))
                 args.IsValid = false;
         }
 
@@ -576,7 +576,7 @@ namespace fenberel
             DateTime d1, d2;
             // The return time has to be strictly later than the outbound time. CompareTo returns 1
             // only when it is later.
-            if (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, DropDownList3.Text, DropDownList4.Text), out d1) || !DateTime.TryParse(string.Format("{0} {1}:{2}", TextBox1.Text, DropDownList1.Text, DropDownList2.Text), out d2) || d2.CompareTo(d1) != 1) args.IsValid = false;
+            if (!DateTime.TryParse(string.Format("{0} {1}:{2}", txtLegDate.Text, ddlLegHour.Text, ddlLegMinute.Text), out d1) || !DateTime.TryParse(string.Format("{0} {1}:{2}", txtReturnDate.Text, ddlReturnHour.Text, ddlReturnMinute.Text), out d2) || d2.CompareTo(d1) != 1) args.IsValid = false;
         }
     }
 }

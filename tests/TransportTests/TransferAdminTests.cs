@@ -83,8 +83,8 @@ namespace TransportTests
             {
                 Postcode(s, Zip + " 1AB");
                 Assert.Contains(Saloon.Id.ToString(), s.Html);
-                var step2 = new Dictionary<string, string> { { Wiz + "rblTransferType", direction }, { Wiz + "rblVehicles", Saloon.Id.ToString() },
-                    { Wiz + "txtLegDate", when.ToString("dd/MM/yyyy") }, { Wiz + "DropDownList3", when.ToString("HH") }, { Wiz + "DropDownList4", (when.Minute / 5 * 5).ToString("00") },
+                var step2 = new Dictionary<string, string> { { Wiz + "rblTransferType", direction }, { Wiz + "ddlVehicles", Saloon.Id.ToString() },
+                    { Wiz + "txtLegDate", when.ToString("dd/MM/yyyy") }, { Wiz + "ddlLegHour", when.ToString("HH") }, { Wiz + "ddlLegMinute", (when.Minute / 5 * 5).ToString("00") },
                     { Wiz + "txtFlightNumber", "BA123" }, { Wiz + "txtDepartCity", "Malaga" }, { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } };
                 foreach (var f in returnTrip ?? new Dictionary<string, string>()) step2[f.Key] = f.Value;
                 s.Submit(step2);
@@ -163,7 +163,7 @@ namespace TransportTests
                 var c = new ClientPageTests.Customer();
                 Site s = Site.LogIn(c.Name, c.Password, "Default.aspx");
                 t.Journey(s, "From Airport", DateTime.Today.AddDays(7).AddHours(10), new Dictionary<string, string> { { Wiz + "cbReturn", "on" },
-                    { Wiz + "TextBox1", DateTime.Today.AddDays(14).ToString("dd/MM/yyyy") }, { Wiz + "txtReturnFlightNumber", "BA456" }, { Wiz + "txtDepartCityReturn", "Malaga" } });
+                    { Wiz + "txtReturnDate", DateTime.Today.AddDays(14).ToString("dd/MM/yyyy") }, { Wiz + "txtReturnFlightNumber", "BA456" }, { Wiz + "txtDepartCityReturn", "Malaga" } });
                 s.Submit(new Dictionary<string, string> { { Wiz + "ucAddress$ImageButton2.x", "1" }, { Wiz + "ucAddress$ImageButton2.y", "1" } });
                 Assert.Contains("1 Home Street " + c.Tag, s.Html); // the Home address in the boxes
                 s.Submit(new Dictionary<string, string> { { Wiz + "txtName", "Ann " + c.Tag }, { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" },
