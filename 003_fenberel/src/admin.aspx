@@ -12,11 +12,11 @@
                         Password: <asp:TextBox ID="txtSmtpPassword" runat="server" /></p>
                     <p>Site e-mail address: <asp:TextBox ID="txtEmail" runat="server" /></p>
                     <p>Style name: <asp:TextBox ID="txtStyleName" runat="server" /></p>
-                    <p><asp:Button ID="Button2" runat="server" Text="Save web.config" OnClick="btnSaveCreate_Click" />
-                        <asp:Button ID="Button1" runat="server" Text="Create database" OnClick="Button1_Click"
+                    <p><asp:Button ID="btnSaveConfig" runat="server" Text="Save web.config" OnClick="btnSaveConfig_Click" />
+                        <asp:Button ID="btnCreateDb" runat="server" Text="Create database" OnClick="btnCreateDb_Click"
                             OnClientClick="return confirm('Create the database? This runs createdb.sql.');" />
-                        <asp:Button ID="btnCreateDb" runat="server" Text="Update database" OnClick="btnCreateDb_Click" />
-                        <asp:Button ID="Button3" runat="server" Text="Reload settings" OnClick="btnCreateDb0_Click" /></p>
+                        <asp:Button ID="btnUpdateDb" runat="server" Text="Update database" OnClick="btnUpdateDb_Click" />
+                        <asp:Button ID="btnReloadSettings" runat="server" Text="Reload settings" OnClick="btnReloadSettings_Click" /></p>
                 </dx:ContentControl></ContentCollection>
             </dx:TabPage>
             <dx:TabPage Text="General">
@@ -79,7 +79,7 @@
                         Password: <asp:TextBox ID="txtPayPassword" runat="server" /></p>
                     <p>Provider URL: <asp:TextBox ID="txtPayURL" runat="server" Width="400" /></p>
                     <p>Currency: <asp:TextBox ID="txtCurrencyCode" runat="server" />
-                        Test mode (1 = on): <asp:TextBox ID="cbTestMode" runat="server" /></p>
+                        Test mode (1 = on): <asp:TextBox ID="txtTestMode" runat="server" /></p>
                 </dx:ContentControl></ContentCollection>
             </dx:TabPage>
             <dx:TabPage Text="Map">
@@ -110,5 +110,5 @@
             </dx:TabPage>
         </TabPages>
     </dx:ASPxPageControl>
-    <dx:ASPxButton ID="ASPxButton1" runat="server" Text="Save settings" OnClick="ASPxButton1_Click" />
+    <dx:ASPxButton ID="btnSaveSettings" runat="server" Text="Save settings" OnClick="btnSaveSettings_Click" />
 </asp:Content>

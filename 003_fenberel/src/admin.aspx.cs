@@ -24,10 +24,10 @@ namespace fenberel
         protected TextBox txtSmtpPassword;
         protected TextBox txtEmail;
         protected TextBox txtStyleName;
-        protected Button Button1;
         protected Button btnCreateDb;
-        protected Button Button2;
-        protected Button Button3;
+        protected Button btnUpdateDb;
+        protected Button btnSaveConfig;
+        protected Button btnReloadSettings;
         protected CheckBox cbSecureConfig;
         protected TextBox txtKey;
         protected CheckBox cbSecureHtml;
@@ -58,7 +58,7 @@ namespace fenberel
         protected TextBox txtPayPassword;
         protected TextBox txtPayURL;
         protected TextBox txtCurrencyCode;
-        protected TextBox cbTestMode;
+        protected TextBox txtTestMode;
         protected fenberel.Controls.Map ucMap;
         protected System.Web.UI.UpdatePanel up_findaddress;
         protected TextBox txtBingLocation;
@@ -69,7 +69,7 @@ namespace fenberel
         protected RadioButtonList rblBingMapControl;
         protected TextBox txtSpeed;
         protected Label lblDbError;
-        protected DevExpress.Web.ASPxEditors.ASPxButton ASPxButton1;
+        protected DevExpress.Web.ASPxEditors.ASPxButton btnSaveSettings;
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -104,7 +104,7 @@ namespace fenberel
 
         #region DATABASETABLAYER CODE
 
-        protected void btnSaveCreate_Click(object sender, EventArgs e)
+        protected void btnSaveConfig_Click(object sender, EventArgs e)
         {
             try
             {
@@ -135,7 +135,7 @@ namespace fenberel
             }
         }
 
-        protected void btnCreateDb_Click(object sender, EventArgs e)
+        protected void btnUpdateDb_Click(object sender, EventArgs e)
         {
             try
             {
@@ -217,7 +217,7 @@ namespace fenberel
 
         #endregion
 
-        protected void Button1_Click(object sender, EventArgs e)
+        protected void btnCreateDb_Click(object sender, EventArgs e)
         {
             try
             {
@@ -230,7 +230,7 @@ namespace fenberel
             }
         }
 
-        protected void btnCreateDb0_Click(object sender, EventArgs e)
+        protected void btnReloadSettings_Click(object sender, EventArgs e)
         {
             cache.Refresh(new ClientManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).GetCache());
             if (cache.AppInfo.GetByValueName(applicaionInfos.WEBSITE_CASH, Guid.Empty.ToString()).AppValue != Guid.Empty.ToString())
@@ -256,7 +256,7 @@ namespace fenberel
                 txtMsgSvrIp.Text = cache.AppInfo.GetByValueName("MsgSvrIp", "192.168.1.2").AppValue;
                 txtPayURL.Text = cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_URL, "").AppValue;
                 txtPayID.Text = cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_ID, "").AppValue;
-                cbTestMode.Text = cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_TEST, "1").AppValue;
+                txtTestMode.Text = cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_TEST, "1").AppValue;
                 txtCurrencyCode.Text = cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_CUR, "GBP").AppValue;
                 ddlPaymentType.SelectedValue = cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER, "1").AppValue;
                 cbAllowBoolings.Checked = cache.AppInfo.GetByValueName("ALLOW_BOOKING", "true").AppBoolValue;
@@ -322,7 +322,7 @@ namespace fenberel
             cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_ID, "").AppValue = txtPayID.Text;
             cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_URL, "").AppValue = txtPayURL.Text;
             cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_CUR, "GBP").AppValue = txtCurrencyCode.Text;
-            cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_TEST, "1").AppValue = cbTestMode.Text;
+            cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER_TEST, "1").AppValue = txtTestMode.Text;
             cache.AppInfo.GetByValueName(applicaionInfos.PAYMENT_PROVIDER, "1").AppValue = ddlPaymentType.SelectedItem.Value;
 
             cache.AppInfo.GetByValueName("MsgSvrPort", "").AppValue = txMsgSvrPort.Text;
@@ -360,7 +360,7 @@ namespace fenberel
 
             new ConfigManager(WebConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).SaveAppData(cache.AppInfo);
         }
-        protected void ASPxButton1_Click(object sender, EventArgs e)
+        protected void btnSaveSettings_Click(object sender, EventArgs e)
         {
             saveSettings();
         }

@@ -35,7 +35,7 @@ namespace TransportTests
             new LoginManager(Db.Cached()).SaveUsers(new users { u });
             Site admin = Site.LogIn(name, "pw-" + name, "admin.aspx");
             admin.Get("admin.aspx");
-            admin.Submit(new Dictionary<string, string> { { P + "Button3", "Reload settings" } });
+            admin.Submit(new Dictionary<string, string> { { P + "btnReloadSettings", "Reload settings" } });
         }
 
         /// <summary>A client with a home address and a mileage rate for a van of its own on a delivery service of its own, and its login.</summary>

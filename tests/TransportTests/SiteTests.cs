@@ -101,7 +101,7 @@ namespace TransportTests
             string admin = NewUser(PersonType.Staff, true, "secret1");
             Site s = Site.LogIn(admin, "secret1");
             s.Get("admin.aspx");
-            s.Post(new Dictionary<string, string> { { s.Name("$Button3"), "Reload settings" } });
+            s.Post(new Dictionary<string, string> { { s.Name("$btnReloadSettings"), "Reload settings" } });
             byte[] got = new WebClient().DownloadData(new Uri(new Uri(Site.Root), "signature.aspx?type=2&id=" + vt.Id));
             Assert.Equal(picture, got);
         }

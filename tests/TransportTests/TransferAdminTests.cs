@@ -36,7 +36,7 @@ namespace TransportTests
         static void AdminClick(Site admin, string button, Dictionary<string, string> changes = null)
         {
             admin.Get("admin.aspx");
-            Assert.Contains("ASPxButton1", admin.Html);
+            Assert.Contains("btnSaveSettings", admin.Html);
             var f = changes ?? new Dictionary<string, string>();
             f["ctl00$ContentPlaceHolder1$" + button] = "x";
             admin.Submit(f);
@@ -194,7 +194,7 @@ namespace TransportTests
             string old = Db.Setting(applicaionInfos.AVERAGE_SPEED, "50").AppValue;
             try
             {
-                AdminClick(admin, "ASPxButton1", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtSpeed", "61" } });
+                AdminClick(admin, "btnSaveSettings", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtSpeed", "61" } });
                 Assert.Equal("61", Db.Setting(applicaionInfos.AVERAGE_SPEED, "50").AppValue);
                 admin.Get("admin.aspx");
                 Assert.Contains("value=\"61\"", admin.Html);
@@ -202,7 +202,7 @@ namespace TransportTests
             }
             finally
             {
-                AdminClick(admin, "ASPxButton1", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtSpeed", old } });
+                AdminClick(admin, "btnSaveSettings", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtSpeed", old } });
             }
         }
 
@@ -221,7 +221,7 @@ namespace TransportTests
         public void UpdateDatabaseKeepsProceduresWorking()
         {
             Site admin = LogIn(true);
-            AdminClick(admin, "btnCreateDb");
+            AdminClick(admin, "btnUpdateDb");
             Assert.Contains("Update completed", admin.Html);
             Assert.NotEmpty(new ConfigManager(Db.Cached()).GetAppData(null, applicaionInfos.JOB_REF));
             new JobManager(Db.Cached()).GetTransfers();
@@ -241,7 +241,7 @@ namespace TransportTests
             Site admin = LogIn(true);
             try
             {
-                AdminClick(admin, "Button2", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtStyleName", style } });
+                AdminClick(admin, "btnSaveConfig", new Dictionary<string, string> { { "ctl00$ContentPlaceHolder1$txtStyleName", style } });
                 Assert.Contains("web.config saved", admin.Html);
                 string saved = File.ReadAllText(path);
                 Assert.Contains("value=\"" + style + "\"", saved);
