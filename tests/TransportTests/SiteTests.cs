@@ -112,8 +112,8 @@ namespace TransportTests
             string admin = NewUser(PersonType.Staff, true, "secret1"), name = Fresh();
             Site s = Site.LogIn(admin, "secret1");
             s.Get("Info.aspx?cid=" + name);
-            s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditor1"), Uri.EscapeDataString("<p>Edited " + name + "</p>") },
-                { s.Name("Paragraph1$ASPxButton1"), "Save" } });
+            s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditorContent"), Uri.EscapeDataString("<p>Edited " + name + "</p>") },
+                { s.Name("Paragraph1$ASPxButtonSave"), "Save" } });
             Assert.Contains("<p>Edited " + name + "</p>", s.Html);
             Assert.Contains("<p>Edited " + name + "</p>", s.Get("Info.aspx?cid=" + name));
         }
@@ -127,7 +127,7 @@ namespace TransportTests
             {
                 Site s = new Site();
                 s.Get("Info.aspx?cid=" + name);
-                s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditor1"), "Changed " + name }, { s.Name("Paragraph1$ASPxButton1"), "Save" } });
+                s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditorContent"), "Changed " + name }, { s.Name("Paragraph1$ASPxButtonSave"), "Save" } });
             });
             Assert.Contains("Block " + name, new Site().Get("Info.aspx?cid=" + name));
         }

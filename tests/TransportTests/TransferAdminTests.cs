@@ -133,7 +133,7 @@ namespace TransportTests
                 step2[Wiz + "txtLegDate"] = DateTime.Today.AddDays(7).ToString("dd/MM/yyyy");
                 s.Submit(step2);
                 Assert.Contains("txtEmail", s.Html);
-                Assert.DoesNotContain("ImageButton2", s.Html); // no "Use my address" for a visitor
+                Assert.DoesNotContain("ImageButtonMyAddress", s.Html); // no "Use my address" for a visitor
 
                 s.Submit(new Dictionary<string, string> { { Wiz + "txtName", "Ann Visitor " + t.Tag }, { Wiz + "ucAddress$txtStreet", "1 High Street" }, { Wiz + "ucAddress$txtZip", "SW1A 1AA" },
                     { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" }, { Wiz + "txtSpecial", "Child seat " + t.Tag },
@@ -164,7 +164,7 @@ namespace TransportTests
                 Site s = Site.LogIn(c.Name, c.Password, "Default.aspx");
                 t.Journey(s, "From Airport", DateTime.Today.AddDays(7).AddHours(10), new Dictionary<string, string> { { Wiz + "cbReturn", "on" },
                     { Wiz + "txtReturnDate", DateTime.Today.AddDays(14).ToString("dd/MM/yyyy") }, { Wiz + "txtReturnFlightNumber", "BA456" }, { Wiz + "txtDepartCityReturn", "Malaga" } });
-                s.Submit(new Dictionary<string, string> { { Wiz + "ucAddress$ImageButton2.x", "1" }, { Wiz + "ucAddress$ImageButton2.y", "1" } });
+                s.Submit(new Dictionary<string, string> { { Wiz + "ucAddress$ImageButtonMyAddress.x", "1" }, { Wiz + "ucAddress$ImageButtonMyAddress.y", "1" } });
                 Assert.Contains("1 Home Street " + c.Tag, s.Html); // the Home address in the boxes
                 s.Submit(new Dictionary<string, string> { { Wiz + "txtName", "Ann " + c.Tag }, { Wiz + "txtMobile", "07700900000" }, { Wiz + "txtEmail", "ann@example.com" },
                     { Wiz + "StepNavigationTemplateContainerID$StepNextButton", "Next" } });

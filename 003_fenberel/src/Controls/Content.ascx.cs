@@ -27,15 +27,15 @@ namespace fenberel.Controls
                 CanEdit = CurrentUser.Login != null && CurrentUser.Login.User.Administrator;
                 if(!CanEdit)
                     CanEdit = !TransportEntities.cache.AppInfo.GetByValueName("SECURE_HTML","false").AppBoolValue;
-                ASPxButton2.Visible = CanEdit;
+                ASPxButtonEdit.Visible = CanEdit;
                 if (ContentName != string.Empty)
                 {
 
                     ConfigManager cm = new ConfigManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
                     this.ContentText = cm.GetWebText(WebConfigurationManager.AppSettings["stylename"] + this.ContentName);
-                    Literal1.Text = ContentText;
+                    LiteralContent.Text = ContentText;
                     if (!IsPostBack)
-                        ASPxHtmlEditor1.Html = ContentText;
+                        ASPxHtmlEditorContent.Html = ContentText;
                 }
                 else
                 {
@@ -64,12 +64,12 @@ namespace fenberel.Controls
         public string Title = "";
         protected string ContentText = "";
 
-        protected void ASPxButton1_Click(object sender, EventArgs e)
+        protected void ASPxButtonSave_Click(object sender, EventArgs e)
         {
             if (!CanEdit) return;
             ConfigManager cm = new ConfigManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
-            cm.SaveWebtext(WebConfigurationManager.AppSettings["stylename"] + this.ContentName, ASPxHtmlEditor1.Html);
-            Literal1.Text = ASPxHtmlEditor1.Html;
+            cm.SaveWebtext(WebConfigurationManager.AppSettings["stylename"] + this.ContentName, ASPxHtmlEditorContent.Html);
+            LiteralContent.Text = ASPxHtmlEditorContent.Html;
         }
     }
 }

@@ -2,13 +2,13 @@
 <table>
     <tr><td>Street</td><td><asp:TextBox ID="txtStreet" runat="server" TextMode="MultiLine" Rows="3" />
         <asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="txtStreet" ErrorMessage="Please enter the street." Text="*" />
-        <asp:ImageButton ID="ImageButton1" runat="server" ImageUrl="~/images/none.gif" AlternateText="Address options" CausesValidation="false" />
-        <ajax:HoverMenuExtender ID="Button1_HoverMenuExtender" runat="server" TargetControlID="ImageButton1" PopupControlID="AddressPopup" PopupPosition="Right" />
+        <asp:ImageButton ID="ImageButtonOptions" runat="server" ImageUrl="~/images/none.gif" AlternateText="Address options" CausesValidation="false" />
+        <ajax:HoverMenuExtender ID="ImageButtonOptions_HoverMenuExtender" runat="server" TargetControlID="ImageButtonOptions" PopupControlID="AddressPopup" PopupPosition="Right" />
         <div id="AddressPopup" runat="server">
-            <asp:ImageButton ID="ImageButton2" runat="server" ImageUrl="~/Images/home32.png" AlternateText="Use my address" CausesValidation="false" OnClick="Button2_Click" />
+            <asp:ImageButton ID="ImageButtonMyAddress" runat="server" ImageUrl="~/Images/home32.png" AlternateText="Use my address" CausesValidation="false" OnClick="ImageButtonMyAddress_Click" />
         </div></td></tr>
     <tr><td>Postcode</td><td><asp:TextBox ID="txtZip" runat="server" />
         <ajax:MaskedEditExtender ID="txtZip_MaskedEditExtender" runat="server" TargetControlID="txtZip" Mask="????????" MaskType="None" />
-        <ajax:MaskedEditValidator ID="MaskedEditValidatorItems" runat="server" ControlToValidate="txtZip" ControlExtender="txtZip_MaskedEditExtender"
+        <ajax:MaskedEditValidator ID="MaskedEditValidatorPostcode" runat="server" ControlToValidate="txtZip" ControlExtender="txtZip_MaskedEditExtender"
             IsValidEmpty="false" EmptyValueMessage="Please enter the postcode." InvalidValueMessage="Please enter a valid postcode." ValidationExpression="[A-Za-z0-9 ]{2,8}" Text="*" /></td></tr>
 </table>

@@ -11,7 +11,7 @@ namespace fenberel.Controls
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            ImageButton2.Visible = fenberel.Classes.CurrentUser.Login != null; // "Use my address" for a logged-in client only
+            ImageButtonMyAddress.Visible = fenberel.Classes.CurrentUser.Login != null; // "Use my address" for a logged-in client only
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace fenberel.Controls
             return address;
         }
 
-        protected void Button2_Click(object sender, EventArgs e)
+        protected void ImageButtonMyAddress_Click(object sender, EventArgs e)
         {
             // A null result from the lookup clears the stored address, so GetAddress then falls
             // back to an empty one. The user that WebLogin returns carries no addresses.
