@@ -27,8 +27,8 @@ namespace fenberel
 
                 JobManager jm = new JobManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
                 Classes.CurrentUser.Login.User.Jobs = jm.GetClientJobs((Classes.CurrentUser.Login.User.PersonType == PersonType.Client) ? Classes.CurrentUser.Login.User.Id : System.Guid.Empty, (Classes.CurrentUser.Login.User.PersonType == PersonType.AgencyClient) ? Classes.CurrentUser.Login.User.Id : System.Guid.Empty);
-                ASPxGridView1.DataSource = Classes.CurrentUser.Login.User.Jobs;
-                ASPxGridView1.DataBind();
+                ASPxGridViewJobs.DataSource = Classes.CurrentUser.Login.User.Jobs;
+                ASPxGridViewJobs.DataBind();
                 (this.Master as home).SetClientNavVisibility(true);
             }
         }

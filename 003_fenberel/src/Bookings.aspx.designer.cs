@@ -2,6 +2,6 @@ namespace fenberel
 {
     public partial class Bookings
     {
-        protected global::DevExpress.Web.ASPxGridView.ASPxGridView ASPxGridView1;
+        protected global::DevExpress.Web.ASPxGridView.ASPxGridView ASPxGridViewJobs;
     }
 }

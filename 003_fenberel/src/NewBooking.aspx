@@ -53,14 +53,14 @@
                     </dx:GridViewDataColumn>
                     <dx:GridViewDataColumn Name="Stock" Caption="Stock">
                         <DataItemTemplate>
-                            <dx:ASPxButton ID="btnAddStock" runat="server" Text="Add stock" CommandArgument='<%# Eval("Id") %>' OnClick="AddStock" />
+                            <dx:ASPxButton ID="btnAddStock" runat="server" Text="Add stock" CommandArgument='<%# Eval("Id") %>' OnClick="btnAddStock_Click" />
                         </DataItemTemplate>
                     </dx:GridViewDataColumn>
                 </Columns>
                 <Templates>
                     <DetailRow>
                         <dx:ASPxGridView ID="ASPxGridViewcdStock" runat="server" KeyFieldName="Id"
-                            OnBeforePerformDataSelect="ASPxGridViewEcpected_BeforePerformDataSelect" OnRowValidating="ASPxGridViewcdStock_RowValidating">
+                            OnBeforePerformDataSelect="ASPxGridViewcdStock_BeforePerformDataSelect" OnRowValidating="ASPxGridViewcdStock_RowValidating">
                             <Columns>
                                 <dx:GridViewDataColumn FieldName="ActionDescription" Caption="Action" />
                                 <dx:GridViewDataColumn FieldName="Consignment" Caption="Consignment" />
@@ -168,7 +168,7 @@
                     </Columns>
                 </dx:ASPxGridView>
                 <dx:ASPxLabel ID="lblinfo" runat="server" />
-                <dx:ASPxButton ID="ASPxButton5" runat="server" Text="Save" OnClick="ASPxButton1_Click" />
+                <dx:ASPxButton ID="ASPxButtonSaveStock" runat="server" Text="Save" OnClick="ASPxButtonSaveStock_Click" />
             </dx:PopupControlContentControl>
         </ContentCollection>
     </dx:ASPxPopupControl>
@@ -178,7 +178,7 @@
     <asp:UpdateProgress ID="UpdateProgress1" runat="server" AssociatedUpdatePanelID="UpdatePanel1"><ProgressTemplate>Please wait...</ProgressTemplate></asp:UpdateProgress>
 
     <div class="charge">
-        Total: <dx:ASPxLabel ID="ASPxLabel1" runat="server" />
+        Total: <dx:ASPxLabel ID="ASPxLabelTotal" runat="server" />
         <dx:ASPxCheckBox ID="ASPxcbTerms" runat="server" Text="I accept the terms and conditions" />
         <dx:ASPxButton ID="ASPxButtonCompalte" runat="server" Text="Complete booking" OnClick="BtnComplete_Click" />
     </div>

@@ -79,7 +79,7 @@ namespace fenberel
             imgStatus.ImageUrl = CurrentUser.GetProgressImageName(CurrentUser.BookedJob.JobProgressState);
 
             lblRef.Text       = CurrentUser.BookedJob.Ref;
-            ASPxLabel1.Text   = CurrentUser.BookedJob.ClientNet;
+            ASPxLabelTotal.Text   = CurrentUser.BookedJob.ClientNet;
             ASPxTextBoxCREF.Text = CurrentUser.BookedJob.CRef;
 
             bindVehicles();
@@ -160,11 +160,11 @@ namespace fenberel
 
         protected void ASPxGridViewCollectedItems_HtmlRowPrepared(object sender, ASPxGridViewTableRowEventArgs e)
         {
-            ASPxCheckBox btnField = this.ASPxGridViewCollectedItems.FindRowCellTemplateControl(e.VisibleIndex, ASPxGridViewJob.Columns["Select"] as GridViewDataColumn, "ChkAdd") as ASPxCheckBox;
+            ASPxCheckBox chkField = this.ASPxGridViewCollectedItems.FindRowCellTemplateControl(e.VisibleIndex, ASPxGridViewJob.Columns["Select"] as GridViewDataColumn, "ChkAdd") as ASPxCheckBox;
 
-            if (btnField == null) return;
+            if (chkField == null) return;
 
-            btnField.ClientSideEvents.CheckedChanged = string.Format(
+            chkField.ClientSideEvents.CheckedChanged = string.Format(
                     "function (s, e) {{ callback1.PerformCallback('{0}' + ';' + s.GetChecked()); }}",
                     e.KeyValue);
 
@@ -286,7 +286,7 @@ namespace fenberel
             {
             }
 
-            protected void ASPxGridViewEcpected_BeforePerformDataSelect(object sender, EventArgs e)
+            protected void ASPxGridViewcdStock_BeforePerformDataSelect(object sender, EventArgs e)
             {
                 ASPxGridView ASPxGridViewcdStock = sender as ASPxGridView;
                 ASPxGridViewcdStock.DataSource = CurrentUser.BookedJob.JobLegs.GetByID(new Guid(ASPxGridViewcdStock.GetMasterRowKeyValue().ToString())).StockActions;
@@ -529,7 +529,7 @@ namespace fenberel
                 saveJob();
             }
 
-            protected void ASPxButton1_Click(object sender, EventArgs e)
+            protected void ASPxButtonSaveStock_Click(object sender, EventArgs e)
             {
                 SetAddActionItems();
                 ApplyActions();
@@ -537,7 +537,7 @@ namespace fenberel
                 ASPxPopupControlAddStock.ShowOnPageLoad = false;
             }
 
-            protected void AddStock(object sender, EventArgs e)
+            protected void btnAddStock_Click(object sender, EventArgs e)
             {
                 SetAddActionItems();
                 SetActionData();
@@ -548,15 +548,15 @@ namespace fenberel
             {
                 cboStockType.Items.Add("Not Set", Guid.Empty.ToString());
                 
-                foreach (lookup luck in TransportEntities.cache.Lookups.GetLookupTypeValues(lookupTypes.Depature))
+                foreach (lookup lu in TransportEntities.cache.Lookups.GetLookupTypeValues(lookupTypes.Depature))
                 {
-                    cboStockType.Items.Add(luck.Description, luck.Id.ToString());
+                    cboStockType.Items.Add(lu.Description, lu.Id.ToString());
                 }
 
                 cboCategory.Items.Add("Not Set", Guid.Empty.ToString());
-                foreach (lookup luck in TransportEntities.cache.Lookups.GetLookupTypeValues(lookupTypes.DimensonUnit))
+                foreach (lookup lu in TransportEntities.cache.Lookups.GetLookupTypeValues(lookupTypes.DimensonUnit))
                 {
-                    cboCategory.Items.Add(luck.Description, luck.Id.ToString());
+                    cboCategory.Items.Add(lu.Description, lu.Id.ToString());
                 }
 
                 if (CurrentUser.BookedJob.JobLegs.NotDeleted.Count > 1)

@@ -51,9 +51,9 @@ namespace fenberel
         protected global::DevExpress.Web.ASPxEditors.ASPxLabel ASPxLabel14;
         protected global::DevExpress.Web.ASPxEditors.ASPxComboBox cboDrop;
         protected global::DevExpress.Web.ASPxEditors.ASPxLabel lblinfo;
-        protected global::DevExpress.Web.ASPxEditors.ASPxButton ASPxButton5;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton ASPxButtonSaveStock;
         protected global::System.Web.UI.UpdateProgress UpdateProgress1;
-        protected global::DevExpress.Web.ASPxEditors.ASPxLabel ASPxLabel1;
+        protected global::DevExpress.Web.ASPxEditors.ASPxLabel ASPxLabelTotal;
         protected global::DevExpress.Web.ASPxEditors.ASPxButton ASPxButtonCompalte;
         protected global::DevExpress.Web.ASPxEditors.ASPxCheckBox ASPxcbTerms;
         protected global::fenberel.Controls.Content UcContent1;

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" MasterPageFile="~/home.master" AutoEventWireup="true" CodeBehind="Bookings.aspx.cs" Inherits="fenberel.Bookings" %>
 <asp:Content ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <h2>My bookings</h2>
-    <dx:ASPxGridView ID="ASPxGridView1" runat="server" KeyFieldName="Id">
+    <dx:ASPxGridView ID="ASPxGridViewJobs" runat="server" KeyFieldName="Id">
         <Columns>
             <dx:GridViewDataColumn Name="Progress" Caption="" VisibleIndex="0">
                 <DataItemTemplate><img src='<%# fenberel.Classes.CurrentUser.GetProgressImageName(Eval("JobProgressState")) %>' alt='<%# Eval("JobProgressState") %>' /></DataItemTemplate>

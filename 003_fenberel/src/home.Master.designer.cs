@@ -76,13 +76,13 @@ namespace fenberel {
         protected global::DevExpress.Web.ASPxSiteMapControl.ASPxSiteMapDataSource ASPxSiteMapDataSource1;
         
         /// <summary>
-        /// ASPxNavBar1 control.
+        /// ASPxNavBarClient control.
         /// </summary>
         /// <remarks>
         /// Auto-generated field.
         /// To modify move field declaration from designer file to code-behind file.
         /// </remarks>
-        protected global::DevExpress.Web.ASPxNavBar.ASPxNavBar ASPxNavBar1;
+        protected global::DevExpress.Web.ASPxNavBar.ASPxNavBar ASPxNavBarClient;
         
         /// <summary>
         /// ContentPlaceHolder1 control.

@@ -50,7 +50,7 @@ namespace fenberel
 		// Placed on each page
 		public void SetClientNavVisibility(bool show)
 		{
-			ASPxNavBar1.Visible = show;
+			ASPxNavBarClient.Visible = show;
 		}
 	}
 }

@@ -176,7 +176,7 @@ namespace TransportTests
             s.Submit(new Dictionary<string, string> { { s.Name("btnAddStock"), "Add stock" } }); // on the first leg
             Assert.DoesNotMatch("id=\"[^\"]*ASPxPopupControlAddStock\"[^>]*display:none", s.Html);
             s.Submit(new Dictionary<string, string> { { s.Name("txtDescription"), "Boxes " + c.Tag }, { s.Name("txtClientNumber"), "CN" + c.Tag },
-                { s.Name("txtNumberOfItems"), "2" }, { s.Name("ASPxButton5"), "Save" } });
+                { s.Name("txtNumberOfItems"), "2" }, { s.Name("ASPxButtonSaveStock"), "Save" } });
             Assert.Contains("Boxes " + c.Tag, s.Html); // the item under its leg
 
             s.Submit(new Dictionary<string, string> { { s.Name("ASPxTextBoxCREF"), "PO " + c.Tag }, { s.Name("ASPxButtonCompalte"), "Complete booking" } });
@@ -220,7 +220,7 @@ namespace TransportTests
                 string[] legs;
                 Site s = StartBooking(c, out legs);
                 s.Submit(new Dictionary<string, string> { { s.Name("btnAddStock"), "Add stock" } });
-                s.Submit(new Dictionary<string, string> { { s.Name("rblAction"), "2" }, { s.Name("txtDescription"), "Boxes " + c.Tag }, { s.Name("ASPxButton5"), "Save" } }); // collected, not yet delivered
+                s.Submit(new Dictionary<string, string> { { s.Name("rblAction"), "2" }, { s.Name("txtDescription"), "Boxes " + c.Tag }, { s.Name("ASPxButtonSaveStock"), "Save" } }); // collected, not yet delivered
                 s.Submit(new Dictionary<string, string> { { s.Name("btnAddStock"), "Add stock" } });
                 string item = Regex.Match(HttpUtility.HtmlDecode(s.Html), "callback1.PerformCallback\\('([0-9a-f-]+)'").Groups[1].Value;
                 Assert.DoesNotMatch("<input[^>]*ChkAdd[^>]*checked", s.Html);
