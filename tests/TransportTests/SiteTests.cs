@@ -113,7 +113,7 @@ namespace TransportTests
             Site s = Site.LogIn(admin, "secret1");
             s.Get("Info.aspx?cid=" + name);
             s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditorContent"), Uri.EscapeDataString("<p>Edited " + name + "</p>") },
-                { s.Name("Paragraph1$ASPxButtonSave"), "Save" } });
+                { s.Name("Paragraph1$ASPxButtonSaveContent"), "Save" } });
             Assert.Contains("<p>Edited " + name + "</p>", s.Html);
             Assert.Contains("<p>Edited " + name + "</p>", s.Get("Info.aspx?cid=" + name));
         }
@@ -127,7 +127,7 @@ namespace TransportTests
             {
                 Site s = new Site();
                 s.Get("Info.aspx?cid=" + name);
-                s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditorContent"), "Changed " + name }, { s.Name("Paragraph1$ASPxButtonSave"), "Save" } });
+                s.Post(new Dictionary<string, string> { { s.Name("Paragraph1$ASPxHtmlEditorContent"), "Changed " + name }, { s.Name("Paragraph1$ASPxButtonSaveContent"), "Save" } });
             });
             Assert.Contains("Block " + name, new Site().Get("Info.aspx?cid=" + name));
         }

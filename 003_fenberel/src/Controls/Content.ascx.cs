@@ -27,7 +27,7 @@ namespace fenberel.Controls
                 CanEdit = CurrentUser.Login != null && CurrentUser.Login.User.Administrator;
                 if(!CanEdit)
                     CanEdit = !TransportEntities.cache.AppInfo.GetByValueName("SECURE_HTML","false").AppBoolValue;
-                ASPxButtonEdit.Visible = CanEdit;
+                ASPxButtonEditContent.Visible = CanEdit;
                 if (ContentName != string.Empty)
                 {
 
@@ -64,7 +64,7 @@ namespace fenberel.Controls
         public string Title = "";
         protected string ContentText = "";
 
-        protected void ASPxButtonSave_Click(object sender, EventArgs e)
+        protected void ASPxButtonSaveContent_Click(object sender, EventArgs e)
         {
             if (!CanEdit) return;
             ConfigManager cm = new ConfigManager(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString);
