@@ -295,8 +295,8 @@ namespace fenberel
                 ddlTime.SelectedValue = cache.AppInfo.GetByValueName(applicaionInfos.APP_TIMEZONE, "GMT Standard Time").AppValue;
 
                 // who can be a cash user?
-                people agents = new PersonManager(WebConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).GetPeople(TransportEntities.FindType.Client);
-                ddlWebCash.DataSource = agents;
+                people clients = new PersonManager(WebConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString).GetPeople(TransportEntities.FindType.Client);
+                ddlWebCash.DataSource = clients;
                 ddlWebCash.DataValueField = "Id";
                 ddlWebCash.DataTextField = "Company";
                 ddlWebCash.DataBind();

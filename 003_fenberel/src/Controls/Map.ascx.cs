@@ -50,7 +50,7 @@ namespace fenberel.Controls
 					EncodeJsString(fenberel.Classes.CurrentUser.BookedJob.JobLegs.ToLatLongDesc())));
 			}
 
-			// attach the gmap
+			// attach the map
 			if (body.Attributes["onload"] != null)
 				body.Attributes["onload"] = sb.ToString();
 			else
