@@ -25,11 +25,4 @@ namespace TransportEntities
         SEK,
         CHF
     }
-
-    public enum paymentProviderTypes
-    {
-        Paypal_IPN,
-        Paypal_IPN_Sandbox,
-        World_Pay,
-    }
 } // end of namespace

@@ -19,14 +19,4 @@ namespace TransportEntities
     Staff = 256,
     AgencyClient = 512
 	}
-
-  public enum ClientState
-  {
-    Basic,
-    Web_Client,
-    Closed,
-    Suspended,
-    New
-
-  }
 }

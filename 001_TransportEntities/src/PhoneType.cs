@@ -13,26 +13,10 @@ namespace TransportEntities
         Fax,
         Car,
         Home,
-        /// <summary>
-        /// Other is set to 6, the same number Home already takes implicitly, so both names share
-        /// one value and Mobile becomes 7.
-        /// </summary>
         Other = 6,
         Mobile,
         Pager,
         Home_Fax,
         Application
-    }
-
-    /// <summary>
-    /// Titles associated to a contact
-    /// </summary>
-    public enum TitleType
-    {
-        Mr,
-        Mrs,
-        Miss,
-        Ms,
-        Dr
     }
 }

@@ -1,0 +1,12 @@
+namespace TransportEntities
+{
+  public enum ClientState
+  {
+    Basic,
+    Web_Client,
+    Closed,
+    Suspended,
+    New
+
+  }
+}

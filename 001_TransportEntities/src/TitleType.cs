@@ -1,0 +1,14 @@
+namespace TransportEntities
+{
+    /// <summary>
+    /// Titles associated to a contact
+    /// </summary>
+    public enum TitleType
+    {
+        Mr,
+        Mrs,
+        Miss,
+        Ms,
+        Dr
+    }
+}
