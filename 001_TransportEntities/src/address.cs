@@ -136,8 +136,7 @@ namespace TransportEntities
             // Parses like the string constructor. County and postcode keep their current values.
             set
             {
-                string value2 = value;
-                string[] addressarray = value2.Split(new char[] { ',' });
+                string[] addressarray = value.Split(new char[] { ',' });
                 if (addressarray.Length > 0)
                     street = addressarray.GetValue(0).ToString().Trim();
                 if (addressarray.Length > 1)

@@ -94,11 +94,11 @@ namespace TransportEntities {
          // The copied list has no owner set, so addresses later created on it through
          // GetAddressType get no PersonID.
          addresses retAddresses = new addresses();
-         address add;
-         foreach(address add1 in this) {
-            add = new address();
-            add.Copy(add1, false);
-            retAddresses.Add(add);
+         address copy;
+         foreach(address source in this) {
+            copy = new address();
+            copy.Copy(source, false);
+            retAddresses.Add(copy);
          }
          return retAddresses;
    }

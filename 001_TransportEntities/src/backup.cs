@@ -62,20 +62,20 @@ namespace TransportEntities
             xmlId.Value = id.ToString();
             xmlNode.Attributes.Append(xmlId);
 
-            XmlAttribute xmlName = xmlDoc.CreateAttribute("location");
-            xmlName.Value = location.ToString();
-            xmlNode.Attributes.Append(xmlName);
+            XmlAttribute xmlLocation = xmlDoc.CreateAttribute("location");
+            xmlLocation.Value = location.ToString();
+            xmlNode.Attributes.Append(xmlLocation);
 
-            XmlAttribute xmlPtype = xmlDoc.CreateAttribute("backup_created");
+            XmlAttribute xmlCreated = xmlDoc.CreateAttribute("backup_created");
             // The creation time is written with the "f" format in the application culture, so
             // whatever reads it must parse with the same culture.
-            xmlPtype.Value = created.ToString("f", cache.MyCultureInfo);
-            xmlNode.Attributes.Append(xmlPtype);
+            xmlCreated.Value = created.ToString("f", cache.MyCultureInfo);
+            xmlNode.Attributes.Append(xmlCreated);
             
             
-            XmlAttribute xmlActive = xmlDoc.CreateAttribute("backup_deleted");
-            xmlActive.Value = deleted ? "1": "0" ;
-            xmlNode.Attributes.Append(xmlActive);
+            XmlAttribute xmlDeleted = xmlDoc.CreateAttribute("backup_deleted");
+            xmlDeleted.Value = deleted ? "1": "0" ;
+            xmlNode.Attributes.Append(xmlDeleted);
             
     
             // The login appends its own attributes to this same node, so its attribute names must

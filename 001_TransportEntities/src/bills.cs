@@ -101,8 +101,7 @@ namespace TransportEntities
 
         public override int Add(object value)
         {
-            int i = base.Add(value);
-            return i;
+            return base.Add(value);
         }
 
 

@@ -95,15 +95,13 @@ namespace TransportEntities {
       public static ArrayList GetFindTypeLookupValues(FindType findType)
       {
           ArrayList lookupValues = new ArrayList();
-          string displayValue;
           lookup lookupToAdd;
           // A flags value turns into comma-separated names. Each name has its underscores replaced
           // by spaces before it is stored and parsed.
           foreach (string type in findType.ToString().Split(','))
           {
-              displayValue = type;
               lookupToAdd = new lookup();
-              lookupToAdd.Name = displayValue.Replace('_', ' ');
+              lookupToAdd.Name = type.Replace('_', ' ');
               lookupToAdd.Type = (lookupTypes)Enum.Parse(typeof(FindType), lookupToAdd.Name, true);
               lookupValues.Add(lookupToAdd);
 

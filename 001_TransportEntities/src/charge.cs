@@ -331,14 +331,14 @@ namespace TransportEntities
 			// With a minimum-mileage entry, distance up to NumberCount is covered by its Cost.
 			// Example: distance 120, NumberCount 50, rate 1.20, minimum cost 40 gives
 			// (120-50)*1.20+40 = 124.
-			chargeType currency = ct.GetVehicleMinMileage(jl.Job.VehicleType);
-			if(currency != null)
+			chargeType minMileage = ct.GetVehicleMinMileage(jl.Job.VehicleType);
+			if(minMileage != null)
 			{
-				decimal actualUnits = (jl.Distance - (decimal)currency.NumberCount);
+				decimal actualUnits = (jl.Distance - (decimal)minMileage.NumberCount);
 				// When distance is below the included amount the charge is just the minimum cost,
 				// never less.
 				actualUnits = actualUnits < 0 ? 0 : actualUnits;
-				this.Cost = ((decimal.Multiply(ct.GetVehicleMileageCost(jl.Job.VehicleType), actualUnits)) + currency.Cost);
+				this.Cost = ((decimal.Multiply(ct.GetVehicleMileageCost(jl.Job.VehicleType), actualUnits)) + minMileage.Cost);
 			}
 			else
 			{

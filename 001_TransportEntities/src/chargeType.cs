@@ -82,7 +82,7 @@ namespace TransportEntities
 			cost_type_id=(drCharge.Table.Columns["cost_type_id"]!=null ?(drCharge["cost_type_id"]!=DBNull.Value?(Guid)drCharge["cost_type_id"]:Guid.Empty):Guid.Empty);
 			stock_type_id=(drCharge.Table.Columns["stock_type_id"]!=null ?(drCharge["stock_type_id"]!=DBNull.Value?(Guid)drCharge["stock_type_id"]:Guid.Empty):Guid.Empty);
 			owner_id=(drCharge.Table.Columns["owner_id"]!=null ?(drCharge["owner_id"]!=DBNull.Value?(Guid)drCharge["owner_id"]:Guid.Empty):Guid.Empty);
-			owner_type=(drCharge.Table.Columns["owner_type"]!=null ?(drCharge["owner_type"]!=DBNull.Value?(string)drCharge["owner_type"].ToString():string.Empty):string.Empty);
+			owner_type=(drCharge.Table.Columns["owner_type"]!=null ?(drCharge["owner_type"]!=DBNull.Value?drCharge["owner_type"].ToString():string.Empty):string.Empty);
 			vehicle_type_id=(drCharge.Table.Columns["vehicle_type_id"]!=null ?(drCharge["vehicle_type_id"]!=DBNull.Value?(Guid)drCharge["vehicle_type_id"]:Guid.Empty):Guid.Empty);
 			delivery_category=(drCharge.Table.Columns["delivery_category"]!=null ?(drCharge["delivery_category"]!=DBNull.Value?(Guid)drCharge["delivery_category"]:Guid.Empty):Guid.Empty);
 			delivery_service=(drCharge.Table.Columns["delivery_service"]!=null ?(drCharge["delivery_service"]!=DBNull.Value?(Guid)drCharge["delivery_service"]:Guid.Empty):Guid.Empty);

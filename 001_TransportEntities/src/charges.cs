@@ -82,7 +82,7 @@ namespace TransportEntities
         /// Rows from this overload are marked Clean, so Changed stays false until one is edited;
         /// the leg argument is not kept.
         /// </summary>
-        public charges(DataTable dtCharges, jobLeg job)
+        public charges(DataTable dtCharges, jobLeg leg)
         {
             charge c;
             foreach (DataRow dr in dtCharges.Rows)
@@ -252,8 +252,7 @@ namespace TransportEntities
 
         public override int Add(object value)
         {
-            int i = base.Add(value);
-            return i;
+            return base.Add(value);
         }
 
         /// <summary>
@@ -271,16 +270,16 @@ namespace TransportEntities
                 // When a minimum mileage band exists, its Cost covers the first NumberCount miles
                 // and only the excess is charged per mile. Example: distance 30, band 10 miles at
                 // 20, rate 1.5 gives 1.5 x 20 + 20 = 50.
-                chargeType ct1 = ct.GetVehicleMinMileage(jl.Job.VehicleType);
+                chargeType minMileage = ct.GetVehicleMinMileage(jl.Job.VehicleType);
 
-                if (ct1 != null)
+                if (minMileage != null)
                 {
-                    decimal minDistance = jl.Distance - ct1.NumberCount;
+                    decimal minDistance = jl.Distance - minMileage.NumberCount;
 
                     // A leg shorter than the band pays the band cost only, never less.
                     minDistance = (minDistance < 0) ? 0 : minDistance;
 
-                    crg.Cost = (ct.GetVehicleMileageCost(jl.Job.VehicleType) * minDistance) + ct1.Cost;
+                    crg.Cost = (ct.GetVehicleMileageCost(jl.Job.VehicleType) * minDistance) + minMileage.Cost;
                 }
                 else
                 {
@@ -306,10 +305,9 @@ namespace TransportEntities
 
         public charges(DataTable dtCharges)
         {
-            int i;
             foreach (DataRow dr in dtCharges.Rows)
             {
-                i = base.Add(new charge(dr));
+                base.Add(new charge(dr));
             }
         }
 

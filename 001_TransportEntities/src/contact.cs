@@ -29,58 +29,58 @@ namespace TransportEntities
 
        public void UpdateXml(XmlNode xmlNode, XmlDocument xmlDoc, Guid contact_owner)
         {
-            XmlAttribute xmlAttribute1 = xmlDoc.CreateAttribute("person_id");
-            xmlAttribute1.Value = this.id.ToString();
-            xmlNode.Attributes.Append(xmlAttribute1);
+            XmlAttribute xmlAttributePersonId = xmlDoc.CreateAttribute("person_id");
+            xmlAttributePersonId.Value = this.id.ToString();
+            xmlNode.Attributes.Append(xmlAttributePersonId);
 
-            XmlAttribute xmlAttribute2 = xmlDoc.CreateAttribute("owner_id");
-            xmlAttribute2.Value = contact_owner.ToString();
-            xmlNode.Attributes.Append(xmlAttribute2);
+            XmlAttribute xmlAttributeOwnerId = xmlDoc.CreateAttribute("owner_id");
+            xmlAttributeOwnerId.Value = contact_owner.ToString();
+            xmlNode.Attributes.Append(xmlAttributeOwnerId);
 
-            XmlAttribute xmlAttribute3 = xmlDoc.CreateAttribute("web_address");
-            xmlAttribute3.Value = this.WebAddress.ToString();
-            xmlNode.Attributes.Append(xmlAttribute3);
+            XmlAttribute xmlAttributeWebAddress = xmlDoc.CreateAttribute("web_address");
+            xmlAttributeWebAddress.Value = this.WebAddress.ToString();
+            xmlNode.Attributes.Append(xmlAttributeWebAddress);
 
-            XmlAttribute xmlAttribute8 = xmlDoc.CreateAttribute("type");
-            xmlAttribute8.Value = ((int)this.PersonType).ToString();
-            xmlNode.Attributes.Append(xmlAttribute8);
+            XmlAttribute xmlAttributeType = xmlDoc.CreateAttribute("type");
+            xmlAttributeType.Value = ((int)this.PersonType).ToString();
+            xmlNode.Attributes.Append(xmlAttributeType);
 
-            XmlAttribute xmlAttribute9 = xmlDoc.CreateAttribute("firstname");
-            xmlAttribute9.Value = this.Firstname;
-            xmlNode.Attributes.Append(xmlAttribute9);
+            XmlAttribute xmlAttributeFirstname = xmlDoc.CreateAttribute("firstname");
+            xmlAttributeFirstname.Value = this.Firstname;
+            xmlNode.Attributes.Append(xmlAttributeFirstname);
 
-            XmlAttribute xmlAttribute11 = xmlDoc.CreateAttribute("middlename");
-            xmlAttribute11.Value = this.Middlename;
-            xmlNode.Attributes.Append(xmlAttribute11);
+            XmlAttribute xmlAttributeMiddlename = xmlDoc.CreateAttribute("middlename");
+            xmlAttributeMiddlename.Value = this.Middlename;
+            xmlNode.Attributes.Append(xmlAttributeMiddlename);
 
-            XmlAttribute xmlAttribute12 = xmlDoc.CreateAttribute("suffix");
-            xmlAttribute12.Value = this.Suffix;
-            xmlNode.Attributes.Append(xmlAttribute12);
+            XmlAttribute xmlAttributeSuffix = xmlDoc.CreateAttribute("suffix");
+            xmlAttributeSuffix.Value = this.Suffix;
+            xmlNode.Attributes.Append(xmlAttributeSuffix);
 
-            XmlAttribute xmlAttribute13 = xmlDoc.CreateAttribute("title");
-            xmlAttribute13.Value = this.Title;
-            xmlNode.Attributes.Append(xmlAttribute13);
+            XmlAttribute xmlAttributeTitle = xmlDoc.CreateAttribute("title");
+            xmlAttributeTitle.Value = this.Title;
+            xmlNode.Attributes.Append(xmlAttributeTitle);
 
-            XmlAttribute xmlAttribute14 = xmlDoc.CreateAttribute("lastname");
-            xmlAttribute14.Value = this.Surname;
-            xmlNode.Attributes.Append(xmlAttribute14);
+            XmlAttribute xmlAttributeLastname = xmlDoc.CreateAttribute("lastname");
+            xmlAttributeLastname.Value = this.Surname;
+            xmlNode.Attributes.Append(xmlAttributeLastname);
 
-            XmlAttribute xmlAttribute15 = xmlDoc.CreateAttribute("email");
-            xmlAttribute15.Value = this.Email.ToString();
-            xmlNode.Attributes.Append(xmlAttribute15);
+            XmlAttribute xmlAttributeEmail = xmlDoc.CreateAttribute("email");
+            xmlAttributeEmail.Value = this.Email.ToString();
+            xmlNode.Attributes.Append(xmlAttributeEmail);
 
-            XmlAttribute xmlAttribute20 = xmlDoc.CreateAttribute("email_addres_2");
-            xmlAttribute20.Value = this.EmailTwo.ToString();
-            xmlNode.Attributes.Append(xmlAttribute20);
+            XmlAttribute xmlAttributeEmail2 = xmlDoc.CreateAttribute("email_addres_2");
+            xmlAttributeEmail2.Value = this.EmailTwo.ToString();
+            xmlNode.Attributes.Append(xmlAttributeEmail2);
 
-            XmlAttribute xmlAttribute21 = xmlDoc.CreateAttribute("email_addres_3");
-            xmlAttribute21.Value = this.EmailThree.ToString();
-            xmlNode.Attributes.Append(xmlAttribute21);
+            XmlAttribute xmlAttributeEmail3 = xmlDoc.CreateAttribute("email_addres_3");
+            xmlAttributeEmail3.Value = this.EmailThree.ToString();
+            xmlNode.Attributes.Append(xmlAttributeEmail3);
 
-            XmlAttribute xmlAttribute22 = xmlDoc.CreateAttribute("image");
-            xmlAttribute22.Value = this.Image != null ? System.Text.Encoding.Unicode.GetString(this.Image, 0, this.Image.Length) : null;
-            xmlAttribute22.Value = null;
-            xmlNode.Attributes.Append(xmlAttribute22);
+            XmlAttribute xmlAttributeImage = xmlDoc.CreateAttribute("image");
+            xmlAttributeImage.Value = this.Image != null ? System.Text.Encoding.Unicode.GetString(this.Image, 0, this.Image.Length) : null;
+            xmlAttributeImage.Value = null;
+            xmlNode.Attributes.Append(xmlAttributeImage);
 
             XmlAttribute xmlAttributeCompany = xmlDoc.CreateAttribute("company");
             xmlAttributeCompany.Value = this.Company;

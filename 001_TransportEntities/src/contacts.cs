@@ -62,14 +62,14 @@ namespace TransportEntities
 					js = new jobSummary(dr);
 					// Job summaries for unknown contacts are silently dropped.
 					if (GetByPersonID(js.ContactID) != null)
-						((ArrayList)GetByPersonID(js.ContactID).Jobs).Add(js);
+						GetByPersonID(js.ContactID).Jobs.Add(js);
 				}
 			
 				charge c;
 				foreach (DataRow dr in dataTableCollectionContacts[9].Rows)
 				{
 					c = new charge(dr);
-					((ArrayList)GetByPersonID(c.PersonID).Charges).Add(c);
+					GetByPersonID(c.PersonID).Charges.Add(c);
 				}
 			
 				bill b;
@@ -230,7 +230,7 @@ namespace TransportEntities
 				{
 					foreach (jobSummary js in p.Jobs)
 					{
-						((ArrayList)result).Add(js);
+						result.Add(js);
 					}
 				
 				}
@@ -308,7 +308,7 @@ namespace TransportEntities
                 {
                     foreach (charge b in p.Charges)
                     {
-                        ((ArrayList)result).Add(b);
+                        result.Add(b);
                     }
                 
                 }

@@ -143,24 +143,20 @@ namespace TransportEntities
             {
                 if (authentication == dbConnectionTypes.Intergrated)
                 {
-                    string someConnectionString = String.Format(
+                    return String.Format(
     "Data Source={0};" +
     "Initial Catalog={1};" +
     "Integrated Security=SSPI;",
     servername, databasename);
-
-                    return someConnectionString;
                 }
                 else
                 {
-                    string someConnectionString = String.Format(
+                    return String.Format(
     "Data Source={0};" +
     "Initial Catalog={1};" +
    "User ID={2};" +
     "Password={3};" +
     "Trusted_Connection=False", servername, databasename, username, password);
-
-                    return someConnectionString;
                 }                
             }
 
@@ -177,24 +173,20 @@ namespace TransportEntities
             {
                 if (authentication == dbConnectionTypes.Intergrated)
                 {
-                    string someConnectionString = String.Format(
+                    return String.Format(
     "Data Source={0};" +
     "Initial Catalog={1};" +
     "Integrated Security=SSPI;",
     servername, "master");
-
-                    return someConnectionString;
                 }
                 else
                 {
-                    string someConnectionString = String.Format(
+                    return String.Format(
     "Data Source={0};" +
     "Initial Catalog={1};" +
    "User ID={2};" +
     "Password={3};" +
     "Trusted_Connection=False", servername, "master", username, password);
-
-                    return someConnectionString;
                 }
             }
         }

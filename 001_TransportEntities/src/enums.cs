@@ -110,7 +110,7 @@ namespace TransportEntities
   }
 
   /// <summary>
-  /// Mirrors the PersonType bits and adds vehicle at 256, so kinds can be combined.
+  /// Mirrors the PersonType bits up to WareHouseMan (128); vehicle is 256. Kinds can be combined.
   /// </summary>
   [Flags]
   public enum FindType

@@ -101,9 +101,8 @@ namespace TransportEntities
       charges cgs = new charges(dtcJob[6]);
       foreach ( charge c in cgs )
       {
-				// Charges whose leg is not in this job are dropped. The cast to ArrayList reaches
-				// the list's Add.
-				if ( this.jobLegs.GetByID(c.JobLegID) != null ) ( (ArrayList)this.jobLegs.GetByID(c.JobLegID).Charges).Add ( c );
+				// Charges whose leg is not in this job are dropped.
+				if ( this.jobLegs.GetByID(c.JobLegID) != null ) this.jobLegs.GetByID(c.JobLegID).Charges.Add ( c );
       }
 
 			// Only the first row is used; with none, the blank location from this() stays.
@@ -125,8 +124,8 @@ namespace TransportEntities
       }
 
 
-			stockActions sacns = new stockActions ( this, dtcJob[9] );
-			foreach ( stockAction s in sacns )
+			stockActions actions = new stockActions ( this, dtcJob[9] );
+			foreach ( stockAction s in actions )
 			{
 				if ( this.jobLegs.GetByID(s.JobLegID ) != null )
 				{
@@ -555,7 +554,7 @@ namespace TransportEntities
 				charges ch = new charges();
 				foreach ( charge c in JobLegs.Charges )
 					if ( c.BillID == Guid.Empty && c.Type.Type == lookupTypes.Client_Charges )
-						( (ArrayList)ch ).Add( c );
+						ch.Add( c );
 
 				return ch;
 			}

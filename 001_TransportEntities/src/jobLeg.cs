@@ -454,27 +454,27 @@ namespace TransportEntities
         {
             // Without a parent job, the summary given at construction is filled in and returned,
             // so it must have been set.
-            jobSummary i = this.jobsummary;
+            jobSummary summary = this.jobsummary;
             if (this.job != null)
-                i = job.GetSummary(id);
+                summary = job.GetSummary(id);
             else
             {
-                i.Time = this.Time;
-                i.Town = this.address.Town;
-                i.Postcode = this.address.Postcode;
-                i.Distance = this.distance;
-                i.DriverCompleted = driverCompleted == DateTime.MinValue ? false : true;
-                i.JobLegType = this.jobLegType;
-                i.LegSiteReference = siteReference;
-                i.LegReference = LegReference;
-                i.RouteId = routeID;
-                i.JobLegId = Id;
+                summary.Time = this.Time;
+                summary.Town = this.address.Town;
+                summary.Postcode = this.address.Postcode;
+                summary.Distance = this.distance;
+                summary.DriverCompleted = driverCompleted == DateTime.MinValue ? false : true;
+                summary.JobLegType = this.jobLegType;
+                summary.LegSiteReference = siteReference;
+                summary.LegReference = LegReference;
+                summary.RouteId = routeID;
+                summary.JobLegId = Id;
 
                 // The leg reference forms the first line, followed by the full address.
-                i.Address = LegReference + Environment.NewLine + this.address.FullAddress;
+                summary.Address = LegReference + Environment.NewLine + this.address.FullAddress;
             }
 
-            return i;
+            return summary;
         }
 
         /// <summary>
@@ -650,36 +650,36 @@ namespace TransportEntities
         public charge ApplyDistanceCosts(chargeTypes ct, person owner)
         {
         
-            charge _c = null;
+            charge distanceCharge = null;
 
-            charges _f = this.charges.NotDeleted.GetByPersonId(owner.Id).GetTypeValues(lookupTypes.Client_Charges).GetByItemDescription("4", lookupItemType.DeliveryServiceChargeType);
+            charges existing = this.charges.NotDeleted.GetByPersonId(owner.Id).GetTypeValues(lookupTypes.Client_Charges).GetByItemDescription("4", lookupItemType.DeliveryServiceChargeType);
 
-            if (_f.Count > 0) _c = _f[0] as charge;
+            if (existing.Count > 0) distanceCharge = existing[0] as charge;
             else
             {
-                _c = new charge(cache.Lookups.GetByItemsDescription("4", lookupItemType.DeliveryServiceChargeType));
-                _c.JobLegID = Id;
-                _c.PersonID = owner.Id;
-                _c.JobID = jobID;
-                this.charges.Add(_c);
+                distanceCharge = new charge(cache.Lookups.GetByItemsDescription("4", lookupItemType.DeliveryServiceChargeType));
+                distanceCharge.JobLegID = Id;
+                distanceCharge.PersonID = owner.Id;
+                distanceCharge.JobID = jobID;
+                this.charges.Add(distanceCharge);
             }
 
 
-            chargeType _r = ct.GetVehicleMinMileage(this.Job.VehicleType); 
+            chargeType minMileage = ct.GetVehicleMinMileage(this.Job.VehicleType); 
 
-            if (_r != null)
+            if (minMileage != null)
             {
-                decimal _dd = this.Distance - _r.NumberCount;
-                _dd = _dd < 0 ? 0 : _dd;
-                _c.Cost = decimal.Multiply(ct.GetVehicleMileageCost(this.Job.VehicleType), _dd) + _r.Cost;
+                decimal extraDistance = this.Distance - minMileage.NumberCount;
+                extraDistance = extraDistance < 0 ? 0 : extraDistance;
+                distanceCharge.Cost = decimal.Multiply(ct.GetVehicleMileageCost(this.Job.VehicleType), extraDistance) + minMileage.Cost;
             }
             else
             {
                 // With no minimum-mileage entry, every mile is charged at the vehicle rate.
-                _c.Cost = decimal.Multiply(ct.GetVehicleMileageCost(this.Job.VehicleType), this.Distance);
+                distanceCharge.Cost = decimal.Multiply(ct.GetVehicleMileageCost(this.Job.VehicleType), this.Distance);
             }
 
-            return _c;            
+            return distanceCharge;            
         }
 
         public void ApplyCosts()

@@ -277,13 +277,13 @@ namespace TransportEntities
 
         public bool ContainsDriver(Guid driverid)
         {
-            bool dexists = false;
+            bool found = false;
             // Each item is cast to jobSummary, so every leg must be one or this throws.
             foreach (jobSummary j in this)
                 if (j.JobLocation.PersonID == driverid)
-                    dexists = true;
+                    found = true;
 
-            return dexists;
+            return found;
         }
 
         /// <summary>
@@ -291,22 +291,22 @@ namespace TransportEntities
         /// </summary>
         public bool ContainsPostcode(string pcode)
         {
-            bool dexists = false;
+            bool found = false;
             foreach (jobLeg j in this)
                 if (j.Postcode.ToUpper().Contains(pcode.ToUpper()))
-                    dexists = true;
+                    found = true;
 
-            return dexists;
+            return found;
         }
 
         public bool ContainsLegReference(string legref)
         {
-            bool dexists = false;
+            bool found = false;
             foreach (jobLeg j in this)
                 if (j.LegReference.ToUpper().Contains(legref.ToUpper()))
-                    dexists = true;
+                    found = true;
 
-            return dexists;
+            return found;
         }
 
         [System.Xml.Serialization.XmlIgnore()]
@@ -413,8 +413,7 @@ namespace TransportEntities
                     result += string.Format("{0},", temp.Replace(",", "<br>"));
                 }
             }
-            string returnstring = result.Trim(',');
-            return returnstring;
+            return result.Trim(',');
         }
 
 

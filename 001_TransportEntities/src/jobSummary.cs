@@ -488,7 +488,7 @@ namespace TransportEntities
             // The location is built from the same row, so its columns must be in this query too.
             this.jobLocation = new location(datarowJob);
 
-            this.driverCompleted = (datarowJob["driver_complete"] == System.DBNull.Value ? 0 :1) != 0;
+            this.driverCompleted = datarowJob["driver_complete"] != System.DBNull.Value;
             // Parsed through ToString, so the column may hold either a Guid or its string form.
             this.jobLegId = (datarowJob["job_leg_id"] != System.DBNull.Value ? new Guid(datarowJob["job_leg_id"].ToString()) : System.Guid.Empty);
 
