@@ -70,9 +70,9 @@ namespace TransportEntities
             this.noteText = drNote["note_text"] != System.DBNull.Value ? drNote["note_text"].ToString() : string.Empty;
             this.ownerType = drNote["owner_type"] != System.DBNull.Value ? drNote["owner_type"].ToString() : string.Empty;
             this.id = drNote["note_id"] != System.DBNull.Value ? (Guid)drNote["note_id"] : Guid.Empty;
-            // A null type gives NoteType value 1. A non-null value must unbox as an int-based
+            // A null type gives NoteType.System. A non-null value must unbox as an int-based
             // NoteType.
-            this.noteType = (NoteType)(drNote["type"] != System.DBNull.Value ? (int)(NoteType)drNote["type"] : 1);
+            this.noteType = drNote["type"] != System.DBNull.Value ? (NoteType)drNote["type"] : NoteType.System;
             this.savedState = EntitySavedState.Clean;
             this.deleted = drNote["note_deleted"] != System.DBNull.Value ? (bool)drNote["note_deleted"] : false;
         }

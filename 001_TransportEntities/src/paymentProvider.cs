@@ -43,20 +43,20 @@ namespace TransportEntities
         /// <summary>
         /// Construct paymentProvider from ADO row.
         /// </summary>
-        /// <param name="drCharge"></param>
-        public paymentProvider(DataRow drCharge)
+        /// <param name="drPaymentProvider"></param>
+        public paymentProvider(DataRow drPaymentProvider)
         {
             // Every column is cast directly, so a null in currency, provider, person_id or any
             // date column throws here.
-            id = (Guid)drCharge["payment_provider_id"]; 
-            currency = (paymentProviderCurrencies)drCharge["currency"];
-            provider = (paymentProviderTypes)drCharge["provider"];
-            personID = (int)drCharge["person_id"];
-            businessEmail = drCharge["business_email"].ToString();
-            deletedDate = (DateTime)drCharge["payment_provider_deleted"];
-            createdDate = (DateTime)drCharge["payment_provider_created"];
-            editDate = (DateTime)drCharge["payment_provider_edited"];
-            key = drCharge["key"].ToString();
+            id = (Guid)drPaymentProvider["payment_provider_id"]; 
+            currency = (paymentProviderCurrencies)drPaymentProvider["currency"];
+            provider = (paymentProviderTypes)drPaymentProvider["provider"];
+            personID = (int)drPaymentProvider["person_id"];
+            businessEmail = drPaymentProvider["business_email"].ToString();
+            deletedDate = (DateTime)drPaymentProvider["payment_provider_deleted"];
+            createdDate = (DateTime)drPaymentProvider["payment_provider_created"];
+            editDate = (DateTime)drPaymentProvider["payment_provider_edited"];
+            key = drPaymentProvider["key"].ToString();
             // Property setters below do not mark the entity updated, so edits leave it Clean.
             savedState = EntitySavedState.Clean;
         }
@@ -115,13 +115,13 @@ namespace TransportEntities
 
         public void UpdateXml(XmlNode xmlNode, XmlDocument xmlDoc)
         {
-            XmlAttribute paymentProviderID = xmlDoc.CreateAttribute("payment_provider_id");
-            paymentProviderID.Value = this.id.ToString();
-            xmlNode.Attributes.Append(paymentProviderID);
+            XmlAttribute paymentProviderIdAtt = xmlDoc.CreateAttribute("payment_provider_id");
+            paymentProviderIdAtt.Value = this.id.ToString();
+            xmlNode.Attributes.Append(paymentProviderIdAtt);
 
-            XmlAttribute personID = xmlDoc.CreateAttribute("person_id");
-            personID.Value = this.personID.ToString();
-            xmlNode.Attributes.Append(personID);
+            XmlAttribute personIdAtt = xmlDoc.CreateAttribute("person_id");
+            personIdAtt.Value = this.personID.ToString();
+            xmlNode.Attributes.Append(personIdAtt);
 
             XmlAttribute keyAtt = xmlDoc.CreateAttribute("key");
             keyAtt.Value = key.ToString();

@@ -567,9 +567,9 @@ namespace TransportEntities
             XmlAttribute email_attr = xmlDoc.CreateAttribute("email");
             email_attr.Value = email;
             xmlNode.Attributes.Append(email_attr);
-            XmlAttribute phone_attr = xmlDoc.CreateAttribute("image");
-            phone_attr.Value = image != null ? Convert.ToBase64String(image) : null;
-            xmlNode.Attributes.Append(phone_attr);
+            XmlAttribute image_attr = xmlDoc.CreateAttribute("image");
+            image_attr.Value = image != null ? Convert.ToBase64String(image) : null;
+            xmlNode.Attributes.Append(image_attr);
             XmlAttribute company_attr = xmlDoc.CreateAttribute("company");
             company_attr.Value = company;
             xmlNode.Attributes.Append(company_attr);

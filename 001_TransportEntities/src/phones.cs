@@ -76,8 +76,7 @@ namespace TransportEntities
             }
 
             int i = arrayList.Add(new phone((PhoneType)Enum.Parse(typeof(PhoneType), type, true),owner.Id));
-            phone outret = arrayList[i] as phone;
-            return outret;
+            return arrayList[i] as phone;
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace TransportEntities
             podNumber = drPOD["pod_number"].ToString();
             podTime = drPOD["pod_time"] == DBNull.Value ? DateTime.MinValue : (DateTime)drPOD["pod_time"];
             podOwnerType = drPOD["pod_owner_type"] == DBNull.Value ? PODOwnerType.Unknown : (PODOwnerType)drPOD["pod_owner_type"];
-            podType = (PODType)(drPOD["pod_type"] == DBNull.Value ? 0 : int.Parse(drPOD["pod_type"].ToString()));
+            podType = drPOD["pod_type"] == DBNull.Value ? PODType.Unknown : (PODType)int.Parse(drPOD["pod_type"].ToString());
             ownerid = drPOD["owner_id"] == DBNull.Value ? Guid.Empty : (Guid)drPOD["owner_id"];
         }
 

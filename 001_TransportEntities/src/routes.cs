@@ -37,7 +37,7 @@ namespace TransportEntities
 		/// no child exists for that day yet.
 		/// </summary>
 		public route GetByDate(route m, DateTime d) {
-			foreach (route r in ChileList) {
+			foreach (route r in ChildList) {
 				if (r.Start.ToShortDateString() == d.ToShortDateString() && r.Master == m.Id) {
 					return r;
 				}
@@ -119,12 +119,12 @@ namespace TransportEntities
 			get { return _routes.FindAll(MasterFilter); }
 		}
 		[XmlIgnore()]
-		public System.Collections.Generic.List<route> ChileList {
+		public System.Collections.Generic.List<route> ChildList {
 			get { return _routes.FindAll(ChildFilter); }
 		}
 		#endregion
 
-		#region rr serialise
+		#region Serialise
 		/// <summary>
 		/// The compressed flag must match the one used in Serialise, or decompression or XML
 		/// parsing fails.

@@ -347,25 +347,25 @@ namespace TransportEntities
         /// </summary>
         public stockAction Clone()
         {
-            stockAction action = new stockAction();
-            action.action = this.action;
-            action.deleted = this.deleted;
-            action.expected = this.expected;
-            action.items.Copy(this.items);
-            action.job = this.job;
-            action.jobID = this.jobID;
-            action.jobLeg = this.jobLeg;
-            action.jobLegID = this.jobLegID;
-            action.savedState = this.savedState;
-            action.id = this.id;
-            action.stockType = this.stockType;
-            action.time = this.time;
-            action.warehouseDescription = this.warehouseDescription;
-            action.warehouseLocationID = this.warehouseLocationID;
-            action.consignmentNumber = this.consignmentNumber;
+            stockAction copy = new stockAction();
+            copy.action = this.action;
+            copy.deleted = this.deleted;
+            copy.expected = this.expected;
+            copy.items.Copy(this.items);
+            copy.job = this.job;
+            copy.jobID = this.jobID;
+            copy.jobLeg = this.jobLeg;
+            copy.jobLegID = this.jobLegID;
+            copy.savedState = this.savedState;
+            copy.id = this.id;
+            copy.stockType = this.stockType;
+            copy.time = this.time;
+            copy.warehouseDescription = this.warehouseDescription;
+            copy.warehouseLocationID = this.warehouseLocationID;
+            copy.consignmentNumber = this.consignmentNumber;
            
 
-            return action;
+            return copy;
         }
 
         public void UpdateXml(XmlNode xmlNode, XmlDocument xmlDoc)

@@ -100,25 +100,25 @@ namespace TransportEntities
         /// </summary>
         public void UpdateXml(XmlNode xmlNode, XmlDocument xmlDoc)
         {
-            XmlAttribute xmlShift = xmlDoc.CreateAttribute("stock_action_expected_type_id");
-            xmlShift.Value = id.ToString();
-            xmlNode.Attributes.Append(xmlShift);
+            XmlAttribute xmlId = xmlDoc.CreateAttribute("stock_action_expected_type_id");
+            xmlId.Value = id.ToString();
+            xmlNode.Attributes.Append(xmlId);
 
-            XmlAttribute xmlJobLeg = xmlDoc.CreateAttribute("stock_action_id");
-            xmlJobLeg.Value = actionId.ToString();
-            xmlNode.Attributes.Append(xmlJobLeg);
+            XmlAttribute xmlActionId = xmlDoc.CreateAttribute("stock_action_id");
+            xmlActionId.Value = actionId.ToString();
+            xmlNode.Attributes.Append(xmlActionId);
 
-            XmlAttribute xmlStockType1 = xmlDoc.CreateAttribute("stock_type_id");
-            xmlStockType1.Value = StockType.ToString();
-            xmlNode.Attributes.Append(xmlStockType1);
+            XmlAttribute xmlStockType = xmlDoc.CreateAttribute("stock_type_id");
+            xmlStockType.Value = StockType.ToString();
+            xmlNode.Attributes.Append(xmlStockType);
 
-            XmlAttribute xmlCLientNumber1 = xmlDoc.CreateAttribute("client_number");
-            xmlCLientNumber1.Value = ClientNumber.ToString();
-            xmlNode.Attributes.Append(xmlCLientNumber1);
+            XmlAttribute xmlClientNumber = xmlDoc.CreateAttribute("client_number");
+            xmlClientNumber.Value = ClientNumber.ToString();
+            xmlNode.Attributes.Append(xmlClientNumber);
 
-            XmlAttribute xmlStockCount = xmlDoc.CreateAttribute("expected_count");
-            xmlStockCount.Value = ExpectedCount.ToString();
-            xmlNode.Attributes.Append(xmlStockCount);
+            XmlAttribute xmlExpectedCount = xmlDoc.CreateAttribute("expected_count");
+            xmlExpectedCount.Value = ExpectedCount.ToString();
+            xmlNode.Attributes.Append(xmlExpectedCount);
 
         }
         #endregion

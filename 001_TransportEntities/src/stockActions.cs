@@ -406,7 +406,7 @@ namespace TransportEntities
 			{
 				// Add N items
 				
-				for (int i = 0; (decimal)i < count; i++)
+				for (int i = 0; i < count; i++)
 				{
 					stockItem newly = new stockItem();
 					newly.Description = description;
@@ -478,7 +478,7 @@ namespace TransportEntities
 				dLeg.StockActions.Add(dsa);
 			}
 
-			for (int i = 0; (decimal)i < count; i++)
+			for (int i = 0; i < count; i++)
 			{
 				//CD
 				stockItem cnewly = new stockItem();

@@ -21,7 +21,7 @@ namespace TransportEntities
         }
         int endCount = 0;
 
-        string clientNumber;
+        string description;
 
         public stockCount()
         {
@@ -51,13 +51,10 @@ namespace TransportEntities
             get { return stockType; }
         }
 
-        /// <summary>
-        /// Description is stored in the clientNumber field.
-        /// </summary>
         public string Description
         {
-            get { return clientNumber; }
-            set { clientNumber = value; }
+            get { return description; }
+            set { description = value; }
         }
 
         /// <summary>

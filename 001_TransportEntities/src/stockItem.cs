@@ -76,7 +76,7 @@ namespace TransportEntities
 			locationID = dr["location_id"] != DBNull.Value ? (System.Guid)dr["location_id"] : System.Guid.Empty;
 			// The unboxing cast needs the column to hold the enum's underlying integer type. A
 			// null value defaults to Collection.
-			action = (StockActionType)(dr["action"] != DBNull.Value ? (StockActionType)dr["action"] : StockActionType.Collection);
+			action = dr["action"] != DBNull.Value ? (StockActionType)dr["action"] : StockActionType.Collection;
 			stockType = dr["stock_type"] != DBNull.Value ? (System.Guid)dr["stock_type"] : System.Guid.Empty;
             actual = dr["actual"] != DBNull.Value ? (System.Boolean)dr["actual"] : false;
 
@@ -504,13 +504,13 @@ namespace TransportEntities
             xmlSpecial.Value = this.special;
             xmlNode.Attributes.Append(xmlSpecial);
 
-            XmlAttribute xmlSaveL = xmlDoc.CreateAttribute("save_location");
-            xmlSaveL.Value = this.save_location ? "1" : "0";
-            xmlNode.Attributes.Append(xmlSaveL);
+            XmlAttribute xmlSaveLocation = xmlDoc.CreateAttribute("save_location");
+            xmlSaveLocation.Value = this.save_location ? "1" : "0";
+            xmlNode.Attributes.Append(xmlSaveLocation);
 
-            XmlAttribute xmlSaveH = xmlDoc.CreateAttribute("save_holder");
-            xmlSaveH.Value = this.save_holder ? "1" : "0";
-            xmlNode.Attributes.Append(xmlSaveH);
+            XmlAttribute xmlSaveHolder = xmlDoc.CreateAttribute("save_holder");
+            xmlSaveHolder.Value = this.save_holder ? "1" : "0";
+            xmlNode.Attributes.Append(xmlSaveHolder);
 
         }
 

@@ -159,16 +159,16 @@ namespace TransportEntities
         {
             get
             {
-                List<stockActionExpected> sase = new List<stockActionExpected>();
+                List<stockActionExpected> summary = new List<stockActionExpected>();
                 if (stockaction != null)
                 {
                     // The list holds the same objects as stockaction.Expected, so counts set here
                     // show on the action too.
-                    sase.AddRange(stockaction.Expected);
+                    summary.AddRange(stockaction.Expected);
                     foreach (stockItem si in this)
                     {
                         stockActionExpected found;
-                        found = sase.Find(delegate(stockActionExpected p) { return p.ClientNumber == si.ClientNumber && p.StockType == si.StockTypeId; });
+                        found = summary.Find(delegate(stockActionExpected p) { return p.ClientNumber == si.ClientNumber && p.StockType == si.StockTypeId; });
                         if (found == null)
                         {
                             stockActionExpected newS = new stockActionExpected();
@@ -179,7 +179,7 @@ namespace TransportEntities
                             newS.StockCount = 1;
                             newS.ExpectedCount = 0;
                             newS.ActionId = stockaction.Id;
-                            sase.Add(newS);
+                            summary.Add(newS);
                             stockaction.Expected.Add(newS);
                             newS.StockCount = GetByTypeAndClientNumber(newS.StockType, newS.ClientNumber).Count;
                         }
@@ -191,7 +191,7 @@ namespace TransportEntities
                         }
                     }
                 }
-                return sase;
+                return summary;
             }
         }
 
@@ -276,7 +276,7 @@ namespace TransportEntities
         }
         #endregion
 
-        #region Menthon
+        #region Methods
 
         public stockItems GetMasterItems()
         {
@@ -288,12 +288,12 @@ namespace TransportEntities
             return siReturn;
         }
 
-        public stockItems GetMasterItems(Guid action)
+        public stockItems GetMasterItems(Guid deliveryCategoryId)
         {
             stockItems siReturn = new stockItems();
             foreach (stockItem si in this)
             {
-                if (si.MasterPartId == Guid.Empty && si.DeliveryCategory.Id == action) siReturn.Add(si);
+                if (si.MasterPartId == Guid.Empty && si.DeliveryCategory.Id == deliveryCategoryId) siReturn.Add(si);
             }
             return siReturn;
         }

@@ -332,8 +332,7 @@ namespace TransportEntities
             
             else ms = new MemoryStream(buser);
            
-            user user = (user)Serialiser.Deserialize(ms);
-            return user;
+            return (user)Serialiser.Deserialize(ms);
         }
 
         public static byte[] Serialise(user user, bool compressed)

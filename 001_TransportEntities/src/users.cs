@@ -36,15 +36,15 @@ namespace TransportEntities
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.LoadXml("<users></users>");
 
-            XmlNode componentsNode;
+            XmlNode userNode;
 
             foreach (user u in this)
             {
                 if ((save || !u.Saved))
                 {
-                    componentsNode = xmldoc.CreateNode(XmlNodeType.Element, "user", "");
-                    u.UpdateXml(componentsNode, xmldoc);
-                    xmldoc.DocumentElement.AppendChild(componentsNode);
+                    userNode = xmldoc.CreateNode(XmlNodeType.Element, "user", "");
+                    u.UpdateXml(userNode, xmldoc);
+                    xmldoc.DocumentElement.AppendChild(userNode);
                 }
             }
 

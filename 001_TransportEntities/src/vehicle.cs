@@ -77,8 +77,7 @@ namespace TransportEntities
 
 		public override string ToString()
 		{
-			string result = string.Format("{0} ({1})", registration, (vehicleType == null ? "" :vehicleType.Description));
-			return result;
+			return string.Format("{0} ({1})", registration, (vehicleType == null ? "" :vehicleType.Description));
 		}
 
 		public string Registration
@@ -118,7 +117,7 @@ namespace TransportEntities
 		{
 			get 
 			{ 
-				return new charges((ArrayList)charges.GetTypeValues(lookupTypes.Vehicle_Costs), this);
+				return new charges(charges.GetTypeValues(lookupTypes.Vehicle_Costs), this);
 			}
 		}
 
@@ -181,9 +180,8 @@ namespace TransportEntities
 					c.PersonID = jl.Job.Client.Id;
 					// The charge is the client rate times the leg distance. For example, 0.45 per
 					// mile over 120 miles is 54.00. The driver rate is not used.
-					decimal cost = (decimal.Multiply(clientMileageCost,jl.Distance));
-					c.Cost = cost;
-					((ArrayList)j.JobLegs.GetByID(jl.Id).Charges).Add(c);
+					c.Cost = decimal.Multiply(clientMileageCost, jl.Distance);
+					j.JobLegs.GetByID(jl.Id).Charges.Add(c);
 				}
 			}
 			return j;

@@ -294,7 +294,7 @@ namespace TransportEntities
 					{	// there was no match for the current charge. Apply the default chages
 						this.charges.ApplyCost(c,m,defaultPrice);
 					}
-					((ArrayList)m.Charges).Add(c);
+					m.Charges.Add(c);
 				}
 			}
 			return j;
@@ -330,7 +330,7 @@ namespace TransportEntities
 					{	// the owner has an entry for this route. Apply the entry from the owner 
 						this.charges.ApplyCost(c,m,ownerPrice);
 					}
-					((ArrayList)m.Charges).Add(c);
+					m.Charges.Add(c);
 				}
 			}
 			return j;
@@ -384,7 +384,7 @@ namespace TransportEntities
 							}
 							break;
 					}
-					((ArrayList)m.Charges).Add(c);
+					m.Charges.Add(c);
 				}
 			}
 			return j;

@@ -134,8 +134,7 @@ namespace TransportEntities
 
             using (MemoryStream ms = new MemoryStream(b))
             {
-                object o = vehicleTypes.Serialiser.Deserialize(ms);
-                return (vehicleTypes)o;
+                return (vehicleTypes)vehicleTypes.Serialiser.Deserialize(ms);
             }
         }
 

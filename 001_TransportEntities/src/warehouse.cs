@@ -15,7 +15,7 @@ namespace TransportEntities
         person manager ;
         string description;
         WarehouseType warehouseType;
-        chargeTypes charges;
+        chargeTypes chargeTypes;
 
         public warehouse()
             : base()
@@ -23,7 +23,7 @@ namespace TransportEntities
             locations = new warehouseLocations(this);
             jobsummeries = new jobSummaries();
             address = new address(TransportEntities.AddressType.Business);
-            charges = new chargeTypes();
+            chargeTypes = new chargeTypes();
         }
 
         public warehouse(DataTableCollection dtc) : this() {
@@ -35,7 +35,7 @@ namespace TransportEntities
 			if (dtc.Count>3)
 				jobsummeries=new jobSummaries(dtc[3]);
             if (dtc.Count > 4)
-                charges = new chargeTypes(dtc[4]);
+                chargeTypes = new chargeTypes(dtc[4]);
 		}
 		
 		public warehouse(DataRow dr):this(){
@@ -109,8 +109,8 @@ namespace TransportEntities
         [XmlArrayItem(typeof(chargeType), ElementName = "ChargeTypes")]
         public chargeTypes ChargeTypes
         {
-            get { return charges; }
-            set { charges = value; }
+            get { return chargeTypes; }
+            set { chargeTypes = value; }
         }
 
         [XmlIgnore]

@@ -56,7 +56,7 @@ namespace TransportEntities
 			_owner = owner;
 			warehouseID = (Guid)drLocation["warehouse_id"];
 			id = (Guid)drLocation["location_id"];
-			description = (string)drLocation["description"].ToString();
+			description = drLocation["description"].ToString();
 			if(drLocation.Table.Columns.Contains("stock_count"))
 				stockCount = (int)drLocation["stock_count"];
 
@@ -84,7 +84,7 @@ namespace TransportEntities
 			}
 			set
 			{
-				this.warehouseID = (Guid)value;
+				this.warehouseID = value;
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace TransportEntities
 			// call updated().
 			set
 			{
-				this.parentID = (Guid)value;
+				this.parentID = value;
 			}
 		}
 
@@ -182,9 +182,9 @@ namespace TransportEntities
 			aDeleted.Value = deleted == true ? "1" : "0";
 			xmlNode.Attributes.Append(aDeleted);
 
-			XmlAttribute locationId = xmlDoc.CreateAttribute("master_id");
-			locationId.Value = parentID.ToString();
-			xmlNode.Attributes.Append(locationId);
+			XmlAttribute aMasterId = xmlDoc.CreateAttribute("master_id");
+			aMasterId.Value = parentID.ToString();
+			xmlNode.Attributes.Append(aMasterId);
 
 			XmlAttribute ownerType = xmlDoc.CreateAttribute("owner_type");
 			ownerType.Value = owner_type.ToString();
