@@ -30,17 +30,17 @@ namespace TransportProcesses
         }
         public lookups GetLookUps(int? type, bool? include_deleted)
         {
-            sp_load_web_lookupTableAdapter tagAdapt = new sp_load_web_lookupTableAdapter();
-            lookups tags = new lookups();
+            sp_load_web_lookupTableAdapter adapter = new sp_load_web_lookupTableAdapter();
+            lookups result = new lookups();
             // Each table adapter is given this connection before it is used, so the configured
             // connection string replaces the adapter's own.
             using (SqlConnection conn = new SqlConnection(_connectionString))
             {
-                tagAdapt.Connection = conn;
-                tags.populate(tagAdapt.GetData(type), include_deleted);
+                adapter.Connection = conn;
+                result.populate(adapter.GetData(type), include_deleted);
             }
 
-            return tags;
+            return result;
         }
 
         public string GetWebText(string contentName)
@@ -78,20 +78,20 @@ namespace TransportProcesses
 
         public void SaveLookUps(lookups l)
         {
-            sp_save_web_lookupTableAdapter tagAdapt = new sp_save_web_lookupTableAdapter();
+            sp_save_web_lookupTableAdapter adapter = new sp_save_web_lookupTableAdapter();
             using (SqlConnection conn = new SqlConnection(_connectionString))
             {
-                tagAdapt.Connection = conn;
-                tagAdapt.GetData(l.ToXML(true));
+                adapter.Connection = conn;
+                adapter.GetData(l.ToXML(true));
             }
         }
         public void SaveLookUpItems(lookups l)
         {
-            sp_save_lookup_itemTableAdapter tagAdapt = new sp_save_lookup_itemTableAdapter();
+            sp_save_lookup_itemTableAdapter adapter = new sp_save_lookup_itemTableAdapter();
             using (SqlConnection conn = new SqlConnection(_connectionString))
             {
-                tagAdapt.Connection = conn;
-                tagAdapt.GetData(l.ItemsToXML(true));
+                adapter.Connection = conn;
+                adapter.GetData(l.ItemsToXML(true));
             }
         }
 

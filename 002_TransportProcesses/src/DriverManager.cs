@@ -128,7 +128,7 @@ namespace TransportProcesses
             return lookup;
         }
 
-        public stockItems LoadStockItems(Guid heldby, Guid stocktype, Guid locationid, Guid Id, string itemNumber, string custNumber, Guid Owner)
+        public stockItems LoadStockItems(Guid heldby, Guid stocktype, Guid locationid, Guid warehouseId, string itemNumber, string custNumber, Guid Owner)
         {
             SqlDataAdapter Adapter = new SqlDataAdapter();
 
@@ -147,8 +147,8 @@ namespace TransportProcesses
             if (itemNumber != string.Empty) 
                 Adapter.SelectCommand.Parameters.Add("@item_number", SqlDbType.VarChar, 50).Value = itemNumber;
 
-            if (Id != System.Guid.Empty) 
-                Adapter.SelectCommand.Parameters.Add("@warehouse_id", SqlDbType.UniqueIdentifier).Value = Id;
+            if (warehouseId != System.Guid.Empty) 
+                Adapter.SelectCommand.Parameters.Add("@warehouse_id", SqlDbType.UniqueIdentifier).Value = warehouseId;
 
             if (custNumber != string.Empty) 
                 Adapter.SelectCommand.Parameters.Add("@client_number", SqlDbType.VarChar, 50).Value = custNumber;

@@ -171,7 +171,7 @@ namespace TransportProcesses
                 foreach (T.user user in u)
                 {
                     if (c.Users.GetByID(user.Id) == null)
-                        c.Users.Add((T.user)user);
+                        c.Users.Add(user);
                 }
             }
         }
@@ -230,7 +230,6 @@ namespace TransportProcesses
             using (SqlConnection conn = new SqlConnection(connectionString))
             {
                 SqlDataAdapter sqlDA = new SqlDataAdapter();
-                sqlDA = new SqlDataAdapter();
                 sqlDA.SelectCommand = new SqlCommand("sp_save_options", conn);
                 sqlDA.SelectCommand.CommandType = CommandType.StoredProcedure;
                 DataSet ds = new DataSet();
@@ -269,7 +268,6 @@ namespace TransportProcesses
         }
         public static bool CreateDBFile()
         {
-            int dbs = 0;
             string xmlFile = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "melsalio_setup.xml");
 
             // Create an XML data file with XmlTextWriter
@@ -290,7 +288,6 @@ namespace TransportProcesses
                 textWriter.WriteAttributeString("password", TransportEntities.RijndaelSimple.Encrypt(db.Password));
                 textWriter.WriteAttributeString("secKey", TransportEntities.RijndaelSimple.Encrypt(db.SecKey));
                 textWriter.WriteEndElement();
-                dbs++;
             }            
             textWriter.WriteEndElement();
             textWriter.WriteElementString("Sound", c.UserOption.SoundOn ? "1" : "0");

@@ -252,7 +252,7 @@ namespace TransportProcesses
             // out.
             if (Person.Image != null)
             {
-                sqlParameterCollection.Add("@IMAGE", SqlDbType.NVarChar).Value = Convert.ToBase64String(Person.Image, 0, Person.Image.Length); ;
+                sqlParameterCollection.Add("@IMAGE", SqlDbType.NVarChar).Value = Convert.ToBase64String(Person.Image, 0, Person.Image.Length);
             }
         }
 
@@ -285,9 +285,7 @@ namespace TransportProcesses
 
                     sqlDataAdapter.Fill(ds);
 
-                    bills newBills = new bills(ds.Tables);
-
-                    return newBills;
+                    return new bills(ds.Tables);
 
                 }
                 catch (Exception ex)

@@ -229,18 +229,18 @@ namespace TransportProcesses
             DataSet ds = new DataSet();
 
             da.Fill(ds);
-            lookups l = new lookups();
-            l.Clear();
+            lookups stockTypes = new lookups();
+            stockTypes.Clear();
             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
             {
                 // Each stock_type value must parse as a Guid. Any other value makes the Guid
                 // constructor throw.
-                lookup ll = cache.Lookups.GetLookupTypeValue(new Guid(ds.Tables[0].Rows[i][0].ToString()));
+                lookup stockType = cache.Lookups.GetLookupTypeValue(new Guid(ds.Tables[0].Rows[i][0].ToString()));
                 // Types that are missing from the lookup cache, or that resolve to an empty id,
                 // are skipped.
-                if (ll != null && ll.Id != Guid.Empty) l.Add(ll);
+                if (stockType != null && stockType.Id != Guid.Empty) stockTypes.Add(stockType);
             }
-            return l;
+            return stockTypes;
         }
     }
 
