@@ -21,7 +21,7 @@ wait_for() { for i in $(seq 150); do listening $1 && return 0; sleep 0.2; done; 
 pg_ctlcluster 15 main start 2>/dev/null || true
 wait_for 5432
 su postgres -c "env -u PGHOST -u PGPASSWORD psql -qX -c \"ALTER USER postgres PASSWORD 'postgres'\"" >/dev/null
-APP_DATA=003_fenberel/src/app_data
+APP_DATA=fenberel/src/app_data
 if [ "${FRESH_DB:-}" = 1 ]; then dropdb --force --if-exists transport_db; fi
 if [ -z "$(psql -XtA -d postgres -c "select 1 from pg_database where datname = 'transport_db'")" ]; then
     createdb transport_db
@@ -34,10 +34,10 @@ if ! listening 1433; then
     wait_for 1433
 fi
 
-mkdir -p 003_fenberel/src/app_data/mail   # the mail pickup folder (web.config)
+mkdir -p fenberel/src/app_data/mail   # the mail pickup folder (web.config)
 
 if ! listening 9000; then
-    MONO_IOMAP=all setsid nohup fastcgi-mono-server4 /applications=/:$ROOT/003_fenberel/src /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &
+    MONO_IOMAP=all setsid nohup fastcgi-mono-server4 /applications=/:$ROOT/fenberel/src /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &
     echo $! > "$RUN/fastcgi.pid"
     wait_for 9000
 fi

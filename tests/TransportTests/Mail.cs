@@ -6,12 +6,12 @@ namespace TransportTests
 {
     /// <summary>
     /// The site's mail pickup folder (web.config SpecifiedPickupDirectory, written by scripts/start.sh):
-    /// TRANSPORT_MAIL, or this checkout's 003_fenberel/src/app_data/mail.
+    /// TRANSPORT_MAIL, or this checkout's fenberel/src/app_data/mail.
     /// </summary>
     public static class Mail
     {
         public static readonly string Folder = Environment.GetEnvironmentVariable("TRANSPORT_MAIL")
-            ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Mail).Assembly.Location), "../../../../../003_fenberel/src/app_data/mail"));
+            ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Mail).Assembly.Location), "../../../../../fenberel/src/app_data/mail"));
 
         /// <summary>The messages (.eml text, quoted-printable soft breaks joined) that hold the given text.</summary>
         public static string[] Holding(string text)

@@ -233,8 +233,8 @@ namespace TransportTests
         public void WebConfigSaveWritesStyleNameAndTheSiteUsesIt()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "003_fenberel/src/web.config"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            string path = Path.Combine(dir, "003_fenberel/src/web.config");
+            while (!File.Exists(Path.Combine(dir, "fenberel/src/web.config"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            string path = Path.Combine(dir, "fenberel/src/web.config");
             byte[] original = File.ReadAllBytes(path);
             string style = "style" + Tag();
             new ConfigManager(Db.Cached()).SaveWebtext(style + "home", "Home text of " + style);
