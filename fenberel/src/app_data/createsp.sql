@@ -764,7 +764,7 @@ BEGIN
 END
 $$;
 GO
--- jobs_sp.sql: the procedures of JobManager (TransportProcesses/src/TransportProcesses.cs).
+-- jobs_sp.sql: the procedures of JobManager (TransportProcesses/src/JobManager.cs).
 -- XML parameters are the entities' ToXML() output, read with XMLTABLE. Their values arrive as text:
 -- ids may be empty or the zero GUID (both stored as NULL), bools are "1"/"0" or "True"/"False",
 -- decimals may use a comma when written with the thread culture.
